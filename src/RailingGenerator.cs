@@ -1,0 +1,9 @@
+using UnityEngine;
+using Chaos;
+
+/// <summary>
+/// Declares no members.
+/// </summary>
+public class RailingGenerator {
+
+}
