@@ -112,7 +112,7 @@ public static class ChaosStopwatch
 		}
 	}
 
-	public static float GetRemainingTime(int entryID)
+	public static float GetRemainingTime(this int entryID)
 	{
 		if (entries.ContainsKey(entryID))
 			return entries[entryID].paused ? entries[entryID].pauseTime : entries[entryID].endTime - currentTime;
@@ -120,7 +120,7 @@ public static class ChaosStopwatch
 		return 0f;
 	}
 
-	public static float GetTimePercentage(int entryID)
+	public static float GetTimePercentage(this int entryID)
 	{
 		if (!entries.ContainsKey(entryID))
 			return 1f;
@@ -180,7 +180,7 @@ public static class ChaosStopwatch
 	/// <summary>
 	/// True when the entry is gone, meaning finished, stopped, or never started.
 	/// </summary>
-	public static bool Check(int entryID)
+	public static bool Check(this int entryID)
 	{
 		return !entries.ContainsKey(entryID);
 	}

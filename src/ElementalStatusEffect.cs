@@ -1,5 +1,4 @@
 using UnityEngine;
-using Galaxy.Api;
 using System.Collections.Generic;
 using Workshop;
 

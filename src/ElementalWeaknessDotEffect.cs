@@ -1,5 +1,4 @@
 using UnityEngine;
-using Galaxy.Api;
 
 public class ElementalWeaknessDotEffect : DoTEffect {
 

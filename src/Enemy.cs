@@ -821,7 +821,7 @@ public partial class Enemy : Entity {
         // Only on the first state entry, so a returning enemy keeps its facing.
         if (fsm.previousStateName == string.Empty)
         {
-            facingDirection = UnityEngine.Random.value < 0.5 ? FacingDirection.LEFT : FacingDirection.RIGHT;
+            facingDirection = UnityEngine.Random.value < 0.5 ? FacingDirection.Left : FacingDirection.Right;
         }
     }
     public static Enemy Spawn(EName enumName, Vector3 enemyPosition, Transform parentTrans = null, bool dropLoot = true, bool alerted = false, bool spawnCard = true, bool survivalMode = false, bool overrideCountDeath = false)

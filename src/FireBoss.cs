@@ -4,7 +4,7 @@ using UnityEngine;
 using Chaos;
 using Chaos.AnimatorExtensions;
 using static Chaos.AnimatorExtensions.AnimationExtension;
-using static Chaos.ChaosStopwatch;
+using static ChaosStopwatch;
 using static Chaos.VectorExtensions.VectorExtension;
 
 public class FireBoss : Boss

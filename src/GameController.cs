@@ -1,4 +1,3 @@
-using Galaxy.Api;
 using Chaos;
 using Chaos.ListExtensions;
 using InControl;

@@ -3,7 +3,6 @@ using Chaos.NetworkFramework;
 using UnityEngine;
 using System.Collections.Generic;
 using Chaos.ProjectKA.EffectsCs;
-using Galaxy;
 
 /// <summary>
 /// Holds one target in place under a root, hitting it on an interval, and redirects damage the

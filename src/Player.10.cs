@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Rewired;
 using UnityEngine;
 using Chaos.AnimatorExtensions;
 

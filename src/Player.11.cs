@@ -1,7 +1,6 @@
 using Chaos.AnimatorExtensions;
 using Chaos.Colliders;
 using CodeTimer;
-using EasyButtons;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -54,7 +53,7 @@ public partial class Player : Entity {
                 return;
             }
 
-            fsm.ChangeState(PlayerSlide.staticID);
+            fsm.ChangeState(SlideState.staticID);
         }
 
         public override void FixedUpdate() {

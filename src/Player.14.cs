@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Cardamom;
 
-using GalaxyCSharp;
 
 using Chaos;
 using Chaos.SpriteAnimationData;

@@ -2,9 +2,6 @@ using System;
 using Chaos;
 using Chaos.AnimatorExtensions;
 using UnityEngine;
-using UnityEngine.Experimental.U2D.Animation;
-using UnityEngine.Experimental.Rendering.Universal;
-using UnityEngine.PostProcessing;
 using UnityEngine.SceneManagement;
 
 public partial class Player : Entity

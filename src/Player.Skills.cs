@@ -224,7 +224,7 @@ public partial class Player : Entity
         private void PlayAnim(float givenTime)
         {
             parent.FaceTarget(parent.transform.position + (switchDirection ? Vector3.right : Vector3.left), 4);
-            parent.anim.PlayDirectional(parent.GSlamAnimStr, time: givenTime);
+            parent.anim.PlayDirectional(parent.GSlamAnimStr, startTime: givenTime);
             switchDirection = !switchDirection;
         }
 
@@ -290,7 +290,7 @@ public partial class Player : Entity
         {
             BaseOnEnter();
             inputVector = GetInputVector(true, true, true);
-            parent.anim.PlayDirectional(parent.ForehandAnimStr, time: animStartTime);
+            parent.anim.PlayDirectional(parent.ForehandAnimStr, startTime: animStartTime);
 
             parentPosition = parent.transform.position;
             // The boulder starts opposite the facing direction. The linecast against upper walls
@@ -317,7 +317,7 @@ public partial class Player : Entity
 
             if (summonStopwatch.IsRunning)
             {
-                parent.anim.PlayDirectional(parent.ForehandAnimStr, time: animStartTime);
+                parent.anim.PlayDirectional(parent.ForehandAnimStr, startTime: animStartTime);
                 return;
             }
 
@@ -332,7 +332,7 @@ public partial class Player : Entity
             {
                 if (!delayStopwatch.IsRunning)
                 {
-                    parent.anim.PlayDirectional(parent.ForehandAnimStr, time: animExecTime);
+                    parent.anim.PlayDirectional(parent.ForehandAnimStr, startTime: animExecTime);
                     boulderThrown = true;
                     ThrowBoulder();
                 }
@@ -617,7 +617,7 @@ public partial class Player : Entity
 
         private void PlayAnim(float givenTime)
         {
-            parent.anim.PlayDirectional(parent.GSlamAnimStr, time: givenTime);
+            parent.anim.PlayDirectional(parent.GSlamAnimStr, startTime: givenTime);
         }
     }
 
@@ -665,7 +665,7 @@ public partial class Player : Entity
                 if (parent.anim.AnimPlayed(cancelThreshold))
                 {
                     isFirstFan = false;
-                    parent.anim.PlayDirectional(parent.NextHandAnimStr, time: animStartTime);
+                    parent.anim.PlayDirectional(parent.NextHandAnimStr, startTime: animStartTime);
                     parent.movement.MoveToMoveVector(parentMoveSpeed, false);
                 }
             }

@@ -7,7 +7,6 @@ using UnityEngine.UI;
 
 public partial class Player : Entity
 {
-    public delegate void PlayerEventHandler(GameObject player);
     public static PlayerEventHandler playerSpawnEventHandlers;
     public static PlayerEventHandler playerDestroyEventHandlers;
     public static PlayerEventHandler playerHideEventHandlers;
@@ -135,7 +134,6 @@ public partial class Player : Entity
 
     private OverdriveCard overdriveCard;
 
-    public delegate void OverdriveEvent(bool ready, bool timedOUt = false);
     public OverdriveEvent overdriveEventHandlers;
 
     [HideInInspector]

@@ -84,7 +84,7 @@ public partial class Player
             }
             else
             {
-                PoolManager.GetPoolItem<AnimEffect>("ChaosPortal").Play(effectPosition + (parent.facingDirection == FacingDirection.front ? Vector3.up * odPauseValue : Vector3.zero), "Spawn");
+                PoolManager.GetPoolItem<AnimEffect>("ChaosPortal").Play(effectPosition + (parent.facingDirection == FacingDirection.Up ? Vector3.up * odPauseValue : Vector3.zero), "Spawn");
                 ChaosBurst.Spawn(effectPosition, 3);
             }
             SoundManager.PlayAudioWithDistance("Teleport", givenPosition, null, 24f, 0.075f);

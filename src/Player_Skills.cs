@@ -1,6 +1,5 @@
 using UnityEngine;
 using Chaos;
-using GalaxyCSharp;
 using System;
 
 public partial class Player : Entity {

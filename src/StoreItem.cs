@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
-using UMM;
-using UMM.XInput;
 
 /// <summary>
 /// A purchasable stand that collects nearby players as shoppers and sells on Interact; it fades out

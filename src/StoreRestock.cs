@@ -1,5 +1,4 @@
 using UnityEngine;
-using UMM;
 
 public class StoreRestock : Item
 {

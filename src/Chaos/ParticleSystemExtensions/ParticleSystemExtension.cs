@@ -98,7 +98,7 @@ namespace Chaos.ParticleSystemExtensions
         /// <summary>
         /// A null layer or order leaves that setting unchanged.
         /// </summary>
-        public static void SetSortingLayer(ParticleSystem pSys, string sortingLayer, int? sortingOrder = null)
+        public static void SetSortingLayer(this ParticleSystem pSys, string sortingLayer, int? sortingOrder = null)
         {
             // This needs a Renderer on this object or one of its children, and it uses the first
             // one found.

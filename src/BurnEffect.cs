@@ -1,0 +1,7 @@
+/// <summary>
+/// Flames on a burning entity (Effects/BurnEffect.prefab), spawned by BurnDoTEffect and disabled when
+/// the burn ends.
+/// </summary>
+public class BurnEffect : BaseEffect
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Asset folders that prefab paths are built from.
+/// </summary>
+public static class Constants
+{
+	public const string Effects = "Assets/Prefabs/Effects/";
+}

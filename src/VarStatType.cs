@@ -1,0 +1,7 @@
+/// <summary>
+/// Stats a status effect can change.
+/// </summary>
+public enum VarStatType
+{
+	MoveSpeed
+}

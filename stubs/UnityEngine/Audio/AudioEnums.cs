@@ -1,0 +1,28 @@
+// Stands in for the engine's AudioDataLoadState and AudioType enums.
+namespace UnityEngine
+{
+	public enum AudioDataLoadState
+	{
+		Unloaded = 0,
+		Loading = 1,
+		Loaded = 2,
+		Failed = 3
+	}
+
+	public enum AudioType
+	{
+		UNKNOWN = 0,
+		ACC = 1,
+		AIFF = 2,
+		IT = 10,
+		MOD = 12,
+		MPEG = 13,
+		OGGVORBIS = 14,
+		S3M = 17,
+		WAV = 20,
+		XM = 21,
+		XMA = 22,
+		VAG = 23,
+		AUDIOQUEUE = 24
+	}
+}

@@ -1,0 +1,10 @@
+// Stands in for the engine's PointerEventData: a pointer event.
+namespace UnityEngine.EventSystems
+{
+	public class PointerEventData : BaseEventData
+	{
+		public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+		{
+		}
+	}
+}

@@ -1,0 +1,7 @@
+// Stands in for the engine's ParticleSystemRenderer: nothing is drawn; it keeps the Renderer settings.
+namespace UnityEngine
+{
+	public class ParticleSystemRenderer : Renderer
+	{
+	}
+}

@@ -1,0 +1,10 @@
+// Stands in for the engine's Light: nothing is lit; it keeps its colour, intensity and range.
+namespace UnityEngine
+{
+	public class Light : Behaviour
+	{
+		public Color color { get; set; } = Color.white;
+		public float intensity { get; set; } = 1f;
+		public float range { get; set; } = 10f;
+	}
+}

@@ -1,0 +1,8 @@
+// Stands in for the engine's QualitySettings: keeps the vertical-sync setting.
+namespace UnityEngine
+{
+	public static class QualitySettings
+	{
+		public static int vSyncCount { get; set; } = 1;
+	}
+}

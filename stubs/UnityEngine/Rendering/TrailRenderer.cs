@@ -1,0 +1,7 @@
+// Stands in for the engine's TrailRenderer: nothing is drawn; it keeps the Renderer settings.
+namespace UnityEngine
+{
+	public class TrailRenderer : Renderer
+	{
+	}
+}

@@ -1,0 +1,16 @@
+// Stands in for the engine's UI Image: keeps its sprite and fill amount.
+namespace UnityEngine.UI
+{
+	public class Image : MaskableGraphic
+	{
+		private float m_FillAmount = 1f;
+
+		public Sprite sprite { get; set; }
+
+		public float fillAmount
+		{
+			get { return m_FillAmount; }
+			set { m_FillAmount = Mathf.Clamp01(value); }
+		}
+	}
+}

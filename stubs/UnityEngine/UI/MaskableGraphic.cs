@@ -1,0 +1,7 @@
+// Stands in for the engine's MaskableGraphic: a Graphic that masks can clip (nothing is clipped here).
+namespace UnityEngine.UI
+{
+	public class MaskableGraphic : Graphic
+	{
+	}
+}
