@@ -37,6 +37,7 @@ public class Decorator
 					chance = 0.03f,
 					minDistance = 5f,
 					blocksTiles = true,
+					cellTest = IsFreeGround,
 					prefab = () => Tree.Prefab
 				});
 				break;
@@ -49,10 +50,19 @@ public class Decorator
 					chance = 0.02f,
 					minDistance = 6f,
 					blocksTiles = true,
+					cellTest = IsFreeGround,
 					prefab = () => Planter.Prefab
 				});
 				break;
 		}
+	}
+
+	/// <summary>
+	/// Free floor off the organic paths, for props.
+	/// </summary>
+	static bool IsFreeGround(Tile tile)
+	{
+		return Decoration.IsFreeFloor(tile) && tile.path == Tile.FloorType.None;
 	}
 
 	/// <summary>

@@ -74,7 +74,7 @@ public class EarthBossCube : MonoBehaviour
     {
         RiseUp();
         // Debris comes from the sprite's ground-level position before any rise.
-        PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(debrisEmitType: 2, position: spritePosition);
+        PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(particleCount: 2, position: spritePosition);
         FloorCrackEffect crackFX = PoolManager.GetPoolItem<FloorCrackEffect>();
         crackFX.Crack(position: spriteTrans.transform.position, floorDirection: 0f, delay: 0.75f, duration: 0.5f,
             crackType: FloorCrackEffectType.Medium);
@@ -124,8 +124,8 @@ public class EarthBossCube : MonoBehaviour
     public void Burst()
     {
         // Uses the cached sprite position, so debris and sound come from the last risen height.
-        PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(debrisEmitType: 5, position: spritePosition,
-            posOverride: RockDebrisEmitter.SmallCircleFastExplosionOverride);
+        PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(particleCount: 5, position: spritePosition,
+            overrides: RockDebrisEmitter.SmallCircleFastExplosionOverride);
         SoundManager.PlayAudioWithDistance(soundId: "RockExplode", pos: spritePosition, distance: 24f);
         if (gameObject != null)
         {

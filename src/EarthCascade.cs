@@ -63,7 +63,7 @@ public class EarthCascade : Projectile
             {
                 released = true;
                 PoolManager.GetPoolItem<RockBurstDirectionalEffect>("RockBurstDirectionalEffect")
-                     .EmitSingle(RockDebrisType.Dark, 1, transform.position, rotation: Globals.GetRotationVector(moveVector));
+                     .EmitSingle(RockDebrisType.Dark, 1, transform.position, localEulerAngles: Globals.GetRotationVector(moveVector));
                 ReleaseProjectile();
             }
             else

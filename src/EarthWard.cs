@@ -37,7 +37,7 @@ public class EarthWard : Ward
 
         // emit wave burst effect
         RockBurstDirectionalEffect rockBurst = PoolManager.GetPoolItem<RockBurstDirectionalEffect>("RockBurstDirectionalEffect");
-        rockBurst.EmitSingle(amount: 8, position: transform.position, directionalInput: Vector3.zero);
+        rockBurst.EmitSingle(particleCount: 8, position: transform.position, localEulerAngles: Vector3.zero);
 
         if (isEmpowered)
         {

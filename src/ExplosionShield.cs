@@ -188,17 +188,17 @@ public class ExplosionShield : MonoBehaviour
         explodeEmitter = PoolManager.GetPoolItem<RockMedDebrisEmitter>();
 
         //extra debris over the shield
-        explodeEmitter.EmitSingle(6, currentPosition + Vector2.up * 3, overrideSettings: RockMedDebrisEmitter.CircleExplosionOverride);
+        explodeEmitter.EmitSingle(6, currentPosition + Vector2.up * 3, overrides: RockMedDebrisEmitter.CircleExplosionOverride);
 
         //mid debris
-        explodeEmitter.EmitSingle(10, currentPosition + Vector2.up * 1.5f, overrideSettings: RockMedDebrisEmitter.CircleExplosionOverride);
+        explodeEmitter.EmitSingle(10, currentPosition + Vector2.up * 1.5f, overrides: RockMedDebrisEmitter.CircleExplosionOverride);
 
         //bottom half debris
-        explodeEmitter.EmitSingle(6, currentPosition, overrideSettings: RockMedDebrisEmitter.CircleExplosionOverride);
+        explodeEmitter.EmitSingle(6, currentPosition, overrides: RockMedDebrisEmitter.CircleExplosionOverride);
 
         //debris to the sides
-        explodeEmitter.EmitSingle(3, currentPosition + Vector2.left * 0.25f, overrideSettings: RockMedDebrisEmitter.CircleExplosionOverride);
-        explodeEmitter.EmitSingle(3, currentPosition + Vector2.right * 0.25f, overrideSettings: RockMedDebrisEmitter.CircleExplosionOverride);
+        explodeEmitter.EmitSingle(3, currentPosition + Vector2.left * 0.25f, overrides: RockMedDebrisEmitter.CircleExplosionOverride);
+        explodeEmitter.EmitSingle(3, currentPosition + Vector2.right * 0.25f, overrides: RockMedDebrisEmitter.CircleExplosionOverride);
 
         //makes a floor crater to cover the outer area of the circle explosion that doesn't get covered by the dust and fire.
         PoolManager.GetPoolItem<ParticleEffect>("FloorCrater").Emit(1, currentPosition);

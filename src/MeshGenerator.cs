@@ -11,7 +11,7 @@ public static class MeshGenerator
 
 	public static void GenerateMeshes(TileGrid tileGrid, Transform parentTrans, string tileSetName = "", bool clearOld = false)
 	{
-		TileSet tileSet = TileSet.Factory(TileSet.ResolveName(tileSetName));
+		TileSet tileSet = TileSet.Factory(tileSetName);
 		GameObject meshContainer = Globals.FindOrCreateGameObject("Meshes", parentTrans);
 		meshContainer.transform.localPosition = Vector3.zero;
 		if (clearOld)

@@ -108,13 +108,13 @@ public partial class Player : Entity
         if (IsEmpowered)
         {
           CameraController.ShakeCamera(0.3f);
-          PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(rockDebrisOverride: RockDebrisEmitter.MedCircleExplosionOverride, spawnPosition: parent.attackOriginTrans.position + (Vector3)inputVector * 2f, upOverride: null, minParticleOverride: 4);
+          PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(overrides: RockDebrisEmitter.MedCircleExplosionOverride, position: parent.attackOriginTrans.position + (Vector3)inputVector * 2f, localEulerAngles: null, particleCount: 4);
         }
         else
         {
           CameraController.ShakeCamera(0.17f);
           PoolManager.GetPoolItem<RockBurstDirectionalEffect>("RockBurstDirectionalEffect")
-            .EmitSingle(rockDebrisOverride: null, spawnPosition: parent.attackOriginTrans.position, upOverride: Globals.GetRotationVector(inputVector), minParticleOverride: 5);
+            .EmitSingle(overrides: null, position: parent.attackOriginTrans.position, localEulerAngles: Globals.GetRotationVector(inputVector), particleCount: 5);
         }
       }
 

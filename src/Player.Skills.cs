@@ -406,7 +406,7 @@ public partial class Player : Entity
             currentTB.SetEmpowered(IsEmpowered);
 
             DashAirBurstPool.Burst(currentTB.transform.position + ((Vector3)inputVector * 2), inputVector);
-            PoolManager.GetPoolItem<RockBurstDirectionalEffect>("RockBurstDirectionalEffect").EmitSingle(RockDebrisType.Default, colRange: 3, spawnPosition: parent.attackOriginTrans.position, sourceRotation: Globals.GetRotationVector(inputVector));
+            PoolManager.GetPoolItem<RockBurstDirectionalEffect>("RockBurstDirectionalEffect").EmitSingle(RockDebrisType.Default, particleCount: 3, position: parent.attackOriginTrans.position, localEulerAngles: Globals.GetRotationVector(inputVector));
         }
     }
 

@@ -63,9 +63,9 @@ public partial class Player
             CameraController.ShakeCamera(0.25f, false);
 
             PoolManager.GetPoolItem<ParticleEffect>("EarthJumpPlatformEmitter").Emit(1, currentPosition + Vector2.up * 0.5f);
-            PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(3, currentPosition + Vector2.up * 0.7f, sizeOverride: odPauseValue);
+            PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(3, currentPosition + Vector2.up * 0.7f, delayTime: odPauseValue);
             PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(2, currentPosition, RockDebrisEmitter.FloorExplosionOverride);
-            PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(2, currentPosition, sizeOverride: odPauseValue);
+            PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(2, currentPosition, delayTime: odPauseValue);
             PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(2, currentPosition, rockEmitterOverride);
             PoolManager.GetPoolItem<FloorCrackEffect>().Crack(currentPosition, 0.15f, odPauseValue, 0.5f);
 

@@ -61,6 +61,8 @@ public class ReflectShield : MonoBehaviour
 		transform.localScale = new Vector3(shieldScale, shieldScale, 1f);
 		reflectScript.parentObject = parentObject;
 		reflectScript.skillCategory = skillCategory;
+		reflectScript.reflectProjectiles = true;
+		reflectScript.reflectDamageModifier = reflectDamageModifier;
 		reflectScript.reflectEventHandlers -= OnReflect;
 		reflectScript.reflectEventHandlers += OnReflect;
 
@@ -112,12 +114,6 @@ public class ReflectShield : MonoBehaviour
 		{
 			return;
 		}
-		Projectile reflected = other != null ? other.GetComponentInParent<Projectile>() : null;
-		if (reflected != null && reflected.attackBox != null)
-		{
-			reflected.attackBox.damageModifier = reflectDamageModifier;
-		}
-		PoolManager.GetPoolItem<HitSparkEmitter>().EmitSingle(HitSparkType.Medium, transform.position, transform.position);
 		SoundManager.PlayAudioWithDistance("ImpactReflect", transform.position);
 
 		if (useReflectCount)

@@ -54,7 +54,7 @@ public class TileGrid
 	/// </summary>
 	public virtual Tile this[int row, int col]
 	{
-		get { return IsValidTile(row, col) ? tiles[row, col] : null; }
+		get { return InBounds(row, col) ? tiles[row, col] : null; }
 		set { tiles[row, col] = value; }
 	}
 
@@ -63,9 +63,17 @@ public class TileGrid
 	/// </summary>
 	public virtual Tile[,] TileMap { get { return tiles; } }
 
-	public virtual bool IsValidTile(int row, int col)
+	public bool InBounds(int row, int col)
 	{
 		return row >= 0 && col >= 0 && row < RowCount && col < ColCount;
+	}
+
+	/// <summary>
+	/// True for a cell inside the grid that holds a tile (callers use the tile right after).
+	/// </summary>
+	public bool IsValidTile(int row, int col)
+	{
+		return InBounds(row, col) && this[row, col] != null;
 	}
 
 	/// <summary>
@@ -160,7 +168,7 @@ public class TileGrid
 				}
 				for (int k = 1; k <= WallGenerator.wallHeight + 1; k++)
 				{
-					if (!IsValidTile(r - k, c) || open[r - k, c]) break;
+					if (!InBounds(r - k, c) || open[r - k, c]) break;
 					for (int dc = -1; dc <= 1; dc++)
 					{
 						MakeWall(r - k, c + dc, source);
@@ -172,7 +180,7 @@ public class TileGrid
 
 	void MakeWall(int row, int col, Tile source)
 	{
-		if (!IsValidTile(row, col)) return;
+		if (!InBounds(row, col)) return;
 		Tile tile = this[row, col];
 		if (tile == null)
 		{
@@ -198,7 +206,7 @@ public class TileGrid
 	{
 		if (assignTileSetIDs)
 		{
-			TileSet tileSet = TileSet.Factory(TileSet.ResolveName(tileSetName));
+			TileSet tileSet = TileSet.Factory(tileSetName);
 			int rows = RowCount;
 			int cols = ColCount;
 			for (int r = 0; r < rows; r++)

@@ -27,16 +27,8 @@ public class TileGridSection : TileGrid
 
 	public override Tile this[int row, int col]
 	{
-		get { return IsValidTile(row, col) ? parent[row + rowOffset, col + colOffset] : null; }
+		get { return InBounds(row, col) ? parent[row + rowOffset, col + colOffset] : null; }
 		set { parent[row + rowOffset, col + colOffset] = value; }
-	}
-
-	/// <summary>
-	/// A cell is valid when it lies inside both the section and the parent grid.
-	/// </summary>
-	public override bool IsValidTile(int row, int col)
-	{
-		return base.IsValidTile(row, col) && parent.IsValidTile(row + rowOffset, col + colOffset);
 	}
 
 	/// <summary>

@@ -99,11 +99,13 @@ public class TileSet
 	}
 
 	/// <summary>
-	/// The tile set of that name, made once and then shared. Names without a class of their own
-	/// (the minimap's, the forest's, ...) use the castle layout with their own sheet.
+	/// The tile set of that name (empty: see ResolveName), made once and then shared. Names
+	/// without a class of their own (the minimap's, the forest's, ...) use the castle layout with
+	/// their own sheet.
 	/// </summary>
 	public static TileSet Factory(string tileSetName)
 	{
+		tileSetName = ResolveName(tileSetName);
 		TileSet tileSet;
 		if (tileSetCache.TryGetValue(tileSetName, out tileSet))
 		{

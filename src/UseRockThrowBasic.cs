@@ -120,7 +120,7 @@ public partial class Player : Entity {
         currentRT.attackBox.transform.localScale = (calcScaleVector * scaleValue);
         
         DashAirBurstPool.Burst(currentRT.transform.position + (Vector3)inputVector, inputVector, false);
-        PoolManager.GetPoolItem<RockBurstDirectionalEffect>("RockBurstDirectionalEffect").EmitSingle(RockDebrisType.Default, 3,currentRT.transform.position, speed:null, dir:Globals.GetRotationVector(inputVector));
+        PoolManager.GetPoolItem<RockBurstDirectionalEffect>("RockBurstDirectionalEffect").EmitSingle(RockDebrisType.Default, 3,currentRT.transform.position, overrides:null, localEulerAngles:Globals.GetRotationVector(inputVector));
     
         // Each rock of a double shot deals 60% damage, rounded up: 10 becomes 6 per rock. This is
         // applied after SetAttackInfo so it scales the assigned damage.

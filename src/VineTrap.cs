@@ -108,7 +108,7 @@ public class VineTrap : MonoBehaviour
     public void EmitSpawnEffect()
     {
         if (!markedForDestroy)
-            PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(overrideType: RockDebrisType.Default, overrideAngleBuffer: 2, overridePosition: transform.position, overrideSettings: RockDebrisEmitter.SmallCircleExplosionOverride, overridePitch: -2f);
+            PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(type: RockDebrisType.Default, particleCount: 2, position: transform.position, overrides: RockDebrisEmitter.SmallCircleExplosionOverride, sortYOffset: -2f);
     }
 
 
