@@ -1,6 +1,6 @@
 /// <summary>
 /// A rival wizard of the trials. Contestants duel with quick melee strikes, dashing in from range
-/// and out of pits, and spawn already hunting.
+/// and across pits.
 /// </summary>
 public class Contestant : Enemy
 {
@@ -20,11 +20,5 @@ public class Contestant : Enemy
         fsm.AddState(new EnemyFrozenState("Frozen", fsm, this));
         fsm.AddState(new DashState("Dash", fsm, this, 0, 10, attackRadius, 10f, 2f) { dashOverPits = true, castingAnimName = "Dash", dashSpeed = 30f });
         fsm.ChangeState(fsm.defaultStateName, false);
-    }
-
-    public override void Start()
-    {
-        spawnAlerted = true;
-        base.Start();
     }
 }

@@ -57,7 +57,7 @@ public class EarthSpikeBall : MonoBehaviour
     public void Break(bool destroyObject = true)
     {
         PoolManager.GetPoolItem<RockDebrisEmitter>()
-            .EmitSingle(amount: 15, position: transform.position);
+            .EmitSingle(particleCount: 15, position: transform.position);
         anim.Play("Inactive");
 
         if (destroyObject == false)

@@ -67,8 +67,6 @@ public class FlameKnight : Knight
             base.OnEnter();
             parent.movement.EndMovement();
             parent.anim.Play("Charge", -1, 0);
-            currentFB = ChaosInst<FireBlast>(FireBlast.Prefab, (Vector2)parent.hurtBoxTransform.position, Globals.GetRotationQuaternion(targetVector), null);
-            currentFB.attack.SetAttackInfo(parent.skillCategory, skillID, 1);
             windupStopwatchID = ChaosStopwatch.Begin(StdWindupTime * 2f);
         }
 
@@ -82,6 +80,8 @@ public class FlameKnight : Knight
             base.ExecuteSkill();
             DeactivatePowerUpEffect();
             parent.anim.Play("Charge", -1, 0.5f);
+            currentFB = ChaosInst<FireBlast>(FireBlast.Prefab, (Vector2)parent.hurtBoxTransform.position, Globals.GetRotationQuaternion(targetVector), null);
+            currentFB.attack.SetAttackInfo(parent.skillCategory, skillID, 1);
             currentFB.CircleBlast();
             CameraController.ShakeCamera(1);
         }
@@ -89,7 +89,7 @@ public class FlameKnight : Knight
         public override void OnExit()
         {
             base.OnExit();
-            // Ends the blast even when the state is cut short.
+            // The blast ends with the state.
             if (currentFB != null)
             {
                 currentFB.EndAllAttacks();

@@ -70,8 +70,6 @@ public class FlameMage : Mage
             base.OnEnter();
             parent.movement.EndMovement();
             parent.anim.Play("PBAoE", -1, 0f);
-            currentFB = ChaosInst<FireBlast>(FireBlast.Prefab, parent.hurtBoxTransform.position + (Vector3)targetVector, Globals.GetRotationQuaternion(targetVector), null);
-            currentFB.attack.SetAttackInfo(parent.skillCategory, skillID, 1);
             windupStopwatchID = ChaosStopwatch.Begin(StdWindupTime * 2f);
         }
 
@@ -94,6 +92,8 @@ public class FlameMage : Mage
         {
             base.ExecuteSkill();
             DeactivatePowerUpEffect();
+            currentFB = ChaosInst<FireBlast>(FireBlast.Prefab, parent.hurtBoxTransform.position + (Vector3)targetVector, Globals.GetRotationQuaternion(targetVector), null);
+            currentFB.attack.SetAttackInfo(parent.skillCategory, skillID, 1);
             currentFB.Blast();
             parent.anim.Play("PBAoE", -1, 1f);
             CameraController.ShakeCamera(1);

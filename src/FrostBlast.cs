@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The frost mage's point-blank blast, the frost twin of FireBlast: its trigger stays live every
-/// physics step until EndAllAttacks.
+/// The frost mage's point-blank blast, the frost twin of FireBlast. It is placed during the
+/// windup; its trigger is live every physics step from Blast until EndAllAttacks.
 /// </summary>
 public class FrostBlast : MonoBehaviour
 {
@@ -27,18 +27,20 @@ public class FrostBlast : MonoBehaviour
         attack = transform.Find("FrostBlastAttack").GetComponent<Attack>();
         attackTrigger = attack.gameObject.GetComponent<Collider2D>();
 
-        attackInProgress = true;
+        attackInProgress = false;
     }
 
     public void Blast()
     {
         // Restarts the clip even when it is already playing.
         anim.Play("Blast", -1, 0f);
+        attackInProgress = true;
         PoolManager.GetPoolItem<ParticleEffect>("IcicleBreakEffect").Emit(30, transform.position);
     }
 
     private void Update()
     {
+        // Idle before the blast and after it ends.
         if (!attackInProgress)
         {
             anim.Play("Idle");

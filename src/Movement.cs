@@ -38,19 +38,15 @@ public class Movement : MonoBehaviour
 
 	private Rigidbody2D body;
 	private Entity entity;
+	// fetched on first use, since other components may move this one before it wakes
+	private Rigidbody2D Body => body != null ? body : (body = GetComponent<Rigidbody2D>());
 	private Vector2 velocity;
 	private bool dashing;
 	private float orbitAngle;
 
-	void Awake()
-	{
-		body = GetComponent<Rigidbody2D>();
-		entity = GetComponent<Entity>();
-	}
-
 	void FixedUpdate()
 	{
-		if (body == null && velocity != Vector2.zero)
+		if (velocity != Vector2.zero && Body == null)
 			transform.position += (Vector3)(velocity * Time.fixedDeltaTime);
 	}
 
@@ -95,6 +91,8 @@ public class Movement : MonoBehaviour
 
 		float speed = maxSpeed > 0f ? maxSpeed : moveSpeedStat.CurrentValue;
 		moveVector = diff / distance;
+		if (faceTarget && entity == null)
+			entity = GetComponent<Entity>();
 		if (faceTarget && entity != null)
 			entity.FaceTarget(targetPosition);
 		if (speed <= 0f)
@@ -250,14 +248,14 @@ public class Movement : MonoBehaviour
 	private void SetVelocity(Vector2 newVelocity)
 	{
 		velocity = newVelocity;
-		if (body != null)
-			body.velocity = newVelocity;
+		if (Body != null)
+			Body.velocity = newVelocity;
 	}
 
 	private void PlaceAt(Vector2 newPosition)
 	{
-		if (body != null)
-			body.MovePosition(newPosition);
+		if (Body != null)
+			Body.MovePosition(newPosition);
 		else
 			transform.position = new Vector3(newPosition.x, newPosition.y, transform.position.z);
 	}

@@ -78,6 +78,7 @@ public class OrbChargeFamiliar : Enemy
             if (parent.FollowsSummoner)
             {
                 Vector2 offset = parent.transform.position - parent.parentSummoner.transform.position;
+                parent.movement.orbit = true;
                 parent.movement.orbitRadius = parent.orbitRadius;
                 parent.movement.InitOrbitAngle(offset == Vector2.zero ? Vector2.up : offset.normalized);
             }

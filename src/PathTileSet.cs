@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 
 /// <summary>
 /// One style of organic path: its tiles by shape and how OrganicPathGenerator grows it. The

@@ -90,7 +90,6 @@ public class SpriteTrail : MonoBehaviour
 
 		SpriteRenderer ghost = ghosts[nextGhost];
 		ghost.sprite = source.sprite;
-		ghost.flipX = source.flipX;
 		ghost.transform.position = source.transform.position;
 		ghost.transform.rotation = source.transform.rotation;
 		ghost.transform.localScale = source.transform.lossyScale;

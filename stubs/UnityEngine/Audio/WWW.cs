@@ -62,7 +62,7 @@ namespace UnityEngine
 			{
 				string id = System.Text.Encoding.ASCII.GetString(bytes, pos, 4);
 				int size = BitConverter.ToInt32(bytes, pos + 4);
-				if (id == "fmt " && pos + 16 <= bytes.Length)
+				if (id == "fmt " && pos + 20 <= bytes.Length)
 					byteRate = BitConverter.ToInt32(bytes, pos + 16);
 				else if (id == "data" && byteRate > 0)
 				{

@@ -14,6 +14,7 @@ namespace UnityEngine
 
 			public float duration { get { return ps.mainDuration; } set { ps.mainDuration = value; } }
 			public bool loop { get { return ps.mainLoop; } set { ps.mainLoop = value; } }
+			public bool prewarm { get { return ps.mainPrewarm; } set { ps.mainPrewarm = value; } }
 			public MinMaxCurve startLifetime { get { return ps.mainStartLifetime; } set { ps.mainStartLifetime = value; } }
 			public MinMaxCurve startSpeed { get { return ps.mainStartSpeed; } set { ps.mainStartSpeed = value; } }
 			public MinMaxCurve startSize { get { return ps.mainStartSize; } set { ps.mainStartSize = value; } }

@@ -11,6 +11,7 @@ namespace UnityEngine
 		// Settings behind the modules (the module structs read and write these).
 		internal float mainDuration = 5f;
 		internal bool mainLoop = true;
+		internal bool mainPrewarm;
 		internal MinMaxCurve mainStartLifetime = 5f;
 		internal MinMaxCurve mainStartSpeed = 5f;
 		internal MinMaxCurve mainStartSize = 1f;
@@ -98,6 +99,8 @@ namespace UnityEngine
 				{
 					ps.playTime = 0f;
 					ps.emitRemainder = 0f;
+					if (ps.mainPrewarm && ps.mainLoop)
+						ps.Prewarm();
 				}
 				ps.playing = true;
 				ps.emitting = true;
@@ -173,18 +176,40 @@ namespace UnityEngine
 			return GetComponentsInChildren<ParticleSystem>();
 		}
 
-		private void AddParticle(Vector3 position, Color? color, float? lifetime)
+		private bool AddParticle(Vector3 position, Color? color, float? lifetime)
 		{
 			if (particles.Count >= mainMaxParticles)
-				return;
+				return false;
 			Particle p = new Particle();
 			p.position = position;
 			p.startLifetime = lifetime ?? mainStartLifetime.Evaluate(rng);
 			p.remainingLifetime = p.startLifetime;
 			p.startSize = mainStartSize.Evaluate(rng);
 			p.startColor = color ?? mainStartColor.Evaluate(rng);
-			if (p.remainingLifetime > 0f)
-				particles.Add(p);
+			if (p.remainingLifetime <= 0f)
+				return false;
+			particles.Add(p);
+			return true;
+		}
+
+		// Starts as if one whole cycle had already run: the particles emitted by rate over it that are still alive.
+		private void Prewarm()
+		{
+			if (!emissionEnabled)
+				return;
+			int n = (int)(emissionRateOverTime.Evaluate(rng) * mainDuration);
+			for (int i = 0; i < n; i++)
+			{
+				float age = mainDuration * (n - i) / n;
+				if (!AddParticle(transform.position, null, null))
+					continue;
+				Particle p = particles[particles.Count - 1];
+				p.remainingLifetime -= age;
+				if (p.remainingLifetime <= 0f)
+					particles.RemoveAt(particles.Count - 1);
+				else
+					particles[particles.Count - 1] = p;
+			}
 		}
 
 		// Brings the system up to Time.time: ages the particles, emits by rate and ends a finished cycle.

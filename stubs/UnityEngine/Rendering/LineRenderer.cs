@@ -10,12 +10,6 @@ namespace UnityEngine
 		public Color startColor { get; set; } = Color.white;
 		public Color endColor { get; set; } = Color.white;
 
-		public int positionCount
-		{
-			get { return positions.Length; }
-			set { System.Array.Resize(ref positions, value < 0 ? 0 : value); }
-		}
-
 		public void SetPosition(int index, Vector3 position)
 		{
 			positions[index] = position;

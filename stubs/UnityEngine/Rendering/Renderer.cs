@@ -38,15 +38,5 @@ namespace UnityEngine
 				_sharedMaterial = value;
 			}
 		}
-
-		public bool isVisible
-		{
-			get { return _enabled && gameObject.activeInHierarchy; }
-		}
-
-		public Bounds bounds
-		{
-			get { return new Bounds(transform.position, Vector3.zero); }
-		}
 	}
 }

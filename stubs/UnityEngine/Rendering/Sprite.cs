@@ -7,7 +7,6 @@ namespace UnityEngine
 		// Pivot in pixels from the rect's bottom-left corner, as the engine gives it.
 		public Vector2 pivot { get; set; }
 		public float pixelsPerUnit { get; set; } = 100f;
-		public Texture2D texture { get; set; }
 
 		// Local-space bounds of the sprite's quad.
 		public Bounds bounds

@@ -14,11 +14,9 @@ namespace UnityEngine
 
 		public Texture2D(int width, int height, TextureFormat textureFormat = TextureFormat.RGBA32, bool mipChain = true)
 		{
-			format = textureFormat;
 			Resize(width, height);
 		}
 
-		public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
 		public override int width { get { return w; } set { } }
 		public override int height { get { return h; } set { } }
 

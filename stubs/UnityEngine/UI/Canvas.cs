@@ -3,5 +3,6 @@ namespace UnityEngine
 {
 	public class Canvas : Behaviour
 	{
+		public int sortingOrder { get; set; }
 	}
 }
