@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using ChaosCore;
 public class AirChannel : MonoBehaviour 
 {
 	#region Properties
@@ -63,7 +62,7 @@ public class AirChannel : MonoBehaviour
 		targetPosition = Globals.GetLinecastVector(currentPosition, targetPosition, ChaosCollisions.layerUpperWallAndObst);
 		rangePercentage = Vector2.Distance(currentPosition, targetPosition) / attackRange;
 
-		SoundManager.PlayAudioWithDistance("WindCircle", transform.position, volumeOverride: 0.5f, pitchOverride: 0.75f);
+		SoundManager.PlayAudioWithDistance("WindCircle", transform.position, overrideVol: 0.5f, overridePitch: 0.75f);
 	}
 
 	private void FixedUpdate()

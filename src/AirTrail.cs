@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using ChaosCore;
 public class AirTrail : MonoBehaviour 
 {
 	#region Properties

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ChaosCore;
 public class AirWave : Wave 
 {
 	#region Properties
@@ -56,7 +55,7 @@ public class AirWave : Wave
 		wavePoolTrans[waveCount].rotation = Globals.GetRotationQuaternion(moveVector);
 
 		StartCoroutine(EmitShockwave(waveCount, moveVector));
-		SoundManager.PlayAudioWithDistance("Chime", activationPosition, volumeOverride: 0.125f, pitchOverride: UnityEngine.Random.Range(0.75f, 1.5f));
+		SoundManager.PlayAudioWithDistance("Chime", activationPosition, overrideVol: 0.125f, overridePitch: UnityEngine.Random.Range(0.75f, 1.5f));
 	}
 	public override void StopWave(bool stop = true)
 	{

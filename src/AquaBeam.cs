@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using ChaosCore;
 public class AquaBeam : Beam 
 {
 	#region Properties
@@ -63,7 +62,7 @@ public class AquaBeam : Beam
 		base.Start();
 		
 		anim.Play("Active", -1, 0.0f);
-		SoundManager.PlayAudioWithDistance("AquaBeamStart", parent:transform);
+		SoundManager.PlayAudioWithDistance("AquaBeamStart", originTrans:transform);
 
 		// The base thickness is read after base.Start, so the random jitter always stays within
 		// ±0.125 of it.
@@ -85,7 +84,7 @@ public class AquaBeam : Beam
 	{
 		if (beamAudioSource == null || !beamAudioSource.isPlaying)
 		{
-			beamAudioSource = SoundManager.PlayAudioWithDistance("AquaBeamLoop", parent:transform);
+			beamAudioSource = SoundManager.PlayAudioWithDistance("AquaBeamLoop", originTrans:transform);
 		}
 	}
 	public override void PlayOnReadyEffect()

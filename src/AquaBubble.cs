@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosCore;
 
 /// <summary>
 /// Removed when its lifetime ends or its health reaches zero; the pop sound plays in OnDestroy, so

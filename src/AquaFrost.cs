@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosCore;
 
 /// <summary>
 /// Swirls for 5 hits 0.15 seconds apart, freezes, and bursts 0.2 seconds later with a larger level

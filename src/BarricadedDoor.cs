@@ -54,7 +54,7 @@ public class BarricadedDoor : WoodDestructible
             {
                 PoolManager.GetPoolItem<WoodBreakEffect>("WoodBreakEffect").EmitSingle(10, parent.transform.position);
                 SoundManager.PlayAudioWithDistance(parent.destroyedAudioID, parent.transform.position,
-                                                randomPitch: UnityEngine.Random.Range(0.8f, 1.2f));
+                                                overridePitch: UnityEngine.Random.Range(0.8f, 1.2f));
                 barricade1Broken = true;
                 Destroy(parent.barricade1);
             }
@@ -63,7 +63,7 @@ public class BarricadedDoor : WoodDestructible
             {
                 PoolManager.GetPoolItem<WoodBreakEffect>("WoodBreakEffect").EmitSingle(10, parent.transform.position);
                 SoundManager.PlayAudioWithDistance(parent.destroyedAudioID, parent.transform.position,
-                                                randomPitch: UnityEngine.Random.Range(0.8f, 1.2f));
+                                                overridePitch: UnityEngine.Random.Range(0.8f, 1.2f));
                 barricade0Broken = true;
                 Destroy(parent.barricade0);
             }

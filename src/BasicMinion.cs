@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Chaos.VectorExtensions;
+using Chaos.AnimatorExtensions;
 
 /// <summary>
 /// Acts as an autonomous companion that automatically fights for the 
@@ -339,7 +340,7 @@ public class BasicMinion : Entity
             moveAudioStopwatch.IsRunning = true;
             SoundManager.PlayAudioWithDistance(moveAudioID, 
                 transform.position, 
-                pitchRange: SoundManager.StandardPitchRange);
+                overridePitch: SoundManager.StandardPitchRange);
         }
     }
 
@@ -694,7 +695,7 @@ public class BasicMinion : Entity
             {
                 SoundManager.PlayAudioWithDistance(deadAudioID, 
                     parent.transform.position, 
-                    pitchRange: SoundManager.StandardPitchRange);
+                    overridePitch: SoundManager.StandardPitchRange);
             }
             // Destroying on entry requires both flags. Otherwise Update waits for the death
             // animation to finish.

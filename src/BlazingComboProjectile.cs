@@ -47,7 +47,7 @@ public class BlazingComboProjectile : Projectile {
 			attackBox.entityCollisionEventHandlers -= OnTargetHit;
 			attackBox.entityCollisionEventHandlers += OnTargetHit;
 		}
-		SoundManager.PlayAudioWithDistance("FireballCast", transform.position, minDistance: 24f, pitch: Random.Range(0.9f, 1f));
+		SoundManager.PlayAudioWithDistance("FireballCast", transform.position, maxDistFromListener: 24f, overridePitch: Random.Range(0.9f, 1f));
 	}
 
 	public override void FixedUpdate() {
@@ -80,7 +80,7 @@ public class BlazingComboProjectile : Projectile {
 			firePartSys.Stop();
 			Destroy(firePartSys.gameObject, 1f);
 		}
-		SoundManager.PlayAudioWithDistance("BlazingBlitzEnd", transform.position, minDistance: 24f, pitch: SoundManager.StandardPitchRange);
+		SoundManager.PlayAudioWithDistance("BlazingBlitzEnd", transform.position, maxDistFromListener: 24f, overridePitch: SoundManager.StandardPitchRange);
 		base.ResetProjectile();
 	}
 

@@ -84,7 +84,7 @@ public class BoltClaymore : Projectile {
 		base.Update();
 		if(ChaosStopwatch.Check(idleAudioStopwatchID)) {
 			idleAudioStopwatchID = ChaosStopwatch.Begin(Random.Range(0.25f, 0.5f));
-			SoundManager.PlayAudioWithDistance("BallLightningLoop", transform.position, minDistance: 24f, pitch: SoundManager.StandardPitchRange);
+			SoundManager.PlayAudioWithDistance("BallLightningLoop", transform.position, maxDistFromListener: 24f, overridePitch: SoundManager.StandardPitchRange);
 		}
 	}
 
@@ -158,8 +158,8 @@ public class BoltClaymore : Projectile {
 			PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningLine").Emit(lastPosition, nextPosition, -1, false, -1f, true, delay: 0.1f, overrideColor: circleEffectColor);
 			lastPosition = nextPosition;
 		}
-		SoundManager.PlayAudioWithDistance("ThunderClap", transform.position, minDistance: 24f);
-		SoundManager.PlayAudioWithDistance("BoltClaymore", transform.position, minDistance: 24f);
+		SoundManager.PlayAudioWithDistance("ThunderClap", transform.position, maxDistFromListener: 24f);
+		SoundManager.PlayAudioWithDistance("BoltClaymore", transform.position, maxDistFromListener: 24f);
 		if(Random.value < 0.5f) {
 			lightningStrike.transform.localScale = new Vector3(-1f, 1f, 1f);
 		}
@@ -173,7 +173,7 @@ public class BoltClaymore : Projectile {
 		if(triggered) {
 			//Spawn another strike
 			SpawnLightningStrike(strikePosition);
-			SoundManager.PlayAudioWithDistance("ThunderClap", transform.position, minDistance: 24f);
+			SoundManager.PlayAudioWithDistance("ThunderClap", transform.position, maxDistFromListener: 24f);
 			if(Random.value < 0.5f) {
 				lightningStrike.transform.localScale = new Vector3(-1f, 1f, 1f);
 			}

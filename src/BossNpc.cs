@@ -61,7 +61,7 @@ public class BossNpc : Npc
             transform.position + (Vector3.up * 3.5f), 
             IceBoss.unfortifyEffectOverrides);
         SoundManager.PlayAudioWithDistance("Shatter", transform.position, 
-            volume: 0.5f);
+            overrideVol: 0.5f);
     }
 
     /// <summary>

@@ -29,7 +29,7 @@ public class Boulder : Projectile {
 	public override void Start() {
 		base.Start();
 		if(playAudio) {
-			earthLoopAudio = SoundManager.PlayAudioWithDistance("EarthLoop", transform: transform, minDistance: 24f);
+			earthLoopAudio = SoundManager.PlayAudioWithDistance("EarthLoop", originTrans: transform, maxDistFromListener: 24f);
 		}
 	}
 
@@ -40,7 +40,7 @@ public class Boulder : Projectile {
 			CreateBurst(null);
 		}
 		PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(4, transform.position, RockMedDebrisEmitter.SmallCircleExplosionOverride);
-		SoundManager.PlayAudioWithDistance("ImpactEarthAlt", transform.position, minDistance: 24f);
+		SoundManager.PlayAudioWithDistance("ImpactEarthAlt", transform.position, maxDistFromListener: 24f);
 		if(earthLoopAudio != null) {
 			earthLoopAudio.Stop();
 		}

@@ -111,7 +111,7 @@ public class BoulderShield : MonoBehaviour {
 		}
 		if(!audioPlayed && ChaosStopwatch.Check(audioStopwatchID)) {
 			audioPlayed = true;
-            SoundManager.PlayAudioWithDistance("EarthDust", transform.position, minDistance: 24f, pitch: SoundManager.StandardPitchRange);
+            SoundManager.PlayAudioWithDistance("EarthDust", transform.position, maxDistFromListener: 24f, overridePitch: SoundManager.StandardPitchRange);
             PoolManager.GetPoolItem<RockDebrisEmitter>().Emit(5, transform.position);
 		}
 	}
@@ -224,7 +224,7 @@ public class BoulderShield : MonoBehaviour {
             yield return new WaitForSeconds(destroyDelay);
         }
         if(playFXOnDestroy) {
-            SoundManager.PlayAudioWithDistance("EarthPebble", transform.position, minDistance: 24f);
+            SoundManager.PlayAudioWithDistance("EarthPebble", transform.position, maxDistFromListener: 24f);
             PoolManager.GetPoolItem<RockDebrisEmitter>().Emit(2, transform.position);
             PoolManager.GetPoolItem<RockDebrisEmitter>().Emit(1, transform.position, RockDebrisEmitter.SmallCircleSlowExplosionOverride);
         }

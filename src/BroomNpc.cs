@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ChaosSettings;
+using Chaos.ListExtensions;
 using UnityEngine;
 
 /// <summary>

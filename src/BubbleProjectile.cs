@@ -79,7 +79,7 @@ public class BubbleProjectile : Projectile {
 		PoolManager.GetPoolItem<WaterDropEmitter>().Emit(
 			isLarge ? 3 : 6, transform.position, WaterDropEmitter.LargeWaterExplosionOverride
 		);
-		SoundManager.PlayAudioWithDistance("BubblePopAlt", transform.position, minDistance: 24f, pitch: SoundManager.StandardPitchRange);
+		SoundManager.PlayAudioWithDistance("BubblePopAlt", transform.position, maxDistFromListener: 24f, overridePitch: SoundManager.StandardPitchRange);
 		if(isLarge) {
 			// Large bubbles play the pop animation and skip the base reset; markedForDestroy
 			// blocks further bounces and resets.

@@ -65,7 +65,7 @@ public class ChaosBall : Projectile
 				subProjList.Add(CreateSubChaosBall(Globals.GetRotatedCircleVector(subProjCount, i, moveVector)));
 			}
 
-			SoundManager.PlayAudioWithDistance("ChaosFormLong", transform.position, high: 24f, pitch: 1f);
+			SoundManager.PlayAudioWithDistance("ChaosFormLong", transform.position, maxDistFromListener: 24f, overridePitch: 1f);
 		}
 	}
 
@@ -95,7 +95,7 @@ public class ChaosBall : Projectile
 						EnableColliders();
 						RefreshFlightTime();
 
-						SoundManager.PlayAudioWithDistance("ChaosBall", transform.position, high: 24f, pitch: 0.75f);
+						SoundManager.PlayAudioWithDistance("ChaosBall", transform.position, maxDistFromListener: 24f, overridePitch: 0.75f);
 					}
 				}
 				else

@@ -34,7 +34,7 @@ public class ChaosBasic : Projectile
 		base.Start();
 		baseMoveSpeed = moveSpeed;
 		moveStopwatch.IsRunning = true;
-		SoundManager.PlayAudioWithDistance("ChaosBeamStart", transform.position, high: 24f, volumeMin: 0.2f, pitch: Random.Range(1.1f, 1.2f));
+		SoundManager.PlayAudioWithDistance("ChaosBeamStart", transform.position, maxDistFromListener: 24f, overrideVol: 0.2f, overridePitch: Random.Range(1.1f, 1.2f));
 		PoolManager.GetPoolItem<ParticleEffect>("ChaosLightningBurst").Emit(1, transform.position + (Vector3)moveVector, darkChaosOverride);
 	}
 
@@ -73,7 +73,7 @@ public class ChaosBasic : Projectile
 					RefreshFlightTime();
 					ChaosBurst.Spawn(transform.position, 1);
 					DashAirBurstPool.Burst(transform.position + (Vector3)moveVector * 0.25f, moveVector, true);
-					SoundManager.PlayAudioWithDistance("ChaosBall", transform.position, high: 24f, pitch: SoundManager.StandardPitchRange);
+					SoundManager.PlayAudioWithDistance("ChaosBall", transform.position, maxDistFromListener: 24f, overridePitch: SoundManager.StandardPitchRange);
 				}
 				else{
 					ResetProjectile();
@@ -86,7 +86,7 @@ public class ChaosBasic : Projectile
 	{
 		base.ResetProjectile();
 		ChaosBurst.Spawn(transform.position, 2);
-		SoundManager.PlayAudioWithDistance("EnemyDead", transform.position, high: 24f, pitch: Random.Range(1.1f, 1.2f));
+		SoundManager.PlayAudioWithDistance("EnemyDead", transform.position, maxDistFromListener: 24f, overridePitch: Random.Range(1.1f, 1.2f));
 	}
 
 	void Shrink()

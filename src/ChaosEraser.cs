@@ -52,7 +52,7 @@ public class ChaosEraser : Projectile
 		originalMoveSpeed = moveSpeed;
 		moveSpeed = 0f;
 		moveStopwatch.IsRunning = true;
-		SoundManager.PlayAudioWithDistance("ChaosBeamStart", transform.position, high: 24f, pitch: SoundManager.StandardPitchRange);
+		SoundManager.PlayAudioWithDistance("ChaosBeamStart", transform.position, maxDistFromListener: 24f, overridePitch: SoundManager.StandardPitchRange);
 	}
 
 	public override void Update()
@@ -221,10 +221,10 @@ public class ChaosEraser : Projectile
 	{
 		effectStopwatchID = ChaosStopwatch.Begin(EffectDelay);
 		PoolManager.GetPoolItem<ParticleEffect>("ChaosLightningBurst").Emit(2, transform.position);
-		SoundManager.PlayAudioWithDistance("ChaosLightningCrackle", transform.position, high: 24f, pitch: UnityEngine.Random.Range(0.8f, 1.2f));
+		SoundManager.PlayAudioWithDistance("ChaosLightningCrackle", transform.position, maxDistFromListener: 24f, overridePitch: UnityEngine.Random.Range(0.8f, 1.2f));
 		if(givenValue > 0)
 		{
-			SoundManager.PlayAudioWithDistance(eraseMode ? "ChaosBarrier" : "EnemyDead", transform.position, high: 24f, pitch: UnityEngine.Random.Range(1.1f, 1.2f));
+			SoundManager.PlayAudioWithDistance(eraseMode ? "ChaosBarrier" : "EnemyDead", transform.position, maxDistFromListener: 24f, overridePitch: UnityEngine.Random.Range(1.1f, 1.2f));
 		}
 	}
 

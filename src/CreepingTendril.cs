@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosEnums;
 using Chaos;
 using Chaos.AnimatorExtensions;
 

@@ -37,7 +37,7 @@ public class CurrentBurst : Projectile
 		lightningEmitter = PoolManager.GetPoolItem<ParticleEffect>("LightningAuraEffect");
 		lightningEmitter.reqFollowTrans = true;
 		lightningEmitter.Play(5f, transform.position, null, null, transform);
-		SoundManager.PlayAudioWithDistance("BallLightningEnd", transform.position, high: 24f, pitch: 0.85f);
+		SoundManager.PlayAudioWithDistance("BallLightningEnd", transform.position, maxDistFromListener: 24f, overridePitch: 0.85f);
 	}
 
 	public override void Update()
@@ -52,14 +52,14 @@ public class CurrentBurst : Projectile
 	public override void ResetProjectile()
 	{
 		FireLightningStream();
-		SoundManager.PlayAudioWithDistance("LightningBurst", transform.position, high: 24f, pitch: 0.9f);
+		SoundManager.PlayAudioWithDistance("LightningBurst", transform.position, maxDistFromListener: 24f, overridePitch: 0.9f);
 		base.ResetProjectile();
 	}
 
 	public override void HandleWallCollision(Collider2D other)
 	{
 		(PoolManager.GetPoolItem<HitSparkEmitter>() as HitSparkEmitter).EmitSingle(HitSparkType.Small, transform.position, transform.position);
-		SoundManager.PlayAudioWithDistance("ImpactLightning", transform.position, high: 24f, pitch: 1f);
+		SoundManager.PlayAudioWithDistance("ImpactLightning", transform.position, maxDistFromListener: 24f, overridePitch: 1f);
 		// A null collider marks the impact as a wall hit, so the final attack becomes the
 		// no-target burst.
 		OnTargetHit(null);

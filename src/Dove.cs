@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Chaos;
+using Chaos.AnimatorExtensions;
 
 public class Dove : Enemy
 {

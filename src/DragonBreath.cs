@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosEnums;
 using Chaos;
 using Chaos.AnimatorExtensions;
 
@@ -196,7 +195,7 @@ public class DragonBreath : MonoBehaviour
         SoundManager.PlayAudioWithDistance(
             "FireBlast",
             transform.position,
-            speed: Random.Range(1.1f, 1.2f)
+            overridePitch: Random.Range(1.1f, 1.2f)
             );
 
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosEnums;
 
 /// <summary>
 /// A wave that advances a chomping dragon head along moveVector, cracking the floor at each

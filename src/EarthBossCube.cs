@@ -126,7 +126,7 @@ public class EarthBossCube : MonoBehaviour
         // Uses the cached sprite position, so debris and sound come from the last risen height.
         PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(particleCount: 5, position: spritePosition,
             overrides: RockDebrisEmitter.SmallCircleFastExplosionOverride);
-        SoundManager.PlayAudioWithDistance(soundId: "RockExplode", pos: spritePosition, distance: 24f);
+        SoundManager.PlayAudioWithDistance(audioID: "RockExplode", soundOrigin: spritePosition, maxDistFromListener: 24f);
         if (gameObject != null)
         {
             Destroy(obj: gameObject);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosEnums;
 
 /// <summary>
 /// An elemental burst that throws rocks. Rock speed and rock count grow with scaleValue.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Chaos.AnimatorExtensions;
 
 /// <summary>
 /// Pillar that waits spawnDelay (with an optional casting circle and floor crack), plays "Spawn",
@@ -142,7 +143,7 @@ public class EarthPillar : MonoBehaviour
                 {
                     crumbleSoundPlayed = true;
                     if(playAudio)
-                        SoundManager.PlayAudioWithDistance("EarthCrumble", transform.position, pitch: 1f);
+                        SoundManager.PlayAudioWithDistance("EarthCrumble", transform.position, overridePitch: 1f);
                 }
             }
         }

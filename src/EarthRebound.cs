@@ -41,7 +41,7 @@ public class EarthRebound : MonoBehaviour {
     private void Start () {
         lifeStopwatch.IsRunning = true;
 
-        SoundManager.PlayAudioWithDistance ("EarthDust", transform.position, soundPitchRange: 0.125f);
+        SoundManager.PlayAudioWithDistance ("EarthDust", transform.position, overridePitch: 0.125f);
     }
 
     private void LateUpdate () {

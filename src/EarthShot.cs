@@ -66,7 +66,7 @@ public class EarthShot : Projectile
         spawnPosition = transform.position;
         PoolManager.GetPoolItem<RockDebrisEmitter>()
                 .EmitSingle(2, spawnPosition, RockDebrisEmitter.SmallCircleFastExplosionOverride);
-        SoundManager.PlayAudioWithDistance("EarthDust", spawnPosition, pitchVariance: Random.Range(1.1f, 1.2f));
+        SoundManager.PlayAudioWithDistance("EarthDust", spawnPosition, overridePitch: Random.Range(1.1f, 1.2f));
         base.ResetProjectile();
     }
 

@@ -65,7 +65,7 @@ public class EarthWard : Ward
             else
                 PoolManager.GetPoolItem<ParticleEffect>("FloorCraterMed").Emit(position: transform.position);
 
-            SoundManager.PlayAudioWithDistance("GroundSlam", transform.position, pitch: UnityEngine.Random.Range(1, 1.1f));
+            SoundManager.PlayAudioWithDistance("GroundSlam", transform.position, overridePitch: UnityEngine.Random.Range(1, 1.1f));
         }
         else
         {
@@ -75,7 +75,7 @@ public class EarthWard : Ward
 
     public override void DestroyWard()
     {
-        SoundManager.PlayAudioWithDistance("EarthPebble", transform.position, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("EarthPebble", transform.position, overridePitch: SoundManager.StandardPitchRange);
         base.DestroyWard();
     }
 }

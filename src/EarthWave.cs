@@ -116,7 +116,7 @@ public class EarthWave : Wave
         stopped = true;
 
         base.HandleCollision(other);
-        SoundManager.PlayAudioWithDistance("ExplosionShort", transform.position, pitch: UnityEngine.Random.Range(0.9f, 1.1f));
+        SoundManager.PlayAudioWithDistance("ExplosionShort", transform.position, overridePitch: UnityEngine.Random.Range(0.9f, 1.1f));
 
         // In head-only single-hit mode every segment attack is turned off after the first hit.
         if(waveCollideOnlyAtHead && singleHitOnly)

@@ -161,7 +161,7 @@ public class EarthWheel : MonoBehaviour
         atkCollider.enabled = true;
 
         SoundManager.PlayAudioWithDistance("EarthCrumble", transform.position,
-            pitch: 1.1f);
+            overridePitch: 1.1f);
     }
 
     private void Update() // play attacks/effects

@@ -115,7 +115,7 @@ public class ElectricAura : MonoBehaviour {
 		// random pitch.
 		if(!isEmpowered && ChaosStopwatch.Check(audioStopwatchID)){
 			audioStopwatchID = ChaosStopwatch.Begin(0.2f);
-            SoundManager.PlayAudioWithDistance(audioID, pitch: Random.Range(1.1f, 1.25f), soundPosition: transform.position, volumeScale: 24f);
+            SoundManager.PlayAudioWithDistance(audioID, overridePitch: Random.Range(1.1f, 1.25f), soundOrigin: transform.position, maxDistFromListener: 24f);
         }
     }
 

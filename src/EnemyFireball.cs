@@ -64,7 +64,7 @@ public class EnemyFireball : Projectile
         //Initialize the explosion's variables
         explosion.EmitSingle(particleNumber: 20, position: parentTrans.position, elementType: Globals.StrToElement(projectileStatData.GetValue<string>("elementType")));
 
-        SoundManager.PlayAudioWithDistance(impactAudioID, transform.position, pitchVariance: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance(impactAudioID, transform.position, overridePitch: SoundManager.StandardPitchRange);
     }
 
     public void SetColor(int colorIndex)

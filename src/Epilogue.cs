@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Chaos;
 using Chaos.AnimatorExtensions;
-using SkillLootCode;
 
 /// <summary>
 /// Fills the museum scene from the winning run's data, then plays a two-part wake-up dialogue once

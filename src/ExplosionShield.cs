@@ -106,7 +106,7 @@ public class ExplosionShield : MonoBehaviour
         earthShieldAnim.AdjustAnimSpeed("Fortify", explodeTime * 0.25f);
         earthShieldAnim.Play("Fortify", -1, 0f);
 
-        SoundManager.PlayAudioWithDistance("RockForm", transform.position, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("RockForm", transform.position, overridePitch: SoundManager.StandardPitchRange);
     }
 
     private void Update()
@@ -204,8 +204,8 @@ public class ExplosionShield : MonoBehaviour
         PoolManager.GetPoolItem<ParticleEffect>("FloorCrater").Emit(1, currentPosition);
 
         //make noise
-        SoundManager.PlayAudioWithDistance("GroundSlam", currentPosition, pitch: SoundManager.StandardPitchRange);
-        SoundManager.PlayAudioWithDistance("RockExplode", transform.position, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("GroundSlam", currentPosition, overridePitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("RockExplode", transform.position, overridePitch: SoundManager.StandardPitchRange);
         CameraController.ShakeCamera(1f);
 
         //go away

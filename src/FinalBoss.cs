@@ -1020,7 +1020,7 @@ public class FinalBoss : Boss
         }
         public void PlayDashEffects(Vector2 givenVector)
         {
-            SoundManager.PlayAudioWithDistance("StandardDash", parent.transform.position, distance: 24f);
+            SoundManager.PlayAudioWithDistance("StandardDash", parent.transform.position, maxDistFromListener: 24f);
             DashAirBurstPool.Burst(parent.hurtBoxTransform.position, givenVector, true);
 
             DustEmitter dust = PoolManager.GetPoolItem<DustEmitter>();

@@ -55,7 +55,7 @@ public class FireArc : Projectile
 
         FlipSprite(initMoveVector);
         attackBox.entityCollisionEventHandlers += OnTargetHit;
-        SoundManager.PlayAudioWithDistance("FireArcStart", transform: transform, pitchVariance: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("FireArcStart", originTrans: transform, overridePitch: SoundManager.StandardPitchRange);
         // When goThroughWalls is set, the projectile only passes through walls for the first 0.25
         // seconds.
         wallStopwatch.IsRunning = goThroughWalls;
@@ -112,7 +112,7 @@ public class FireArc : Projectile
             Destroy(flameTrailPartSys.gameObject, 1f);
         }
         FireExplosion.SpawnExplosion(transform.position, 0.5f, 0.5f);
-        SoundManager.PlayAudioWithDistance("FireArcEnd", transform.position, pitchVariance: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("FireArcEnd", transform.position, overridePitch: SoundManager.StandardPitchRange);
 
         PoolManager.GetPoolItem<ParticleEffect>("SmokeEmitter").Emit(4, transform.position + (Vector3)(moveVector * 0.5f));
         base.ResetProjectile();

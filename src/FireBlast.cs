@@ -38,7 +38,7 @@ public class FireBlast : MonoBehaviour
     {
 		// Layer -1 and time 0 restart the clip from its start even if it is already playing.
 		anim.Play("Blast", -1, 0f);
-        SoundManager.PlayAudioWithDistance("FireBlast", pitch: SoundManager.StandardPitchRange, soundPosition: transform.position, volumeScale: 24);
+        SoundManager.PlayAudioWithDistance("FireBlast", overridePitch: SoundManager.StandardPitchRange, soundOrigin: transform.position, maxDistFromListener: 24);
     }
 
     public void CircleBlast()
@@ -46,7 +46,7 @@ public class FireBlast : MonoBehaviour
 		// This stays set until `Breath` clears it.
 		attack.disableKnockbackOverwrite = true;
         anim.Play("CircleBlast", -1, 0f);
-        SoundManager.PlayAudioWithDistance("FireBlastODStart", soundPosition: transform.position, volumeScale: 24);
+        SoundManager.PlayAudioWithDistance("FireBlastODStart", soundOrigin: transform.position, maxDistFromListener: 24);
     }
 
 	public void Breath(){

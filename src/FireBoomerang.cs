@@ -94,7 +94,7 @@ public class FireBoomerang : Projectile
         // the projectile is alive.
         if (spinAudio == null || !spinAudio.isPlaying)
         {
-            spinAudio = SoundManager.PlayAudioWithDistance("FireSpinLoop", transform: transform);
+            spinAudio = SoundManager.PlayAudioWithDistance("FireSpinLoop", originTrans: transform);
         }
     }
 }

@@ -45,7 +45,7 @@ public class FireBounce : Projectile
 
     public override void Start()
     {
-        SoundManager.PlayAudioWithDistance("FireArcEnd", transform.position, volumeMod: 0.2f, pitchVariance: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("FireArcEnd", transform.position, overrideVol: 0.2f, overridePitch: SoundManager.StandardPitchRange);
         // Set before base.Start, so that spin direction mirrors the travel direction.
         if (moveVector.x > 0)
         {
@@ -128,7 +128,7 @@ public class FireBounce : Projectile
                 ResetProjectile();
                 return;
             }
-            SoundManager.PlayAudioWithDistance("FireArrowStart", (Vector2)transform.position, pitchVariance: Random.Range(0.85f, 0.9f));
+            SoundManager.PlayAudioWithDistance("FireArrowStart", (Vector2)transform.position, overridePitch: Random.Range(0.85f, 0.9f));
         }
         // The first hop begins one unit above the ground and later hops begin at ground level.
         throwScript.spriteStartPosition = attackStarted ? Vector2.zero : Vector2.up;

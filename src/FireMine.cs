@@ -105,7 +105,7 @@ public class FireMine : Projectile
         }
 
         FireExplosion.SpawnExplosion(transform.position, 0.5f, 0.5f, 0, 0);
-        SoundManager.PlayAudioWithDistance("FireArcEnd", soundPosition: transform.position, volumeScale: 24, pitch: Random.Range(1f, 1.1f));
+        SoundManager.PlayAudioWithDistance("FireArcEnd", soundOrigin: transform.position, maxDistFromListener: 24, overridePitch: Random.Range(1f, 1.1f));
 
         base.ResetProjectile();
     }

@@ -28,7 +28,7 @@ public class FireMinionProjectile : Projectile
         smokeEmitter.transform.position = transform.position;
         smokeEmitter.Play(emissionRateOverTime: 50f, explicitStart: true);
 
-        SoundManager.PlayAudioWithDistance("FireChargeup", followParent: transform, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("FireChargeup", originTrans: transform, overridePitch: SoundManager.StandardPitchRange);
     }
 
     public override void Update()
@@ -58,7 +58,7 @@ public class FireMinionProjectile : Projectile
         attackBox.gameObject.SetActive(false);
         wallCollider.gameObject.SetActive(false);
         FireExplosion.SpawnExplosion(transform.position, 0.25f, 0.5f, 6, 8);
-        SoundManager.PlayAudioWithDistance("FireArcEnd", transform.position, loop: false, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("FireArcEnd", transform.position, loop: false, overridePitch: SoundManager.StandardPitchRange);
         // The half-second delay keeps the object alive while the explosion and sound play out.
         Destroy(gameObject, 0.5f);
     }

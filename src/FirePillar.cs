@@ -77,7 +77,7 @@ public class FirePillar : MonoBehaviour {
             if (ChaosStopwatch.Check(delayStopwatchID)) {
 				delayComplete = true;
 				attack.collider.enabled = true;
-				SoundManager.PlayAudioWithDistance("FireBlast", soundPosition: transform.position, volumeScale: 24);
+				SoundManager.PlayAudioWithDistance("FireBlast", soundOrigin: transform.position, maxDistFromListener: 24);
                 durationStopwatchID = ChaosStopwatch.Begin(duration);
 				fireEmitter.Play();
 				fireBaseEmitter.Play();
@@ -128,7 +128,7 @@ public class FirePillar : MonoBehaviour {
 	private void PlayAudio() {
 		// The loop restarts whenever the previous clip has finished.
 		if (audioSource == null || !audioSource.isPlaying) {
-			audioSource = SoundManager.PlayAudioWithDistance("FireWallLoop", soundPosition: transform.position, volumeScale: 24);
+			audioSource = SoundManager.PlayAudioWithDistance("FireWallLoop", soundOrigin: transform.position, maxDistFromListener: 24);
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Chaos.ArrayExtensions;
-using Chaos.EnumExtensions;
 
 /// <summary>
 /// Fire tile set: tile index mappings for floors, walls, platforms, pits and a broken path style.

@@ -57,7 +57,7 @@ public class FireWall : Wave {
         {
 			if (wavePoolTrans[middleWave] != null) {
 				soundStopwatchID = ChaosStopwatch.Begin(soundInterval);
-				audioSource = SoundManager.PlayAudioWithDistance("FireWallLoop", soundPosition: wavePoolTrans[middleWave].position, volumeScale: 24);
+				audioSource = SoundManager.PlayAudioWithDistance("FireWallLoop", soundOrigin: wavePoolTrans[middleWave].position, maxDistFromListener: 24);
 			}
         }
 

@@ -36,7 +36,7 @@ public class FireWard : Ward
         // Called after `base.Start`, so this level is applied after the base setup.
         attack.ChangeAttackInfoLevel(2);
 
-        SoundManager.PlayAudioWithDistance("BlazingBlitzEnd", soundPosition: transform.position, volumeScale: 24);
+        SoundManager.PlayAudioWithDistance("BlazingBlitzEnd", soundOrigin: transform.position, maxDistFromListener: 24);
 
         // An opening burst 1 unit up at level 3, with scale 4 when empowered and 3 otherwise.
         FlameBurst.CreateBurst(transform.position + Vector3.up, attack.atkInfo.skillCategory, "FlameBurst", 3, isEmpowered ? 4 : 3);
@@ -47,13 +47,13 @@ public class FireWard : Ward
         base.OnPulseActivate();
         
         partSys.Emit(100);
-        SoundManager.PlayAudioWithDistance("HomingMissile", soundPosition: transform.position, volumeScale: 24, pitch: 1.15f);
+        SoundManager.PlayAudioWithDistance("HomingMissile", soundOrigin: transform.position, maxDistFromListener: 24, overridePitch: 1.15f);
     }
 
     public override void DestroyWard()
     {
         base.DestroyWard();
 
-        SoundManager.PlayAudioWithDistance("Fizzle", soundPosition: transform.position, volumeScale: 24);
+        SoundManager.PlayAudioWithDistance("Fizzle", soundOrigin: transform.position, maxDistFromListener: 24);
     }
 }

@@ -107,7 +107,7 @@ public class Fireball : Projectile
             // Zeroing the move vector holds the fireball in place while the impact animation
             // plays.
             moveVector = Vector2.zero;
-            SoundManager.PlayAudioWithDistance("BlazingBlitzEnd", transform.position, pitch: SoundManager.StandardPitchRange);
+            SoundManager.PlayAudioWithDistance("BlazingBlitzEnd", transform.position, overridePitch: SoundManager.StandardPitchRange);
 
             FireExplosion.SpawnExplosion(transform.position, 1f, 1f, 50, 50);
             if (isEmpowered)

@@ -80,7 +80,7 @@ public class FlameBuster : Projectile
             primaryPartSys.Play();
             rotation = true;
             SoundManager.PlayAudioWithDistance("IgnitionOrbForm", transform.position);
-            SoundManager.PlayAudioWithDistance("IgnitionOrbLoop", followParent: transform);
+            SoundManager.PlayAudioWithDistance("IgnitionOrbLoop", originTrans: transform);
         }
 		else
 		{

@@ -25,7 +25,7 @@ public class FlameSlash : Projectile
     public override void Start()
     {
         base.Start();
-        SoundManager.PlayAudioWithDistance("VacuumExplosion", transform.position, pitch: Random.Range(0.85f, 0.95f));
+        SoundManager.PlayAudioWithDistance("VacuumExplosion", transform.position, overridePitch: Random.Range(0.85f, 0.95f));
     }
 
     public override void ResetProjectile()

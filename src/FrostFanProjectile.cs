@@ -26,7 +26,7 @@ public class FrostFanProjectile : Projectile
         snowEffect.reqFollowTrans = true;
         snowEffect.followTransform = transform;
         snowEffect.Play(15f, null, null, lifeTime, explicitStart: true);
-        SoundManager.PlayAudioWithDistance("IceFormQuick", transform.position, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("IceFormQuick", transform.position, overridePitch: SoundManager.StandardPitchRange);
     }
 
     public override void ResetProjectile()

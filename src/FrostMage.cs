@@ -1,5 +1,3 @@
-using Chaos.Audio;
-using Chaos.Control;
 using UnityEngine;
 
 /// <summary>
@@ -192,7 +190,7 @@ public class FrostMage : Mage
             // Normalized time 1 jumps the animation to its final frame at the moment of release.
             parent.anim.Play("PBAoE", -1, 1f);
 
-            SoundManager.PlayAudioWithDistance("BlizzardShort", currentFB.transform.position, maxDist: 24);
+            SoundManager.PlayAudioWithDistance("BlizzardShort", currentFB.transform.position, maxDistFromListener: 24);
 
             CameraController.ShakeCamera(1);
         }

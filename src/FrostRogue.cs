@@ -1,7 +1,4 @@
 using UnityEngine;
-using Chaos.UI;
-using Chaos.Control;
-using Chaos.Audio;
 using Chaos.AnimatorExtensions;
 
 /// <summary>
@@ -133,8 +130,8 @@ public class FrostRogue : Rogue
                 this.currentID.isPointedAtMoveVector = false;
             }
 
-            SoundManager.PlayAudioWithDistance("StandardThrow", this.parent.transform.position, maxDist: 24);
-            SoundManager.PlayAudioWithDistance("IceDaggerBasic", this.parent.transform.position, maxDist: 24);
+            SoundManager.PlayAudioWithDistance("StandardThrow", this.parent.transform.position, maxDistFromListener: 24);
+            SoundManager.PlayAudioWithDistance("IceDaggerBasic", this.parent.transform.position, maxDistFromListener: 24);
         }
 
         private void CreateDagger()
@@ -193,8 +190,8 @@ public class FrostRogue : Rogue
                     PlayDashEffects();
                     parent.anim.Play("Charging");
 
-                    SoundManager.PlayAudioWithDistance("IceDash", this.parent.transform.position, maxDist: 24);
-                    SoundManager.PlayAudioWithDistance("IceSolidify", this.parent.transform.position, maxDist: 24);
+                    SoundManager.PlayAudioWithDistance("IceDash", this.parent.transform.position, maxDistFromListener: 24);
+                    SoundManager.PlayAudioWithDistance("IceSolidify", this.parent.transform.position, maxDistFromListener: 24);
                 }
 
                 return;
@@ -279,7 +276,7 @@ public class FrostRogue : Rogue
                     DropIceBomb();
 
                     PlayDashEffects();
-                    SoundManager.PlayAudioWithDistance("IceDash", this.parent.transform.position, maxDist: 24);
+                    SoundManager.PlayAudioWithDistance("IceDash", this.parent.transform.position, maxDistFromListener: 24);
                     parent.anim.Play("Dash");
                 }
                 

@@ -1,6 +1,4 @@
-using Chaos.NetworkFramework;
 using UnityEngine;
-using Chaos.ProjectKA.EffectsCs;
 
 /// <summary>
 /// Area effect that keeps its attack box live for a quarter second, plays its wind sound three

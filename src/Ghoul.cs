@@ -1,6 +1,4 @@
-using Chaos.Formations;
 using UnityEngine;
-using Chaos.UI;
 
 /// <summary>
 /// Ghouls are a neutral melee Enemy type with an aura emitter.

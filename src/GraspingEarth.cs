@@ -1,8 +1,6 @@
 using Chaos;
-using Chaos.NetworkFramework;
 using UnityEngine;
 using System.Collections.Generic;
-using Chaos.ProjectKA.EffectsCs;
 
 /// <summary>
 /// Holds one target in place under a root, hitting it on an interval, and redirects damage the

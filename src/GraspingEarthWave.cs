@@ -1,6 +1,4 @@
 using UnityEngine;
-using Chaos.NetworkFramework;
-using Chaos.ProjectKA.EffectsCs;
 
 /// <summary>
 /// Travelling wave that spawns a grasp on its target once an activation point comes within grab

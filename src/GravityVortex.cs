@@ -1,4 +1,3 @@
-using Chaos.NetworkFramework;
 using UnityEngine;
 
 /// <summary>

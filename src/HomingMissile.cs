@@ -123,7 +123,7 @@ public class HomingMissile : Projectile
     public override void ResetProjectile()
     {
         FireExplosion.SpawnExplosion(transform.position, 0.5f, 0.5f, 0, 0);
-        SoundManager.PlayAudioWithDistance("FireArcEnd", transform.position, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("FireArcEnd", transform.position, overridePitch: SoundManager.StandardPitchRange);
         base.ResetProjectile();
     }
 
@@ -155,6 +155,6 @@ public class HomingMissile : Projectile
         pointTowardMoveVector = true;
         isHoming = true;
         PoolManager.GetPoolItem<FireBurst>().EmitSingle(2, transform.position + (Vector3)moveVector, rotationOffsetTo: Globals.GetRotationVector(-moveVector));
-        SoundManager.PlayAudioWithDistance("HomingMissile", transform.position, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("HomingMissile", transform.position, overridePitch: SoundManager.StandardPitchRange);
     }
 }

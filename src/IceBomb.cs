@@ -81,8 +81,8 @@ public class IceBomb : MonoBehaviour {
 		particleSystemObj.SetActive(true);
 		particleSystem.enableEmission = true;
 		particleSystem.Emit(150);
-		SoundManager.PlayAudioWithDistance("IceBlast", transform.position, pitchRange: SoundManager.StandardPitchRange);
-		SoundManager.PlayAudioWithDistance("BlizzardShort", transform.position, pitchRange: UnityEngine.Random.Range(1.1f, 1.2f));
+		SoundManager.PlayAudioWithDistance("IceBlast", transform.position, overridePitch: SoundManager.StandardPitchRange);
+		SoundManager.PlayAudioWithDistance("BlizzardShort", transform.position, overridePitch: UnityEngine.Random.Range(1.1f, 1.2f));
 		PoolManager.GetPoolItem<ParticleEffect>("IcicleBreakEffect").Emit(50, transform.position);
 		bombLight.intensity = 1.5f;
 		CameraController.ShakeCamera();

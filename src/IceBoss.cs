@@ -209,7 +209,7 @@ public class IceBoss : Boss {
     PoolManager.GetPoolItem<ParticleEffect>("IcicleBreakEffect").Emit(20, transform.position, unfortifyEffectOverrides);
     PoolManager.GetPoolItem<ParticleEffect>("IcicleBreakEffect").Emit(15, transform.position + Vector3.up * 2f, unfortifyEffectOverrides);
     PoolManager.GetPoolItem<ParticleEffect>("IcicleBreakEffect").Emit(12, transform.position + Vector3.up * 3.5f, unfortifyEffectOverrides);
-    SoundManager.PlayAudioWithDistance("Shatter", hurtBoxTransform.position, volume: 0.5f);
+    SoundManager.PlayAudioWithDistance("Shatter", hurtBoxTransform.position, overrideVol: 0.5f);
   }
   /// <summary>
   /// A status of 1 makes the boss invulnerable, and any other value clears it. The call is skipped

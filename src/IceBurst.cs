@@ -1,5 +1,4 @@
 using UnityEngine;
-using Chaos.ProjectKA.EffectsCs;
 using Chaos;
 using Chaos.ParticleSystemExtensions;
 

@@ -1,5 +1,6 @@
 using Chaos;
 using UnityEngine;
+using Chaos.AnimatorExtensions;
 
 
 /// <summary>

@@ -83,7 +83,7 @@ public class IceDecoy : Entity
             fadeQueued = true;
             anim.Play("Fade");
 
-            SoundManager.PlayAudioWithDistance("IceBreak", transform.position, pitch: SoundManager.StandardPitchRange);
+            SoundManager.PlayAudioWithDistance("IceBreak", transform.position, overridePitch: SoundManager.StandardPitchRange);
             ParticleEffect effect = PoolManager.GetPoolItem<ParticleEffect>("IcicleBreakEffect");
             effect.Emit(4, hurtBoxTransform.position - Vector3.up, overrideSettings: ParticleEffectOverrides.StartSpeed1p5);
             effect.Emit(2, hurtBoxTransform.position, overrideSettings: ParticleEffectOverrides.StartSpeed1);

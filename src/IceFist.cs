@@ -1,4 +1,3 @@
-using Chaos.ProjectKA.EffectsCs;
 using UnityEngine;
 
 /// <summary>

@@ -104,7 +104,7 @@ public class IonSpike : MonoBehaviour {
 				// The crackle repeats faster as the charge nears completion: the next gap is one
 				// second minus the charged fraction.
 				audioStopwatchID = ChaosStopwatch.Begin(1f - delayStopwatch.TimePercentage);
-				SoundManager.PlayAudioWithDistance("StaticCrackle", transform.position, null, 24f, pitchVar: SoundManager.StandardPitchRange);
+				SoundManager.PlayAudioWithDistance("StaticCrackle", transform.position, null, 24f, overridePitch: SoundManager.StandardPitchRange);
 			}
 
 			if (delayStopwatch.IsRunning) {

@@ -1,5 +1,3 @@
-using Chaos.Data;
-using Chaos.Formations;
 using UnityEngine;
 
 /// <summary>

@@ -30,7 +30,7 @@ public class LanceStrike : MonoBehaviour {
 		CameraController.ShakeCamera(0.125f);
 		PoolManager.GetPoolItem<DustEmitter>().EmitCircle(50, 0.25f, -1, -1, transform.position);
 		// A random pitch of 1.15 to 1.25 varies repeated slams.
-		SoundManager.PlayAudioWithDistance(SoundManager.GroundSlamKey, transform.position, null, SoundManager.StandardFarDistance, -1, UnityEngine.Random.Range(1.15f, 1.25f));
+		SoundManager.PlayAudioWithDistance("GroundSlam", transform.position, null, 24f, -1, UnityEngine.Random.Range(1.15f, 1.25f));
 	}
 
 	public void SetPaletteIndex (int paletteIndex) {

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Chaos.Audio;
-using Chaos.UI;
 using UnityEngine;
 
 /// <summary>
@@ -161,7 +159,7 @@ public class Lancer : Enemy
                 parent.throwScript.ThrowToTargetVector(this.jumpLocation - targetVector * 0.25f);
 
                 PoolManager.GetPoolItem<DustEmitter>().EmitCircle(50, 0.25f, centerPosition: parent.transform.position);
-                SoundManager.PlayAudioWithDistance("StandardJump", parent.transform.position, maxDist: 24);
+                SoundManager.PlayAudioWithDistance("StandardJump", parent.transform.position, maxDistFromListener: 24);
 
                 // Turns off the hurt box, floor contact and fall-prevent collider and marks the
                 // Lancer airborne while in the air.
@@ -217,7 +215,7 @@ public class Lancer : Enemy
 
             PoolManager.GetPoolItem<ParticleEffect>("FloorCrater").Emit(1, jumpLocation);
             PoolManager.GetPoolItem<DustEmitter>().EmitCircle(100, 0.25f, centerPosition: jumpLocation);
-            SoundManager.PlayAudioWithDistance("GroundSlam", this.jumpLocation, maxDist: 24);
+            SoundManager.PlayAudioWithDistance("GroundSlam", this.jumpLocation, maxDistFromListener: 24);
         }
 
         /// <summary>

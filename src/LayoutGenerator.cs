@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Chaos;
-using Chaos.EnumExtensions;
 
 public class LayoutGenerator
 {

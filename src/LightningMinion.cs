@@ -57,7 +57,7 @@ public class LightningMinion : BasicMinion
             // The aura is a looping pooled effect from Start and keeps following the core unless
             // stopped here.
             parent.lightningEmitter.Stop();
-            SoundManager.PlayAudioWithDistance("LightningBurst", parent.transform.position, pitch: Random.Range(0.7f, 0.8f));
+            SoundManager.PlayAudioWithDistance("LightningBurst", parent.transform.position, overridePitch: Random.Range(0.7f, 0.8f));
         }
     }
 
@@ -170,7 +170,7 @@ public class LightningMinion : BasicMinion
     public override void PlaySpawnEffect(Vector2 givenPosition)
     {
         PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect").Emit(10, coreTrans.position);
-        SoundManager.PlayAudioWithDistance("TeleStrike", transform.position, pitch: 1.25f);
+        SoundManager.PlayAudioWithDistance("TeleStrike", transform.position, overridePitch: 1.25f);
     }
 
     public override void Start()

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Chaos.VectorExtensions;
-using Chaos.RectExtensions;
-using Chaos.IListExtensions;
 
 /// <summary>
 /// Storm that repeatedly strikes enemies inside its sprite radius on a randomized delay, or every

@@ -4,11 +4,7 @@ using UnityEngine;
 
 
 using Chaos.VectorExtensions;
-using Chaos.RectExtensions;
-using Chaos.IListExtensions;
-using Chaos.ExtraExtensions;
 
-using WanderPowerTypes;
 
 public class LightningWard : Ward {
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using Chaos;
+using Chaos.AnimatorExtensions;
 
 public class MeleeAttackObject : MonoBehaviour
 {

@@ -73,7 +73,7 @@ public class MeteorStrike : MonoBehaviour {
         if ((meteorAudioSource != null) && (meteorAudioSource.isPlaying))
             meteorAudioSource.Stop();
 
-        SoundManager.PlayAudioWithDistance("MeteorExplosion", transform.position, pitch: SoundManager.StandardPitchRange, isLoop: true);
+        SoundManager.PlayAudioWithDistance("MeteorExplosion", transform.position, overridePitch: SoundManager.StandardPitchRange, loop: true);
 
         // make meteor over the top
         meteorSprite.sortingLayerName = "Actor";
@@ -92,7 +92,7 @@ public class MeteorStrike : MonoBehaviour {
     }
 
     public void PlayMeteorAudio() {
-        meteorAudioSource = SoundManager.PlayAudioWithDistance("MeteorLoop", transform: transform, isLoop: true);
+        meteorAudioSource = SoundManager.PlayAudioWithDistance("MeteorLoop", originTrans: transform, loop: true);
     }
 
     public void Update() {

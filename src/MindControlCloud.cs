@@ -35,7 +35,7 @@ public class MindControlCloud : MonoBehaviour {
 
         SoundManager.PlayAudioWithDistance("PopClear", transform.position);
 
-        SoundManager.PlayAudioWithDistance("WindArrowStart", transform.position, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("WindArrowStart", transform.position, overridePitch: SoundManager.StandardPitchRange);
     }
 
     void OnTargetHit(Entity givenEnt) {

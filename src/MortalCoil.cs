@@ -195,7 +195,7 @@ public class MortalCoil : MonoBehaviour {
 
         ChaosBurst.Spawn(lineStartPos + attackVec);
         SoundManager.PlayAudioWithDistance("ChaosFormLong", lineStartPos);
-        SoundManager.PlayAudioWithDistance("ChaosBeamStart", lineStartPos, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("ChaosBeamStart", lineStartPos, overridePitch: SoundManager.StandardPitchRange);
     }
 
     void ProjectileReturned() {

@@ -1,6 +1,5 @@
 using Chaos.AnimatorExtensions;
 using UnityEngine;
-using static ElementFunctions;
 
 /// <summary>
 /// Spawns four cards one at a time, flips them in sequence once all spawn animations end, then

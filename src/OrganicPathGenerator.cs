@@ -1,6 +1,5 @@
 using Chaos;
 using Chaos.ArrayExtensions;
-using Chaos.EnumExtensions;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using Chaos.AnimatorExtensions;
 
 /// <summary>
 /// Summoned knight that dashes to the nearest enemy and attacks, repeating hitCount times before

@@ -25,7 +25,7 @@ public class PiercingShock : MonoBehaviour {
         auraEffect.reqFollowTrans = true;
         auraEffect.Play(25, null, ParticleEffectOverrides.WorldSpaceOverride, followTrans: transform);
 
-        SoundManager.PlayAudioWithDistance("BallLightningEnd", transform.position, pitch: Random.Range(1.15f, 1.25f));
+        SoundManager.PlayAudioWithDistance("BallLightningEnd", transform.position, overridePitch: Random.Range(1.15f, 1.25f));
     }
 
     void Update() {
@@ -48,7 +48,7 @@ public class PiercingShock : MonoBehaviour {
         }
 
         PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect").Emit(10, transform.position, null, null);
-        SoundManager.PlayAudioWithDistance("BallLightningEnd", transform.position, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("BallLightningEnd", transform.position, overridePitch: SoundManager.StandardPitchRange);
 
         if (gameObject != null) {
             // The short delay lets the NeedleBreak animation play before the object is removed.

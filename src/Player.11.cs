@@ -1,6 +1,4 @@
 using Chaos.AnimatorExtensions;
-using Chaos.Colliders;
-using CodeTimer;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -4,10 +4,8 @@ using System.Linq;
 using Chaos;
 using UnityEngine;
 
-using ColorType = Chaos.ColorUtils.ColorType;
-using FacingRoundType = FacingDirectionUtils.FacingRoundType;
 using static Chaos.AnimatorExtensions.AnimationExtension;
-using static PlayerActionEssentials;
+using static PoolManager;
 
 public partial class Player : Entity
 {

@@ -1,10 +1,8 @@
 using UnityEngine;
 
-using Cardamom;
 
 
 using Chaos;
-using Chaos.SpriteAnimationData;
 
 using System.Linq.Expressions;
 

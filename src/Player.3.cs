@@ -576,7 +576,7 @@
           moveSpeedApplied = true;
           parent.movement.moveSpeedStat.AddMod(moveSpeedMod);
           DashAirBurstPool.Burst(parent.attackOriginTrans.position, parent.GetInputVector(false, false, false), withRipple: true);
-          SoundManager.PlayAudioWithDistance("RunSpeed", parent.transform.position, maxDistance:24f);
+          SoundManager.PlayAudioWithDistance("RunSpeed", parent.transform.position, maxDistFromListener:24f);
         }
         HandleAnimSpeed();
       }

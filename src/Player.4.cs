@@ -4,7 +4,6 @@ using Chaos.ListExtensions;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using CustomLogger = Chaos.Logger;
 
 public partial class Player : Entity
 {

@@ -190,7 +190,7 @@ public partial class Player : Entity
         {
           FlameBurst.CreateBurst(parent.attackOriginTrans.position, parent.skillCategory, "FlameBurstBurn", 1, 2f);
           PoolManager.GetPoolItem<BurnMark>("BurnMarkEffect").Activate(parent.transform.position, BurnMark.BurnMarkType.Large, 2f);
-          SoundManager.PlayAudioWithDistance("BlazingBlitzEnd", parent.transform.position, pitchOverride: SoundManager.StandardPitchRange);
+          SoundManager.PlayAudioWithDistance("BlazingBlitzEnd", parent.transform.position, overridePitch: SoundManager.StandardPitchRange);
         }
       }
     }
@@ -237,7 +237,7 @@ public partial class Player : Entity
 
       // Camera, audio, and other effects
       CameraController.ShakeCamera(0.125f);
-      SoundManager.PlayAudioWithDistance("FireArcStart", spawnPosition, pitchOverride: 0.9f);
+      SoundManager.PlayAudioWithDistance("FireArcStart", spawnPosition, overridePitch: 0.9f);
       SoundManager.PlayAudioWithDistance("VacuumExplosion", spawnPosition);
 
       // The loop runs from -halfCount to +halfCount, which gives 2*halfCount+1 mines. 3 gives 1
@@ -410,7 +410,7 @@ public partial class Player : Entity
         // With the base speed of 60, a dash-duration stat of 1 gives a velocity of 480 along the
         // input direction. The half-speed follow-ups give 240.
         parent.rigidbody2D.velocity = inputVector * calcVelocity * parent.movement.dashDurationStat.CurrentValue * 8f;
-        SoundManager.PlayAudioWithDistance("IceDash", parent.transform.position, pitchOverride: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("IceDash", parent.transform.position, overridePitch: SoundManager.StandardPitchRange);
       }
 
       if (!attackActivated)
@@ -703,7 +703,7 @@ public partial class Player : Entity
         spawnLocation = parent.transform.position;
 
         CreateIceDecoy(spawnLocation, decoyDuration);
-        SoundManager.PlayAudioWithDistance("IceDash", spawnLocation, pitchOverride: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("IceDash", spawnLocation, overridePitch: SoundManager.StandardPitchRange);
       }
     }
     public override void OnExit()

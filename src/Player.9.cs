@@ -2,14 +2,10 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Chaos.RectTransformExtensions;
 using Chaos.VectorExtensions;
-using Chaos.GameObjectExtensions;
 using Chaos.TransformExtensions;
 using Chaos.ListExtensions;
-using Chaos.ColorExtensions;
 using Chaos.AnimatorExtensions;
-using Chaos.Vector3Extensions;
 #pragma warning disable
 
 public partial class Player : Entity {

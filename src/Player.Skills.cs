@@ -72,7 +72,7 @@ public partial class Player : Entity
                 currentWSP.moveVector = inputVector;
                 currentWSP.attackBox.SetAttackInfo(parent.skillCategory, skillID, 2, isUltimate);
                 currentWSP.attackBox.knockbackOverwriteVector = inputVector;
-                SoundManager.PlayAudioWithDistance("WindArrowEnd", parent.transform.position, volume: UnityEngine.Random.Range(odPauseValue, 0.85f));
+                SoundManager.PlayAudioWithDistance("WindArrowEnd", parent.transform.position, overrideVol: UnityEngine.Random.Range(odPauseValue, 0.85f));
             }
             else
             {
@@ -244,7 +244,7 @@ public partial class Player : Entity
                     currentSR.offsetSpawn = false;
                     currentSR.useFloorCrack = true;
                     currentSR.initSpawnCount = 9;
-                    SoundManager.PlayAudioWithDistance("EarthExplosion", parent.transform.position, volume: 1f);
+                    SoundManager.PlayAudioWithDistance("EarthExplosion", parent.transform.position, overrideVol: 1f);
                 }
                 else
                 {
@@ -542,7 +542,7 @@ public partial class Player : Entity
 
                 LightningBurst.CreateBurst(dropPosition, parent.skillCategory, skillID, 1, attackRadius);
                 CameraController.ShakeCamera(1);
-                SoundManager.PlayAudioWithDistance("ThunderClap", dropPosition, volume: 1f);
+                SoundManager.PlayAudioWithDistance("ThunderClap", dropPosition, overrideVol: 1f);
                 Globals.ChaosInst<LightningStrike>(LightningStrike.Prefab, null, dropPosition);
 
                 // An empowered drop adds a level-2 ThunderBlast on top of the level-1 burst.
@@ -678,7 +678,7 @@ public partial class Player : Entity
 
         private void PlayAudio(Vector2 givenPosition)
         {
-            SoundManager.PlayAudioWithDistance("BallLightningEnd", givenPosition, volume: 1.25f);
+            SoundManager.PlayAudioWithDistance("BallLightningEnd", givenPosition, overrideVol: 1.25f);
             SoundManager.PlayAudioWithDistance("BoltClaymore", givenPosition);
         }
 

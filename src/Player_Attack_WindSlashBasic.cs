@@ -1,7 +1,6 @@
 using UnityEngine;
 using Chaos;
 using UnityEngine.Assertions;
-using PlayerSkillExtensions;
 
 public partial class Player {
 	/// <summary>

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using Chaos;
-using Chaos.SpriteAnimationData;
-using PlayerSkillExtensions;
 public partial class Player {
     public partial class WaterDash : BaseDashState {
 

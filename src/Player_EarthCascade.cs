@@ -1,4 +1,5 @@
 using UnityEngine;
+using Chaos.AnimatorExtensions;
 
 public partial class Player
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Chaos.AnimatorExtensions;
 
 public partial class Player
 {

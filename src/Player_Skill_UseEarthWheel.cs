@@ -1,6 +1,5 @@
 using UnityEngine;
 using Chaos;
-using Chaos.SpriteAnimationData;
 using Chaos.AnimatorExtensions;
 public partial class Player {
     public class UseEarthWheel : SkillState {

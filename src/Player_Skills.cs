@@ -1,6 +1,7 @@
 using UnityEngine;
 using Chaos;
 using System;
+using Chaos.AnimatorExtensions;
 
 public partial class Player : Entity {
 
@@ -713,7 +714,7 @@ public partial class Player : Entity {
             // which avoids stacking sources.
             if (odLoopAudio == null || !odLoopAudio.isPlaying) {
                 odLoopAudio = SoundManager.PlayAudioWithDistance("FireBlastODLoop",
-                    trans: parent.transform);
+                    originTrans: parent.transform);
             }
         }
 

@@ -52,7 +52,7 @@ public partial class Player : Entity
             if (ChaosStopwatch.Check(audioStopwatchID))
             {
                 audioStopwatchID = ChaosStopwatch.Begin(Mathf.Lerp(0.2f, 0.1f, currentBL.chargeProgress));
-                chargeAudioSource = SoundManager.PlayAudioWithDistance(chargeAudioID, parent.attackOriginTrans.position, randomPitchRange: 1f, isLooping: true);
+                chargeAudioSource = SoundManager.PlayAudioWithDistance(chargeAudioID, parent.attackOriginTrans.position, overridePitch: 1f, loop: true);
             }
         }
         public override void ExecuteSkill()

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Chaos;
 using Chaos.AnimatorExtensions;
-using PandaCore;
 
 public partial class Player : Entity
 {

@@ -131,7 +131,7 @@ public partial class Player : Entity
             CameraController.ShakeCamera(0.25f);
 
             PoolManager.GetPoolItem<DustEmitter>().EmitDirBurst(15, Globals.GetRotationVector(-inputVector).z, 12f, -1f, 0.4f, parent.transform.position + (Vector3)inputVector * 0.5f);
-            SoundManager.PlayAudioWithDistance("VacuumShot", spawnPosition, randomPitchRange: SoundManager.StandardPitchRange);
+            SoundManager.PlayAudioWithDistance("VacuumShot", spawnPosition, overridePitch: SoundManager.StandardPitchRange);
         }
 
         public override void OnExit()

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 //Custom
 using Chaos;
 using Chaos.AnimatorExtensions;
-using PandaCore;
 
 public partial class Player : Entity
 {

@@ -1,5 +1,4 @@
 using Chaos.ArrayExtensions;
-using Chaos.IntegerExtensions;
 using Chaos.ListExtensions;
 using System.Collections;
 using System.Collections.Generic;
@@ -74,7 +73,7 @@ public class ShufflerNpc : Npc
             // Card i begins at its own slot. This array is shuffled later, so it also ends up
             // holding each card's final position.
             shuffledVectors[i] = currentPosition + localSpawnVectors[i];
-            currentSSItem = Globals.ChaosInst(SkillStoreItem.Prefab, skillItemsTrans, shuffledVectors[i]);
+            currentSSItem = Globals.ChaosInst<SkillStoreItem>(SkillStoreItem.Prefab, skillItemsTrans, shuffledVectors[i]);
             // A large roll radius so every card can be picked by the player who stands in front of
             // the row.
             currentSSItem.rollRadius = 9999.0f;

@@ -1,6 +1,5 @@
 using Chaos.ArrayExtensions;
 using Chaos.ListExtensions;
-using Chaos.MathExtensions;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -90,7 +90,7 @@ public class SoulPowerup : PickupItem{
 			// The death sound plays only when the soul expires uncollected.
 			if(!pickedUp){
 				SoundManager.PlayAudioWithDistance("EnemyDead", transform.position,
-					volume: 0.7F);
+					overrideVol: 0.7F);
 			}
 
 			PoolManager.GetPoolItem<ParticleEffect>("GenericSparkEmitter")

@@ -325,7 +325,7 @@ public class SoundManager : MonoBehaviour {
 	/// <param name="maxDistFromListener">If we're this far from the sound origin, the source plays at 0 volume.</param>
 	/// <param name="overrideVol">Set to a float greater than 0 to override the built-in volume for the sound specified by audioID.</param>
 	/// <returns></returns>
-	public static AudioSource PlayAudioWithDistance (string audioID, Vector2? soundOrigin = null, Transform originTrans = null, float maxDistFromListener = standardMaxDistance, float overrideVol = -1f, float overridePitch = 1f, bool ignoreTimeRestriction = false) {
+	public static AudioSource PlayAudioWithDistance (string audioID, Vector2? soundOrigin = null, Transform originTrans = null, float maxDistFromListener = standardMaxDistance, float overrideVol = -1f, float overridePitch = 1f, bool ignoreTimeRestriction = false, bool loop = false) {
 		if (originTrans != null) {
 			// A transform wins over an explicit point, and its position is read once here.
 			soundOrigin = (Vector2)originTrans.position;
@@ -347,6 +347,7 @@ public class SoundManager : MonoBehaviour {
 		if (distanceSource == null) {
 			return null;
 		}
+		distanceSource.loop = loop;
 
 		// Relies on PlayAudio having just picked currentAudioSourceIndex; any other play between
 		// the two calls would track the wrong slot.

@@ -1,6 +1,5 @@
 using Chaos.AnimatorExtensions;
 using Chaos.ArrayExtensions;
-using Chaos.MathExtensions;
 using UnityEngine;
 
 public class SpellBookNpc : Npc

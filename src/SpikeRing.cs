@@ -1,5 +1,4 @@
 using Chaos;
-using Chaos.Raycasters;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,6 @@
 using Chaos;
-using Chaos.ObjectPoolExtension;
 using UnityEngine;
+using Chaos.AnimatorExtensions;
 
 public partial class Player : Entity
 {

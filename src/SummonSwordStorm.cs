@@ -1,5 +1,4 @@
 using Chaos;
-using Chaos.ObjectPoolExtension;
 using System.Collections.Generic;
 using UnityEngine;
 

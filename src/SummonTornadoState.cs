@@ -1,6 +1,5 @@
 using Chaos;
 using Chaos.AnimatorExtensions;
-using Chaos.ObjectPoolExtension;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using Chaos;
 using Chaos.AnimatorExtensions;
-using Chaos.ObjectPoolExtension;
 using UnityEngine;
 
 public partial class Player : Entity

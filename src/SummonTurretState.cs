@@ -1,4 +1,3 @@
-using Chaos.ObjectPoolExtension;
 using UnityEngine;
 using Chaos;
 

@@ -214,7 +214,7 @@ public class SuperSummoner : MiniBoss {
                 CreatePortalEffect(currentOC);
             }
 
-            SoundManager.PlayAudioWithDistance("ChaosFormLong", parent.transform.position, randomPitch: SoundManager.StandardPitchRange);
+            SoundManager.PlayAudioWithDistance("ChaosFormLong", parent.transform.position, overridePitch: SoundManager.StandardPitchRange);
             return true;
         }
 
@@ -240,7 +240,7 @@ public class SuperSummoner : MiniBoss {
                 currentOC.movement.EndMovement();
                 CreatePortalEffect(currentOC);
             }
-            SoundManager.PlayAudioWithDistance("ChaosFormLong", parent.transform.position, randomPitch: SoundManager.StandardPitchRange);
+            SoundManager.PlayAudioWithDistance("ChaosFormLong", parent.transform.position, overridePitch: SoundManager.StandardPitchRange);
         }
 
         /// <summary>

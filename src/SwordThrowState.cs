@@ -1,5 +1,4 @@
 using Chaos.AnimatorExtensions;
-using Chaos.ObjectPoolExtension;
 using UnityEngine;
 
 public partial class Player : Entity

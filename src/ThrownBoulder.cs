@@ -1,5 +1,4 @@
 using UnityEngine;
-using Chaos.Extensions.Unity3D;
 
 /// <summary>
 /// Boulder that first rises riseHeight over riseTime, then starts its throw and lands with a short

@@ -1,4 +1,3 @@
-using Chaos.Timing;
 using UnityEngine;
 
 /// <summary>

@@ -52,7 +52,7 @@ public class TornadoKick : MonoBehaviour {
 
 	void Start() {
 		SoundManager.PlayAudioWithDistance("TornadoStart", this.transform.position);
-		this.tornadoAudioLoop = SoundManager.PlayAudioWithDistance("TornadoLoop", transform: this.transform);
+		this.tornadoAudioLoop = SoundManager.PlayAudioWithDistance("TornadoLoop", originTrans: this.transform);
 		// The first hit comes after one delay, followed by maxHitCount - 1 repeats. HitTarget
 		// replaces this stopwatch with a shorter one.
 		this.hitStopwatchID = ChaosStopwatch.Begin(this.hitDelay, true, this.hitDelay, this.maxHitCount - 1);

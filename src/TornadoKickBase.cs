@@ -105,7 +105,7 @@ public class TornadoKickBase : MonoBehaviour {
 			// The wind sound repeats at most once every 0.625 s, with a random pitch between 0.75
 			// and 0.9.
 			this.audioStopwatch.IsRunning = true;
-			SoundManager.PlayAudioWithDistance("WindCircle", this.transform.position, pitch: UnityEngine.Random.Range(0.75f, 0.9f));
+			SoundManager.PlayAudioWithDistance("WindCircle", this.transform.position, overridePitch: UnityEngine.Random.Range(0.75f, 0.9f));
 		}
 	}
 

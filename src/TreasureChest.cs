@@ -1,6 +1,5 @@
 using UnityEngine;
 using Chaos;
-using Chaos.Galaxy;
 
 public class TreasureChest : Destructible
 {

@@ -70,7 +70,7 @@ public class UnstableGround : MonoBehaviour {
 	private void CreateEffects(Vector2 givenPosition) {
 		this.dustPartSys.Emit(UnityEngine.Random.Range(10, 15));
 		PoolManager.GetPoolItem<ParticleEffect>("FloorCrater").Emit(1, givenPosition);
-		SoundManager.PlayAudioWithDistance("GroundSlam", givenPosition, pitch: SoundManager.StandardPitchRange);
+		SoundManager.PlayAudioWithDistance("GroundSlam", givenPosition, overridePitch: SoundManager.StandardPitchRange);
 
 		this.stEmitter = PoolManager.GetPoolItem<SectionedTrailEmitter>("FloorRift");
 		// The six points are joined in a closed loop; index (i + 1) % 6 wraps the last point back

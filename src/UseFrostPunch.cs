@@ -32,7 +32,7 @@ public partial class Player : Entity {
       dashVec = GetInputVector(true, true, true);
       parent.movement.dashVector = dashVec;
       parent.anim.PlayDirectional(dashAnimStr + parent.facingDirection);
-      SoundManager.PlayAudio(dashAnimStr, audioPitch: 1f);
+      SoundManager.PlayAudio(dashAnimStr, pitch: 1f);
       parent.TogglePreventFallCollider(false);
       parent.ToggleEnemyFloorCollisions(false);
       inputVector = GetInputVector(true, true, true);

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using Chaos.AnimatorExtensions;
 
 public partial class Player
 {
@@ -36,7 +37,7 @@ public partial class Player
             PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(10, overrides: RockMedDebrisEmitter.FloorExplosionOverride, position: currentPosition);
             PoolManager.GetPoolItem<FloorCrackEffect>().Crack(currentPosition);
             PoolManager.GetPoolItem<DustEmitter>().EmitCircle(50, 1f, 6f, position: currentPosition);
-            SoundManager.PlayAudioWithDistance(gslamAnimStr, currentPosition, pitch: SoundManager.StandardPitchRange);
+            SoundManager.PlayAudioWithDistance(gslamAnimStr, currentPosition, overridePitch: SoundManager.StandardPitchRange);
             CameraController.ShakeCamera(1f);
 
             // create wave on targets

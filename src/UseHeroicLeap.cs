@@ -1,4 +1,5 @@
 using UnityEngine;
+using Chaos.AnimatorExtensions;
 
 public partial class Player
 {
@@ -76,7 +77,7 @@ public partial class Player
             parent.anim.PlayDirectional(parent.ForehandAnimStr, animStartTime);
 
             // effects
-            SoundManager.PlayAudioWithDistance("VacuumShot", parent.transform.position, pitch: 0.85f);
+            SoundManager.PlayAudioWithDistance("VacuumShot", parent.transform.position, overridePitch: 0.85f);
             DashAirBurstPool.Burst(parent.attackOriginTrans.position, inputVector, true);
 
             // toggle coliders
@@ -261,7 +262,7 @@ public partial class Player
         {
             CameraController.ShakeCamera(odPauseValue);
             parent.anim.PlayDirectional("Jump" + parent.facingDirection.ToString(), animStartTime);
-            SoundManager.PlayAudioWithDistance("ThrowBoulder", parent.transform.position, pitch: 1f);
+            SoundManager.PlayAudioWithDistance("ThrowBoulder", parent.transform.position, overridePitch: 1f);
 
             // throw player
             parentThrow.useCalculatedValues = false;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Chaos.AnimatorExtensions;
 
 public partial class Player
 {
@@ -64,7 +65,7 @@ public partial class Player
             base.ExecuteSkill();
 
             // effects
-            SoundManager.PlayAudioWithDistance("StandardThrow", parent.transform.position, pitch: SoundManager.StandardPitchRange);
+            SoundManager.PlayAudioWithDistance("StandardThrow", parent.transform.position, overridePitch: SoundManager.StandardPitchRange);
             PoolManager.GetPoolItem<ParticleEffect>("IcicleFloorBreakEffect").
                 Emit(100, parent.transform.position);
             for (int i = 0; i < spawnCount; i++)
@@ -82,7 +83,7 @@ public partial class Player
         /// </summary>
         private IceChakram CreateIceChakram(Vector3 givenVector, float givenRadius = 7, float givenSpeed = 6)
         {
-            SoundManager.PlayAudioWithDistance("IceFormQuick", parent.transform.position, pitch: SoundManager.StandardPitchRange);
+            SoundManager.PlayAudioWithDistance("IceFormQuick", parent.transform.position, overridePitch: SoundManager.StandardPitchRange);
             // The same vector sets both the spawn offset and the starting orbit angle, so each
             // chakram starts its orbit where it appears.
             currentIC = this.ChaosInst<IceChakram>(IceChakram.Prefab, parent.attackOriginTrans.position + givenVector);

@@ -77,8 +77,8 @@ public partial class Player
                 });
             PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect").Emit(3, spawnPosition);
 
-            SoundManager.PlayAudioWithDistance("TeleStrike", spawnPosition, pitch: 1.3f);
-            SoundManager.PlayAudioWithDistance("StandardThrow", spawnPosition, pitch: 1f);
+            SoundManager.PlayAudioWithDistance("TeleStrike", spawnPosition, overridePitch: 1.3f);
+            SoundManager.PlayAudioWithDistance("StandardThrow", spawnPosition, overridePitch: 1f);
             CameraController.ShakeCamera(0.125f);
         }
     }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Chaos;
+using Chaos.AnimatorExtensions;
 
 public partial class Player : Entity {
   public class UseRockThrowBasic : MeleeAttackState {

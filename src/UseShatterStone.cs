@@ -1,5 +1,6 @@
 using UnityEngine;
 using Chaos;
+using Chaos.AnimatorExtensions;
 
 public partial class Player : Entity {
     /// <summary>
@@ -157,7 +158,7 @@ public partial class Player : Entity {
             else if (isUltimate) {
                 currentSS.pelletAttackLevel = 3;
             }
-            SoundManager.PlayAudioWithDistance("SummonRock", summonPosition, pitch: SoundManager.StandardPitchRange);
+            SoundManager.PlayAudioWithDistance("SummonRock", summonPosition, overridePitch: SoundManager.StandardPitchRange);
             PoolManager.GetPoolItem<FloorCrackEffect>().Crack((Vector3)summonPosition, 0f, odPauseValue, 0.5f, FloorCrackEffectType.Default);
         }
         #endregion

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Chaos;
+using Chaos.AnimatorExtensions;
 
 public partial class Player : Entity {
     /// <summary>
@@ -111,7 +112,7 @@ public partial class Player : Entity {
                     dashStarted = true;
                     // The shield only collides once the dash begins, never while it is forming.
                     currentSC.SetCollider = true;
-                    SoundManager.PlayAudioWithDistance("EarthCrumble", parent.transform.position, pitch: 1.1f);
+                    SoundManager.PlayAudioWithDistance("EarthCrumble", parent.transform.position, overridePitch: 1.1f);
                 }
                 if (!finishedDashing) {
                     parent.anim.PlayDirectional(parent.SlideAnimStr, givenStartTime:animExecTime);

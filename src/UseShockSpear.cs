@@ -44,7 +44,7 @@ public partial class Player : Entity {
             // A crackle plays at most every 0.1 s while held, with pitch between 1.0 and 1.25.
             if (ChaosStopwatch.Check(audioStopwatchID)) {
                 audioStopwatchID = ChaosStopwatch.Begin(0.1f);
-                SoundManager.PlayAudioWithDistance("StaticCrackle", currentProjectile.transform.position, pitch: UnityEngine.Random.Range(1.0f, 1.25f));
+                SoundManager.PlayAudioWithDistance("StaticCrackle", currentProjectile.transform.position, overridePitch: UnityEngine.Random.Range(1.0f, 1.25f));
             }
         }
 
@@ -60,7 +60,7 @@ public partial class Player : Entity {
                     currentProjectile.ricochetRadius = 12.0f;
                 }
             }
-            SoundManager.PlayAudioWithDistance("BallLightningEnd", (Vector2)currentProjectile.transform.position, pitch: 1.2f);
+            SoundManager.PlayAudioWithDistance("BallLightningEnd", (Vector2)currentProjectile.transform.position, overridePitch: 1.2f);
             PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect").Emit(6, currentProjectile.transform.position + (Vector3)inputVector * 1.5f, LightningAuraEffect.SmallMedAuraOverride);
             CameraController.ShakeCamera(0.25f);
             base.ExecuteSkill();

@@ -83,7 +83,7 @@ public class VacuumExplosion : MonoBehaviour {
 
 			FireExplosion.SpawnExplosion(this.transform.position, 1f, 1f, 50, 50);
 			FireExplosion.SpawnExplosion(this.transform.position, 2.5f, 1.5f, 50, 75);
-			SoundManager.PlayAudioWithDistance("MeteorExplosion", this.transform.position, pitch: SoundManager.StandardPitchRange);
+			SoundManager.PlayAudioWithDistance("MeteorExplosion", this.transform.position, overridePitch: SoundManager.StandardPitchRange);
 		} else {
 			this.attackCircleCol.enabled = false;
 			Destroy(this.gameObject);

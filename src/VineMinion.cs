@@ -1,6 +1,5 @@
 using UnityEngine;
 using Chaos;
-using Chaos.ParentObjectExtension;
 using Chaos.AnimatorExtensions;
 
 public class VineMinion : BasicMinion

@@ -122,6 +122,6 @@ public class VineTrap : MonoBehaviour
         markedForDestroy = true;
         if (anim != null)
             anim.Play("Dead");
-        SoundManager.PlayAudioWithDistance("VineWaveEnd", transform.position, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("VineWaveEnd", transform.position, overridePitch: SoundManager.StandardPitchRange);
     }
 }

@@ -101,7 +101,7 @@ public class VoidShift : ThrownItem
         if (!exitVSCreated)
             CreateExitVS();
 
-        SoundManager.PlayAudioWithDistance("ChaosBeamStart", transform.position, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("ChaosBeamStart", transform.position, overridePitch: SoundManager.StandardPitchRange);
     }
 
     /// <summary>
@@ -207,7 +207,7 @@ public class VoidShift : ThrownItem
         {
             spriteRenderer.sortingLayerName = "Default";
             anim.Play("MarkerOpen");
-            SoundManager.PlayAudioWithDistance("EnemyDead", transform.position, pitch: Random.Range(1.1f, 1.2f));
+            SoundManager.PlayAudioWithDistance("EnemyDead", transform.position, overridePitch: Random.Range(1.1f, 1.2f));
 
             if (spawnChaosPillar)
                 CreateChaosPillar();

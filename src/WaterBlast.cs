@@ -40,7 +40,7 @@ public class WaterBlast : MonoBehaviour
     {
         lifeStopwatch.IsRunning = true;
 
-        SoundManager.PlayAudioWithDistance("AquaPrisonImpact", transform.position, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("AquaPrisonImpact", transform.position, overridePitch: SoundManager.StandardPitchRange);
     }
 
     private void Update()
@@ -61,7 +61,7 @@ public class WaterBlast : MonoBehaviour
         Destroy(gameObject, 1f);
         anim.Play("Blast");
         attack.ChangeAttackInfoLevel(blastSkillLevel);
-        SoundManager.PlayAudioWithDistance("DelugeBomb", transform.position, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("DelugeBomb", transform.position, overridePitch: SoundManager.StandardPitchRange);
 
     }
 

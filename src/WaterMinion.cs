@@ -1,7 +1,6 @@
 using UnityEngine;
 using Chaos;
 using Chaos.ParentObjectExtension;
-using Chaos.GameObjectExtension;
 
 public class WaterMinion : BasicMinion
 {

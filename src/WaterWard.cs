@@ -32,7 +32,7 @@ public class WaterWard : Ward
         // uses 3 here.
         attackRadius = isEmpowered ? 4f : 3f;
 
-        SoundManager.PlayAudioWithDistance("IceTrapArm", transform.position, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("IceTrapArm", transform.position, overridePitch: SoundManager.StandardPitchRange);
         IceBurst ice = IceBurst.CreateBurst(transform.position, attack.atkInfo.skillCategory, attack.atkInfo.skillID, 1, attackRadius);
         // The opening burst deals 5 times damage, has 3 times the freeze chance and can stun.
         ice.attack.atkInfo.damage *= 5;
@@ -51,7 +51,7 @@ public class WaterWard : Ward
         frostNova.Activate(transform.position, attackRadius);
 
         PoolManager.GetPoolItem<ParticleEffect>("IcicleFloorBreakEffect").Emit(18, transform.position, ParticleEffectOverrides.Radius2p5);
-        SoundManager.PlayAudioWithDistance("IceFormQuick", transform.position, pitch: Random.Range(1.15f, 1.25f));
+        SoundManager.PlayAudioWithDistance("IceFormQuick", transform.position, overridePitch: Random.Range(1.15f, 1.25f));
     }
 
     public override void DestroyWard()
@@ -63,6 +63,6 @@ public class WaterWard : Ward
 
         base.DestroyWard();
 
-        SoundManager.PlayAudioWithDistance("IceBreak", transform.position, pitch: SoundManager.StandardPitchRange);
+        SoundManager.PlayAudioWithDistance("IceBreak", transform.position, overridePitch: SoundManager.StandardPitchRange);
     }
 }

@@ -421,7 +421,7 @@ public class Wave : MonoBehaviour {
 			if (!playSoundOnce || !soundPlayed) {
 				soundPlayed = true;
 				SoundManager.PlayAudioWithDistance(waveSoundID, activationPosition,
-					pitch:SoundManager.StandardPitchRange, ignoreTimeRestriction:ignoreSoundTimeRestriction);
+					overridePitch:SoundManager.StandardPitchRange, ignoreTimeRestriction:ignoreSoundTimeRestriction);
 			}
 		}
 	}

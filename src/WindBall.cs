@@ -222,7 +222,7 @@ public class WindBall : Projectile
             if (loopAudio != null)
                 loopAudio.Stop();
             loopAudio = null;
-            SoundManager.PlayAudioWithDistance("WindArrowStart", transform.position, volume: SoundManager.StandardPitchRange);
+            SoundManager.PlayAudioWithDistance("WindArrowStart", transform.position, overrideVol: SoundManager.StandardPitchRange);
         }
     }
 
@@ -268,7 +268,7 @@ public class WindBall : Projectile
         windBallSmallEffect.Stop();
         attackBox.ChangeAttackInfoLevel(2);
         ignoreProjectileCollisions = true;
-        SoundManager.PlayAudioWithDistance("WindArrowEnd", transform.position, volume: 0.8f);
+        SoundManager.PlayAudioWithDistance("WindArrowEnd", transform.position, overrideVol: 0.8f);
     }
 
     private void HandleChargeProgress(float givenValue)

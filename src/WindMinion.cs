@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChaosCore;
 public class WindMinion : BasicMinion 
 {
 	#region Properties
@@ -67,7 +66,7 @@ public class WindMinion : BasicMinion
 		// Random tilt of ±30 degrees, turned around 180 degrees half the time, so repeated spawns
 		// don't look the same.
 		PoolManager.GetPoolItem<ParticleEffect>("WindTwirlEffect").Emit(1, transform.position + Vector3.up, ParticleEffectOverrides.FlipX, new Vector3(0.0f, 0.0f, Random.Range(-30.0f, 30.0f) + (Globals.RandBool ? 0.0f : 180.0f)));
-		SoundManager.PlayAudioWithDistance("WindHowlShort", transform.position, pitchOverride: SoundManager.StandardPitchRange);
+		SoundManager.PlayAudioWithDistance("WindHowlShort", transform.position, overridePitch: SoundManager.StandardPitchRange);
 	}
 	public override void DestroyMinion()
 	{
@@ -125,7 +124,7 @@ public class WindMinion : BasicMinion
 			attackComplete = false;
 			delayComplete = false;
 
-			SoundManager.PlayAudioWithDistance("WindCircle", parent.transform.position, pitchOverride: SoundManager.StandardPitchRange);
+			SoundManager.PlayAudioWithDistance("WindCircle", parent.transform.position, overridePitch: SoundManager.StandardPitchRange);
 		}
 
 		public override void FixedUpdate()
@@ -138,7 +137,7 @@ public class WindMinion : BasicMinion
 					windupComplete = true;
 					DashAirBurstPool.Burst(parent.transform.position + (Vector3)parent.movement.moveVector + Vector3.up, parent.movement.moveVector);
 					PoolManager.GetPoolItem<DustEmitter>().EmitDirBurst(12, Globals.GetRotationVector(-parent.movement.moveVector).z, 12.0f, -1, 0.4f, parent.transform.position);
-					SoundManager.PlayAudioWithDistance("Spin", parent.transform.position, pitchOverride: SoundManager.StandardPitchRange);
+					SoundManager.PlayAudioWithDistance("Spin", parent.transform.position, overridePitch: SoundManager.StandardPitchRange);
 				}
 				// Returning here keeps the dash from starting on the same tick the windup
 				// finishes.

@@ -18,7 +18,7 @@ public class WindSlam : MonoBehaviour {
 	void Start() {
 		// Start the attackCol enabled delay
 		atkStopwatch.IsRunning = true;
-		SoundManager.PlayAudioWithDistance("WindArrowEnd", transform.position, pitch:Random.Range(0.7F, 0.75F));
+		SoundManager.PlayAudioWithDistance("WindArrowEnd", transform.position, overridePitch:Random.Range(0.7F, 0.75F));
 	}
 
 	void Update() {

@@ -49,9 +49,9 @@ public class WindWard : Ward {
 			150, 2.0F, -8.0F, -1.0F, this.transform.position);
 
 		SoundManager.PlayAudioWithDistance("WindCircle", transform.position,
-			pitch:SoundManager.StandardPitchRange);
+			overridePitch:SoundManager.StandardPitchRange);
 		SoundManager.PlayAudioWithDistance("StandardHeavySwing", transform.position,
-			pitch:SoundManager.StandardPitchRange);
+			overridePitch:SoundManager.StandardPitchRange);
 		
 		// The base Start runs last, after the ward's own setup effects.
 		base.Start();
@@ -61,7 +61,7 @@ public class WindWard : Ward {
 		if (!destroyQueued) {
 			// Keeps the loop alive only while the ward is not queued for destruction, so it stops
 			// restarting during teardown.
-			loopAudio = SoundManager.PlayIfNotPlaying("ColdWind", loopAudio, transform, randomPitch:false);
+			loopAudio = SoundManager.PlayIfNotPlaying("ColdWind", loopAudio, transform, useStdPitchOverride:false);
 		}
 
 		base.FixedUpdate();
@@ -76,7 +76,7 @@ public class WindWard : Ward {
 		}
 		
 		SoundManager.PlayAudioWithDistance("TornadoEnd", transform.position,
-			pitch:Random.Range(0.8F, 0.9F));
+			overridePitch:Random.Range(0.8F, 0.9F));
 		
 		PoolManager.GetPoolItem<ParticleEffect>("SpinningAirBurst").Emit(
 			1, this.transform.position+Vector3.up, ParticleEffectOverrides.FlipX);

@@ -1,9 +1,10 @@
-// Stands in for the engine's Animator: nothing is animated; it keeps the state last played, whose
-// normalized time grows with game time times speed over the state's clip length, and its parameters.
+// Stands in for the engine's Animator: nothing is animated; it keeps the state last played and its parameters.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	// The state's normalized time grows with game time times speed over the length of the controller's clip
+	// named like the state (1 s when there is none).
 	public class Animator : Behaviour
 	{
 		private const string baseLayerName = "Base Layer";

@@ -1,9 +1,10 @@
-// Stands in for the engine's AudioSource: nothing is heard; a clip counts as playing for its length
-// (at the source's pitch, in real time as the engine's audio runs), or until stopped if it loops.
+// Stands in for the engine's AudioSource: nothing is heard; a clip counts as playing for its length.
 using UnityEngine.Audio;
 
 namespace UnityEngine
 {
+	// Playing time runs at the source's pitch in real time (unscaled), as the engine's audio does; a looping clip
+	// plays until stopped.
 	public class AudioSource : Behaviour
 	{
 		private bool playing;

@@ -1,10 +1,11 @@
-// Stands in for the engine's WWW, which the game uses only to read sound files: the url is a local file
-// path (a "file://" prefix is dropped); it is read at once, so waiting on it ends straight away.
+// Stands in for the engine's WWW, which the game uses only to read sound files.
 using System;
 using System.IO;
 
 namespace UnityEngine
 {
+	// The url is a local file path (a "file://" prefix is dropped); the file is read at once, so waiting on it
+	// ends straight away.
 	public class WWW : CustomYieldInstruction, IDisposable
 	{
 		private readonly string path;

@@ -1,9 +1,9 @@
-// Stands in for the engine's ParticleSystem: nothing is drawn; it keeps its settings and a list of
-// live particles that age with Time.time.
+// Stands in for the engine's ParticleSystem: nothing is drawn; it keeps its settings and its live particles.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	// The particles age, and the system emits by rate, as Time.time advances (brought up to date whenever it is used).
 	// The engine always gives a particle system its renderer.
 	[RequireComponent(typeof(ParticleSystemRenderer))]
 	public partial class ParticleSystem : Component

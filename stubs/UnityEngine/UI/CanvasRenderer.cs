@@ -1,7 +1,7 @@
-// Stands in for the engine's CanvasRenderer: keeps the alpha a Graphic is drawn with, fading it over time
-// when a Graphic cross-fades.
+// Stands in for the engine's CanvasRenderer: keeps the alpha a Graphic is drawn with.
 namespace UnityEngine
 {
+	// A cross-fade moves that alpha to its target over time.
 	public class CanvasRenderer : Component
 	{
 		private float fromAlpha = 1f;

@@ -1,9 +1,9 @@
-// Stands in for the engine's UI Graphic: nothing is drawn; it keeps its colour and material, and its
-// CanvasRenderer keeps the alpha it is drawn with.
+// Stands in for the engine's UI Graphic: nothing is drawn; it keeps its colour and material.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
+	// Its CanvasRenderer keeps the alpha it is drawn with.
 	[RequireComponent(typeof(RectTransform))]
 	[RequireComponent(typeof(CanvasRenderer))]
 	public class Graphic : UIBehaviour

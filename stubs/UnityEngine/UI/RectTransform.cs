@@ -1,7 +1,7 @@
 // Stands in for the engine's RectTransform: a Transform with anchors, pivot and size inside its parent's rectangle.
-// anchoredPosition is read from and written to localPosition, as the engine relates them.
 namespace UnityEngine
 {
+	// anchoredPosition is read from and written to localPosition, as the engine relates them.
 	public class RectTransform : Transform
 	{
 		private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
