@@ -73,7 +73,7 @@ public class BoltClaymore : Projectile {
 		expandStopwatch.IsRunning = true;
 		lightningAuraEffect = PoolManager.GetPoolItem<ParticleEffect>("LightningAuraEffect");
 		lightningAuraEffect.reqFollowTrans = true;
-		lightningAuraEffect.Play(8f, projectileSprite.transform.position, LightningAuraEffect.SmallAuraOverride, trans: projectileSprite.transform, loop: true);
+		lightningAuraEffect.Play(8f, projectileSprite.transform.position, LightningAuraEffect.SmallAuraOverride, followTransform: projectileSprite.transform, loop: true);
 	}
 
 	public override void Update() {
@@ -125,7 +125,7 @@ public class BoltClaymore : Projectile {
 			return;
 		}
 		PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningLine").Emit(transform.position, col.transform.position, -1, false, -1f, true);
-		PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningLine").Emit(transform.position, col.transform.position, -1, false, -1f, true, delay: 0.1f);
+		PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningLine").Emit(transform.position, col.transform.position, -1, false, -1f, true, delayTime: 0.1f);
 	}
 
 	public void Detonate(bool triggered = false) {
@@ -154,8 +154,8 @@ public class BoltClaymore : Projectile {
         lastPosition = strikePosition + (Globals.GetCirclePositionVector(circleSpriteCt) * atkRadius);
 		for(int i = 0; i < circleSpriteCt; i++) {
 			nextPosition = strikePosition + (Globals.GetCirclePositionVector(circleSpriteCt, i) * atkRadius);
-			PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningLine").Emit(lastPosition, nextPosition, -1, false, -1f, true, overrideColor: circleEffectColor);
-			PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningLine").Emit(lastPosition, nextPosition, -1, false, -1f, true, delay: 0.1f, overrideColor: circleEffectColor);
+			PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningLine").Emit(lastPosition, nextPosition, -1, false, -1f, true, startColor: circleEffectColor);
+			PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningLine").Emit(lastPosition, nextPosition, -1, false, -1f, true, delayTime: 0.1f, startColor: circleEffectColor);
 			lastPosition = nextPosition;
 		}
 		SoundManager.PlayAudioWithDistance("ThunderClap", transform.position, maxDistFromListener: 24f);

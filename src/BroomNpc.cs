@@ -31,7 +31,7 @@ public class BroomNpc : Npc
         }
         PoolManager.GetPoolItem<DustEmitter>().EmitDirBurst(5,
             Globals.GetRotationVector(dir).z, 1.5f, 
-            givenPos: transform.position + (dir * 0.5f));
+            emitPosition: transform.position + (dir * 0.5f));
     }
 
     /// <summary>
@@ -251,8 +251,8 @@ public class BroomNpc : Npc
                 PoolManager.GetPoolItem<ParticleEffect>("MusicNoteEmitter");
             musicNoteEmitter.followOffset = new Vector3(0f, 1.5f, 0f);
             musicNoteEmitter.Play(4f, parent.transform.position, 
-                followTrans: parent.transform, 
-                doChildFollowing: true);
+                followTransform: parent.transform, 
+                loop: true);
         }
 
         /// <summary>

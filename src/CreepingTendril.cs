@@ -267,8 +267,8 @@ public class CreepingTendril : MonoBehaviour
                     waterDropEffect.followTransform = waterEmitTrans;
                     waterDropEffect.reqFollowTrans = true;
                     waterDropEffect.Play(
-                        emitAmount: 24,
-                        pos: waterEmitTrans.position
+                        emissionRate: 24,
+                        position: waterEmitTrans.position
                         );
                 }
             }
@@ -378,9 +378,9 @@ public class CreepingTendril : MonoBehaviour
         useRotation = false;
 
         PoolManager.GetPoolItem<WaterDropEmitter>().Emit(
-            emitAmount: 14, 
-            pos: givenCol.transform.position, 
-            effectOverrides: WaterDropEmitter.LargeWaterExplosionOverride 
+            particleCount: 14, 
+            position: givenCol.transform.position, 
+            overrides: WaterDropEmitter.LargeWaterExplosionOverride 
             );
 
         targetPos = givenCol.transform.position;

@@ -79,10 +79,10 @@ public class DragonBreath : MonoBehaviour
         // Looping interval stopwatch: five ticks 0.1s apart. That gives roughly 0.5s of vacuum
         // before Done queues the blast.
         vacStopwatchID = ChaosStopwatch.Begin(
-            accuracyLevel: 0, 
-            autoLoop: true, 
-            interval: vacDelay, 
-            intervalCount: vacCount
+            timeValue: 0, 
+            useInterval: true, 
+            intervalTime: vacDelay, 
+            totalIntervals: vacCount
             );
 
         blastStopwatch = new ChaosQuickStopwatch(blastTime);
@@ -200,23 +200,23 @@ public class DragonBreath : MonoBehaviour
 
 
         PoolManager.GetPoolItem<ParticleEffect>("AirWaveShockwave").Emit(
-            emitAmount: 1,
-            pos: transform.position + attackVector,
-            rotation: transform.localEulerAngles,
-            effectOverrides: ParticleEffectOverrides.StartLifeTime0p5
+            particleCount: 1,
+            position: transform.position + attackVector,
+            localEulerAngles: transform.localEulerAngles,
+            overrides: ParticleEffectOverrides.StartLifeTime0p5
             );
 
         PoolManager.GetPoolItem<ParticleEffect>("AirWaveShockwave").Emit(
-            emitAmount: 1,
-            pos: transform.position + (attackVector * 1.5f),
-            rotation: transform.localEulerAngles,
-            effectOverrides: ParticleEffectOverrides.StartLifeTime0p5
+            particleCount: 1,
+            position: transform.position + (attackVector * 1.5f),
+            localEulerAngles: transform.localEulerAngles,
+            overrides: ParticleEffectOverrides.StartLifeTime0p5
             );
 
         PoolManager.GetPoolItem<DustEmitter>().EmitCircle(
             140,
-            radius: 0.75f,
-            pos: transform.position + Vector3.down
+            scale: 0.75f,
+            emitPosition: transform.position + Vector3.down
         );
 
         if (!hideDragon)
@@ -249,15 +249,15 @@ public class DragonBreath : MonoBehaviour
         }
 
         PoolManager.GetPoolItem<ParticleEffect>("WindBallEffect").Emit(
-            emitAmount: 3, 
-            pos: transform.position, 
-            effectOverrides: ParticleEffectOverrides.StartColorAlpha0p25
+            particleCount: 3, 
+            position: transform.position, 
+            overrides: ParticleEffectOverrides.StartColorAlpha0p25
             );
 
         PoolManager.GetPoolItem<ParticleEffect>("WindBurstEffect").Emit(
-            emitAmount: 5,
-            pos: transform.position,
-            effectOverrides: ParticleEffectOverrides.StartColorAlpha0p25
+            particleCount: 5,
+            position: transform.position,
+            overrides: ParticleEffectOverrides.StartColorAlpha0p25
             );
 
         if (gameObject != null)

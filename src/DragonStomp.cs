@@ -146,16 +146,16 @@ public class DragonStomp : Wave
 
         PoolManager.GetPoolItem<DustEmitter>().EmitCircle(
             30,
-            radius: 0.75f,
-            angleOffset: 5, 
-            pos: wavePoolTrans[waveCount].position
+            scale: 0.75f,
+            startSpeed: 5, 
+            emitPosition: wavePoolTrans[waveCount].position
             );
 
         CameraController.ShakeCamera(0.25f);
 
         PoolManager.GetPoolItem<ParticleEffect>("EarthWaveEffect").Emit(
-            emitAmount: 1, 
-            pos: wavePoolTrans[waveCount].position
+            particleCount: 1, 
+            position: wavePoolTrans[waveCount].position
             ); 
     }
 }

@@ -95,7 +95,7 @@ public class EarthArcher : Archer
             DeactivatePowerUpEffect();
             parent.anim.Play("GroundSlam", -1, 1f);
             CameraController.ShakeCamera();
-            var vineWave = this.ChaosInst<VineWave>(VineWave.Prefab, position: currentPosition);
+            var vineWave = this.ChaosInst<VineWave>(VineWave.Prefab, givenPosition: currentPosition);
             vineWave.SetSkillData(parent.skillCategory, skillID, -1, false, false);
             vineWave.maxWaveCount = vineCount;
             vineWave.wavePoolSize = vineCount;

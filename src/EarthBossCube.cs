@@ -76,8 +76,8 @@ public class EarthBossCube : MonoBehaviour
         // Debris comes from the sprite's ground-level position before any rise.
         PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(particleCount: 2, position: spritePosition);
         FloorCrackEffect crackFX = PoolManager.GetPoolItem<FloorCrackEffect>();
-        crackFX.Crack(position: spriteTrans.transform.position, floorDirection: 0f, delay: 0.75f, duration: 0.5f,
-            crackType: FloorCrackEffectType.Medium);
+        crackFX.Crack(position: spriteTrans.transform.position, animDuration: 0f, autoFadeTime: 0.75f, fadeDuration: 0.5f,
+            effectType: FloorCrackEffectType.Medium);
     }
 
     private void Update()

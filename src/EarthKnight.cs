@@ -50,7 +50,7 @@ public class EarthKnight : Knight
 
         void CreateReflectShield()
         {
-            currentRS = this.ChaosInst<ReflectShield>(ReflectShield.Prefab, position: parent.hurtBoxTransform.position);
+            currentRS = this.ChaosInst<ReflectShield>(ReflectShield.Prefab, givenPosition: parent.hurtBoxTransform.position);
             currentRS.parentObject = parent.gameObject;
             currentRS.parentEntity = parent;
             currentRS.followTrans = parent.hurtBoxTransform;
@@ -143,7 +143,7 @@ public class EarthKnight : Knight
 
         void CreateBola()
         {
-            currentPB = this.ChaosInst<PoisonBolasProjectile>(PoisonBolasProjectile.Prefab, position: followTrans.position);
+            currentPB = this.ChaosInst<PoisonBolasProjectile>(PoisonBolasProjectile.Prefab, givenPosition: followTrans.position);
             currentPB.attackBox.SetAttackInfo(parent.skillCategory, skillID, 1);
             currentPB.maxRotation = 3f;
             currentPB.moveSpeed = 10f;

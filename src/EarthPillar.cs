@@ -65,7 +65,7 @@ public class EarthPillar : MonoBehaviour
             // Circle draws in 75% of the spawn delay, e.g. 0.375s of 0.5s, so it is complete
             // before the pillar rises.
             castCircle = CastingCirclePool.Spawn("Draw", transform.position,
-                isFollowing: true, parentTransform: gameObject, castColor: CastingCircle.enemyColor, drawTime: spawnDelay * 0.75f);
+                trackParentVal: true, parentObj: gameObject, color: CastingCircle.enemyColor, drawTime: spawnDelay * 0.75f);
         }
 
         // Random horizontal flip; y and z scale are kept as they are.
@@ -80,8 +80,8 @@ public class EarthPillar : MonoBehaviour
             {
                 // Crack lasts 0.25s less than destroyDelay, so with the default 2s it runs for
                 // 1.75s.
-                PoolManager.GetPoolItem<FloorCrackEffect>().Crack(transform.position, duration: destroyDelay - 0.25f, 
-                    delayToStart: 0.5f, type: FloorCrackEffectType.Default);
+                PoolManager.GetPoolItem<FloorCrackEffect>().Crack(transform.position, animDuration: destroyDelay - 0.25f, 
+                    autoFadeTime: 0.5f, effectType: FloorCrackEffectType.Default);
                 crackEffectSpawned = true;
             }
 
@@ -156,6 +156,6 @@ public class EarthPillar : MonoBehaviour
     {
         // emit circle dust
         PoolManager.GetPoolItem<DustEmitter>()
-            .EmitCircle(40, 0.35f, position: transform.position);
+            .EmitCircle(40, 0.35f, emitPosition: transform.position);
     }
 }

@@ -46,8 +46,8 @@ public class EarthWave : Wave
         if (!disableCastingCircle)
         {
             castCircle = CastingCirclePool.Spawn("Draw", transform.position,
-            isFollowing: true, parentTransform: gameObject, castColor: CastingCircle.enemyColor, drawTime: waveStartDelay * 0.75f,
-            castCircleHorizontalScale: 1.5f, castCircleVerticalScale: 1.5f);
+            trackParentVal: true, parentObj: gameObject, color: CastingCircle.enemyColor, drawTime: waveStartDelay * 0.75f,
+            unitSizeX: 1.5f, unitSizeY: 1.5f);
         }
 
         earthFloorSpikes = new EarthFloorSpike[wavePoolSize];

@@ -234,7 +234,7 @@ public class EarthWheel : MonoBehaviour
 
         currentPosition = transform.position;
 
-        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(30, 0.2f, 5.0f, position: currentPosition);
+        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(30, 0.2f, 5.0f, emitPosition: currentPosition);
         PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(4, currentPosition - targetVector * 0.5f, RockDebrisEmitter.SmallCircleExplosionOverride);
         PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(4, currentPosition + targetVector * 0.5f, RockDebrisEmitter.SmallCircleExplosionOverride);
         PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(4, currentPosition, RockDebrisEmitter.SmallCircleExplosionOverride);
@@ -273,7 +273,7 @@ public class EarthWheel : MonoBehaviour
             trailTimer.IsRunning = true;
 
             // smoke effect
-            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(10, 0.1f, 5.0f, position: givenPosition);
+            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(10, 0.1f, 5.0f, emitPosition: givenPosition);
             // floorrift
             PoolManager.GetPoolItem<SectionedTrailEmitter>("FloorRift").Emit(givenPosition + targetVector, givenPosition - targetVector);
         }

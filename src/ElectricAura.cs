@@ -62,7 +62,7 @@ public class ElectricAura : MonoBehaviour {
 		CreateBurst();
 
         lightningEmitter = PoolManager.GetPoolItem<ParticleEffect>("LightningAuraEffect");
-        lightningEmitter.Play(totalDuration: 10f, givenPos: transform.position, followTransform: transform);
+        lightningEmitter.Play(playTime: 10f, position: transform.position, followTransform: transform);
 	}
 	void Update(){
 		if(!atkCompleted && ChaosStopwatch.Check(durationStopwatchID)){
@@ -121,6 +121,6 @@ public class ElectricAura : MonoBehaviour {
 
     private void CreateBurst()
     {
-        LightningBurst.CreateBurst(transform.position, skillCategory, skillID, scale: burstScale).gameObject.AddComponent<NegateProjectiles>().skillCategory = skillCategory;
+        LightningBurst.CreateBurst(transform.position, skillCategory, skillID, givenScale: burstScale).gameObject.AddComponent<NegateProjectiles>().skillCategory = skillCategory;
     }
 }

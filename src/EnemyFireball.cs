@@ -62,7 +62,7 @@ public class EnemyFireball : Projectile
         SmallFireballExplosion explosion = PoolManager.GetPoolItem<SmallFireballExplosion>();
 
         //Initialize the explosion's variables
-        explosion.EmitSingle(particleNumber: 20, position: parentTrans.position, elementType: Globals.StrToElement(projectileStatData.GetValue<string>("elementType")));
+        explosion.EmitSingle(particleCount: 20, position: parentTrans.position, element: Globals.StrToElement(projectileStatData.GetValue<string>("elementType")));
 
         SoundManager.PlayAudioWithDistance(impactAudioID, transform.position, overridePitch: SoundManager.StandardPitchRange);
     }

@@ -183,7 +183,7 @@ public partial class Enemy
 	        SoundManager.PlayAudioWithDistance("StandardDash", parent.transform.position, null, 24f, -1f, SoundManager.StandardPitchRange, false);
 	        DashAirBurstPool.Burst(parent.hurtBoxTransform.position, parent.movement.dashVector, true);
 	        DustEmitter tempDustEmitter = PoolManager.GetPoolItem<DustEmitter>();
-	        tempDustEmitter.EmitDirBurst(15, Globals.GetRotationVector(-dashVector).z, position: parent.transform.position);
+	        tempDustEmitter.EmitDirBurst(15, Globals.GetRotationVector(-dashVector).z, emitPosition: parent.transform.position);
 	    }
 	}
 	/// <summary>
@@ -346,7 +346,7 @@ public partial class Enemy
 	        SoundManager.PlayAudioWithDistance("StandardDash", parent.transform.position, null, 24f, -1f, SoundManager.StandardPitchRange, false);
 	        DashAirBurstPool.Burst(parent.hurtBoxTransform.position, givenVector, true);
 	        DustEmitter tempDustEmitter = PoolManager.GetPoolItem<DustEmitter>();
-	        tempDustEmitter.EmitDirBurst(15, Globals.Vector3AngleWithPivot(Vector3.up, Vector3.zero, new Vector3(givenVector.x, -givenVector.y, 0f)), position: parent.transform.position);
+	        tempDustEmitter.EmitDirBurst(15, Globals.Vector3AngleWithPivot(Vector3.up, Vector3.zero, new Vector3(givenVector.x, -givenVector.y, 0f)), emitPosition: parent.transform.position);
 	    }
 	}
 
@@ -366,8 +366,8 @@ public partial class Enemy
 		public RushState(string newName, FSM newFSM, Enemy newEnt, int newReq, int newPriority, float newMin, float newMax, float newCD, bool newAuto = true) : base(newName, newFSM, newEnt, newReq, newPriority, newMin, newMax, newCD, newAuto)
 		{
 		    rushTrailPrefab = ChaosBundle.Get("Assets/Prefabs/Effects/RushTrail.prefab");
-			animSpeedMod = new NumVarStatMod(skillID, 2f, extraType: VarStatModType.Multiplicative);
-			rushSpeedMod = new NumVarStatMod(skillID, rushSpeedIncrease, extraType: VarStatModType.Multiplicative);
+			animSpeedMod = new NumVarStatMod(skillID, 2f, modType: VarStatModType.Multiplicative);
+			rushSpeedMod = new NumVarStatMod(skillID, rushSpeedIncrease, modType: VarStatModType.Multiplicative);
 		}
 		public override bool IsReady()
 		{

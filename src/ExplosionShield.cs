@@ -226,8 +226,8 @@ public class ExplosionShield : MonoBehaviour
     {
         ParticleEffect effect = PoolManager.GetPoolItem<ParticleEffect>("RockFormEffect");
 
-        effect.Emit(4, spriteRenderer.transform.position, overrideSettings: OverrideSettings);
-        effect.Emit(3, spriteRenderer.transform.position + Vector3.up * 0.15f, overrideSettings: OverrideSettings, delayEmit: 0.025f);
-        effect.Emit(3, spriteRenderer.transform.position + Vector3.up * 0.15f, overrideSettings: OverrideSettings, delayEmit: 0.05f);
+        effect.Emit(4, spriteRenderer.transform.position, overrides: OverrideSettings);
+        effect.Emit(3, spriteRenderer.transform.position + Vector3.up * 0.15f, overrides: OverrideSettings, delayTime: 0.025f);
+        effect.Emit(3, spriteRenderer.transform.position + Vector3.up * 0.15f, overrides: OverrideSettings, delayTime: 0.05f);
     }
 }

@@ -770,7 +770,7 @@ public class FinalBoss : Boss
             }
             else
             {
-                stunEffect.Readjust(stopwatchID: hurtStopwatchID);
+                stunEffect.Readjust(givenStopwatchID: hurtStopwatchID);
             }
         }
     }
@@ -1025,7 +1025,7 @@ public class FinalBoss : Boss
 
             DustEmitter dust = PoolManager.GetPoolItem<DustEmitter>();
             // The y component is flipped before the angle is measured.
-            dust.EmitDirBurst(15, Globals.Vector3AngleWithPivot(Vector3.up, Vector3.zero, new Vector3(givenVector.x, -givenVector.y, 0)), positionOffset: parent.transform.position);
+            dust.EmitDirBurst(15, Globals.Vector3AngleWithPivot(Vector3.up, Vector3.zero, new Vector3(givenVector.x, -givenVector.y, 0)), emitPosition: parent.transform.position);
         }
     }
     /// <summary>
@@ -1752,7 +1752,7 @@ public class FinalBoss : Boss
 
             // Play Ground Burst Effect...
             DustEmitter dEm = PoolManager.GetPoolItem<DustEmitter>();
-            dEm.EmitCircle(20 * 3, 1, positionOffset: parent.transform.position);
+            dEm.EmitCircle(20 * 3, 1, emitPosition: parent.transform.position);
             // Three waves from the stage edge in the ultimate, one from the boss otherwise.
             if (isUltimate)
             {

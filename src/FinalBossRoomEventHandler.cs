@@ -185,7 +185,7 @@ public class FinalBossRoomEventHandler : BossRoomEventHandler {
             GameController.PauseAllPlayers(true);
 
             //Move the camera slowly towards the boss
-            camController.OverrideAndMoveCameraToLocation(bossSpawnPosition + bossCameraOffset, transitionTime: 1.5f, horizontalLockMovement: true, verticalLockMovement: true);
+            camController.OverrideAndMoveCameraToLocation(targetLoc: bossSpawnPosition + bossCameraOffset, duration: 1.5f, horiLockStatus: true, vertLockStatus: true);
 
             //While the camera is transitioning, make the player's run up and off the screen
             for(int i = 0; i < GameController.activePlayers.Length; i++) {
@@ -261,10 +261,10 @@ public class FinalBossRoomEventHandler : BossRoomEventHandler {
         yield return SummonArena();
 
         //Following Boss Intro: Camera moves back to scan the players
-        camController.OverrideAndMoveCameraToLocation(GameController.GetPlayerPositionAverage(), 
-                                                        transitionTime: 1.5f, 
-                                                        horizontalLockMovement:horiOnly, 
-                                                        verticalLockMovement:vertOnly);
+        camController.OverrideAndMoveCameraToLocation(targetLoc: GameController.GetPlayerPositionAverage(), 
+                                                        duration: 1.5f, 
+                                                        horiLockStatus:horiOnly, 
+                                                        vertLockStatus:vertOnly);
         // Waits for the camera override to finish before unpausing players.
         while(camController.overrideCameraUpdate) {
             yield return null;

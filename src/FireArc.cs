@@ -44,7 +44,7 @@ public class FireArc : Projectile
         // Speed is held at 1 or more, so the arc time arcRange / moveSpeed stays finite.
         moveSpeed = Mathf.Max(1f, moveSpeed);
 
-        arcStopwatch = new ChaosQuickStopwatch(time: arcRange / moveSpeed);
+        arcStopwatch = new ChaosQuickStopwatch(newDelay: arcRange / moveSpeed);
         // This is the signed angle of the initial direction from up, measured in radians. The
         // bounds are the unit vectors at that angle and at the angle plus pi, so the two bounds
         // point in opposite directions.

@@ -83,8 +83,8 @@ public class FireBlast : MonoBehaviour
 
         // Three puffs in local space: one 3 units up, and two 5 units up shifted 1 unit left and
         // right.
-        PoolManager.GetPoolItem<ParticleEffect>("SmokeEmitter").Emit(totalCount: 10, givenPos: transform.TransformPoint(Vector3.up * 3), smokeOverride: SmokeEmitter.SmokeMedOverride);
-        PoolManager.GetPoolItem<ParticleEffect>("SmokeEmitter").Emit(totalCount: 7, givenPos: transform.TransformPoint((Vector3.up * 5) + Vector3.right), smokeOverride: SmokeEmitter.SmokeMedOverride);
-        PoolManager.GetPoolItem<ParticleEffect>("SmokeEmitter").Emit(totalCount: 7, givenPos: transform.TransformPoint((Vector3.up * 5) + Vector3.left), smokeOverride: SmokeEmitter.SmokeMedOverride);
+        PoolManager.GetPoolItem<ParticleEffect>("SmokeEmitter").Emit(particleCount: 10, position: transform.TransformPoint(Vector3.up * 3), overrides: SmokeEmitter.SmokeMedOverride);
+        PoolManager.GetPoolItem<ParticleEffect>("SmokeEmitter").Emit(particleCount: 7, position: transform.TransformPoint((Vector3.up * 5) + Vector3.right), overrides: SmokeEmitter.SmokeMedOverride);
+        PoolManager.GetPoolItem<ParticleEffect>("SmokeEmitter").Emit(particleCount: 7, position: transform.TransformPoint((Vector3.up * 5) + Vector3.left), overrides: SmokeEmitter.SmokeMedOverride);
     }
 }

@@ -11,7 +11,7 @@ public class FireExplosionEffect : ParticleEffect
 		subEffect.Emit(particleCount, position, overrides, localEulerAngles, delayTime, sortYOffset);
 		
 		var dust = PoolManager.GetPoolItem<DustEmitter>();
-		dust.EmitCircle(100, 2, position: position);
+		dust.EmitCircle(100, 2, emitPosition: position);
 		
 		PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(position: position, overrides: RockDebrisEmitter.FloorExplosionOverrideR3, particleCount : 10);
 		PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(position: position, overrides: RockDebrisEmitter.CircleExplosionOverride, particleCount: 20);

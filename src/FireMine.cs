@@ -66,7 +66,7 @@ public class FireMine : Projectile
         else if (!smokePlaying)
         {
             smokePlaying = true;
-            smokeEmitter.Play(totalDuration: 90);
+            smokeEmitter.Play(playTime: 90);
         }
     }
 

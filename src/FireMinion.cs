@@ -105,7 +105,7 @@ public class FireMinion : BasicMinion
             // (4.6,2).
             Vector3? position0 = givenPosition - givenVector * 0.4f;
             Vector3? eulerAngles = Globals.GetRotationVector(givenVector);
-            fireBurst.EmitSingle(hitCount, position0, eulerAngles: eulerAngles);
+            fireBurst.EmitSingle(hitCount, position0, localEulerAngles: eulerAngles);
             parent.anim.Play("Attack", -1, 0);
         }
     }

@@ -26,7 +26,7 @@ public class FireMinionProjectile : Projectile
         smokeEmitter = PoolManager.GetPoolItem<ParticleEffect>("SmokeEmitter");
         smokeEmitter.followTransform = transform;
         smokeEmitter.transform.position = transform.position;
-        smokeEmitter.Play(emissionRateOverTime: 50f, explicitStart: true);
+        smokeEmitter.Play(emissionRate: 50f, loop: true);
 
         SoundManager.PlayAudioWithDistance("FireChargeup", originTrans: transform, overridePitch: SoundManager.StandardPitchRange);
     }

@@ -47,11 +47,11 @@ public class FirePillar : MonoBehaviour {
 		PoolManager.GetPoolItem<FloorCrackEffect>().Crack(transform.position, delay, 0, 0, FloorCrackEffectType.Small);
 		castingCircle = CastingCirclePool.Spawn("Draw", 
 		                        	transform.position, 
-		                        	followObj:gameObject, 
-			                        castingRadius: attackRadius,
-		                        	startingRadius: attackRadius, 
-		                        	overrideColor: castingCircleColor, 
-		                        	castingDuration: delay);
+		                        	parentObj:gameObject, 
+			                        unitSizeX: attackRadius,
+		                        	unitSizeY: attackRadius, 
+		                        	color: castingCircleColor, 
+		                        	drawTime: delay);
 		warningEmitter.Play();
 		fireEmitter.Stop();
 		fireBaseEmitter.Stop();
@@ -86,10 +86,10 @@ public class FirePillar : MonoBehaviour {
                 // The burn mark outlasts the fire by 2 s.
                 PoolManager.GetPoolItem<BurnMark>("BurnMarkEffect").Activate(transform.position, BurnMark.BurnMarkType.Large, duration + 2);
 
-				PoolManager.GetPoolItem<ParticleEffect>("FlameCircleBurstEmitter").Emit(totalCount: 30, givenPos: transform.position, smokeOverride: flameCirclePSysOverride);
+				PoolManager.GetPoolItem<ParticleEffect>("FlameCircleBurstEmitter").Emit(particleCount: 30, position: transform.position, overrides: flameCirclePSysOverride);
 			
 				CameraController.ShakeCamera(1);
-				PoolManager.GetPoolItem<DustEmitter>().EmitCircle(totalCount: 30, burstForce: 1.5f, givenPosition: transform.position);
+				PoolManager.GetPoolItem<DustEmitter>().EmitCircle(particleCount: 30, startSpeed: 1.5f, emitPosition: transform.position);
 			}
 			// Returning here keeps the frame that ends the delay out of the hit cycle.
 			return;

@@ -33,7 +33,7 @@ public class FireWall : Wave {
         base.Start();
 
         // Runs `hitCount` intervals of `hitInterval`; the defaults give 30 × 0.2 = 6 s of pulsing.
-        hitStopwatch = ChaosStopwatch.Begin(hitInterval, looped:true, looseInterval:hitInterval, intervalRepeat:hitCount);
+        hitStopwatch = ChaosStopwatch.Begin(hitInterval, useInterval:true, intervalTime:hitInterval, totalIntervals:hitCount);
 		// Picks the segment used for the sound position: a pool of 5 gives index 3, a pool of 4
 		// gives 2.
 		middleWave = Mathf.CeilToInt((float)wavePoolSize * 0.5f);
@@ -109,7 +109,7 @@ public class FireWall : Wave {
 
 		// The sequential teardown steps through one segment per `spawnRate`, `wavePoolSize` times.
 		if (destroyInSequence && !destroySequenceStarted) {
-			destroySequenceStopwatchID = ChaosStopwatch.Begin(looped:true, looseInterval:spawnRate, intervalRepeat:wavePoolSize);
+			destroySequenceStopwatchID = ChaosStopwatch.Begin(0f, useInterval:true, intervalTime:spawnRate, totalIntervals:wavePoolSize);
 			destroySequenceStarted = true;
 		}
 

@@ -68,7 +68,7 @@ public class Fireball : Projectile
             !ChaosStopwatch.Check(flyStopwatchID) &&
             !ChaosStopwatch.Check(lifeStopwatchID))
         {
-            smokeEmitter.Play(emissionRateOverTime: 120f, explicitStart: true);
+            smokeEmitter.Play(emissionRate: 120f, loop: true);
             smokeEmitStarted = true;
         }
     }

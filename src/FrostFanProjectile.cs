@@ -25,7 +25,7 @@ public class FrostFanProjectile : Projectile
         // The snow emitter is set to require a follow target and is given this transform to track.
         snowEffect.reqFollowTrans = true;
         snowEffect.followTransform = transform;
-        snowEffect.Play(15f, null, null, lifeTime, explicitStart: true);
+        snowEffect.Play(15f, null, null, lifeTime, loop: true);
         SoundManager.PlayAudioWithDistance("IceFormQuick", transform.position, overridePitch: SoundManager.StandardPitchRange);
     }
 

@@ -154,7 +154,7 @@ public class HomingMissile : Projectile
         moveVector = (closestTargetInfo.hurtBoxTransform.position - transform.position).normalized;
         pointTowardMoveVector = true;
         isHoming = true;
-        PoolManager.GetPoolItem<FireBurst>().EmitSingle(2, transform.position + (Vector3)moveVector, rotationOffsetTo: Globals.GetRotationVector(-moveVector));
+        PoolManager.GetPoolItem<FireBurst>().EmitSingle(2, transform.position + (Vector3)moveVector, localEulerAngles: Globals.GetRotationVector(-moveVector));
         SoundManager.PlayAudioWithDistance("HomingMissile", transform.position, overridePitch: SoundManager.StandardPitchRange);
     }
 }

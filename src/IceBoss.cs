@@ -131,7 +131,7 @@ public class IceBoss : Boss {
         spawnPos + new Vector3(0, 1f, 0f),
       };
       for(int i = 0; i < emitOffsets.Length; i++) 
-        PoolManager.GetPoolItem<ParticleEffect>("IceFloorBurst").Emit(30, spawnPos: emitOffsets[i], initSpeedOverride: 0.8f);
+        PoolManager.GetPoolItem<ParticleEffect>("IceFloorBurst").Emit(30, position: emitOffsets[i], overrides: new ParticleSystemOverride() { startSpeed = 0.8f });
       parent.anim.Play("Intro");
       parent.iceWheelAnim.Play("Fold");
       delayStopwatchID = ChaosStopwatch.Begin(1.5f);
@@ -526,7 +526,7 @@ public class IceBoss : Boss {
       // The rotation is zeroed before the sword is parented, so it spawns unrotated locally. It is
       // then aimed along -targetVector.
       rotatorTrans.localEulerAngles = Vector3.zero;
-      currentIS = ChaosInst<IceSword>(IceSword.Prefab, parent.attackOriginTrans.position, parent: rotatorTrans);
+      currentIS = ChaosInst<IceSword>(IceSword.Prefab, parent.attackOriginTrans.position, parentTransform: rotatorTrans);
       currentIS.attack.SetAttackInfo(parent.skillCategory, skillID, 1, false);
       rotatorTrans.localEulerAngles = Globals.GetRotationVector(-targetVector);
 			currentIS.initAnimTime = Mathf.Lerp(0.2f, 0.3f, currentDiffValue);
@@ -655,7 +655,7 @@ public class IceBoss : Boss {
       PoolManager.GetPoolItem<ParticleEffect>("IcicleBreakEffect").Emit(50, (Vector3)((Vector2)parent.attackOriginTrans.position + targetVector * spawnRange));
     }
     IceLance CreateLance(Vector2 givenLocation) {
-      currentIL = ChaosInst<IceLance>(IceLance.Prefab, parent: spawnTransform);
+      currentIL = ChaosInst<IceLance>(IceLance.Prefab, parentTransform: spawnTransform);
       currentIL.transform.localPosition = givenLocation;
       currentIL.attackBox.SetAttackInfo(parent.skillCategory, skillID, 1, false);
       currentIL.moveSpeed = 0;
@@ -807,7 +807,7 @@ public class IceBoss : Boss {
     }
 
     void CreateCastingCircle(Vector2 givenLocation) {
-      ccList.Add(CastingCirclePool.Spawn("Draw", givenLocation, false, null, true, true, moveSpeed: 10f, circleColor: CastingCircle.enemyColor, windupLength: windupTime));
+      ccList.Add(CastingCirclePool.Spawn("Draw", givenLocation, false, null, true, true, castTimeVal: 10f, color: CastingCircle.enemyColor, drawTime: windupTime));
     }
     void CreateBlizzard(Vector2 givenPosition, Vector2 givenVector, CastingCircle givenCircle) {
       currentBL = ChaosInst<Blizzard>(Blizzard.Prefab, givenPosition);
@@ -890,7 +890,7 @@ public class IceBoss : Boss {
         }
         waterFormEffects[i] = PoolManager.GetPoolItem<ParticleEffect>("WaterFormEffect");
         waterFormEffects[i].followTransform = trans;
-        waterFormEffects[i].Play(moveSpeed: 10f, customizeFX: true, lifeTime: 0.2f);
+        waterFormEffects[i].Play(emissionRate: 10f, loop: true, playTime: 0.2f);
         waterBounceProjs[i] = Globals.ChaosInst<WaterBounceProjectile>(WaterBounceProjectile.Prefab, parent.bossObjects, trans.position);
         waterBounceProjs[i].DisableAllColliders();
         waterBounceProjs[i].enabled = false;

@@ -85,8 +85,8 @@ public class IceDecoy : Entity
 
             SoundManager.PlayAudioWithDistance("IceBreak", transform.position, overridePitch: SoundManager.StandardPitchRange);
             ParticleEffect effect = PoolManager.GetPoolItem<ParticleEffect>("IcicleBreakEffect");
-            effect.Emit(4, hurtBoxTransform.position - Vector3.up, overrideSettings: ParticleEffectOverrides.StartSpeed1p5);
-            effect.Emit(2, hurtBoxTransform.position, overrideSettings: ParticleEffectOverrides.StartSpeed1);
+            effect.Emit(4, hurtBoxTransform.position - Vector3.up, overrides: ParticleEffectOverrides.StartSpeed1p5);
+            effect.Emit(2, hurtBoxTransform.position, overrides: ParticleEffectOverrides.StartSpeed1);
         }
     }
 

@@ -93,7 +93,7 @@ public class IonSpike : MonoBehaviour {
 		PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect").Emit(
 			3, 
 			orbSprite.transform.position,
-			overrideProperties: LightningAuraEffect.SmallAuraOverride
+			overrides: LightningAuraEffect.SmallAuraOverride
 		);
 	}
 
@@ -159,7 +159,7 @@ public class IonSpike : MonoBehaviour {
 					PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect").Emit(
 						4,
 						orbSprite.transform.position,
-						overrideProperties: LightningAuraEffect.SmallAuraOverride
+						overrides: LightningAuraEffect.SmallAuraOverride
 					);
 					break;
 			}

@@ -160,7 +160,7 @@ public class ItemStoreItem : StoreItem
 			priceMarker.SetText("x");
 			// A platinum purchase unlocks the relic for later runs and does not add it to the
 			// current inventory.
-			Item.IsUnlocked(itemID, forceUnlock: true);
+			Item.IsUnlocked(itemID, setUnlocked: true);
 			GameController.unlockNotifier.Notify(itemID, UnlockNotifier.NoticeType.Relic);
 			Player.newItems[LootManager.completeItemDict[itemID].category].Add(itemID);
 			if (!mimiSpawned)
@@ -255,7 +255,7 @@ public class ItemStoreItem : StoreItem
 		PoolManager.GetPoolItem<AnimEffect>("TeleportEffect").Play(vector);
 		Globals.ChaosInst<MimicNpc>(MimicNpc.Prefab, null, vector, null);
 		Attack attack = Globals.ChaosInst<Attack>(Attack.CirclePrefab, null, vector, null);
-		attack.SetAttackInfo("Player", Player.ShootFireball.staticID, 1, pierceEntities: false);
+		attack.SetAttackInfo("Player", Player.ShootFireball.staticID, 1, newIsUltimate: false);
 		attack.transform.localScale = Vector3.one * 4f;
 		Object.Destroy(attack.gameObject, 0.25f);
 	}

@@ -123,7 +123,7 @@ public class Lancer : Enemy
             // Subscribed per use and removed in OnExit, so the handler is never attached twice.
             parent.throwScript.onLandingEventHandlers += OnLanding;
 
-            this.castingCircle = CastingCirclePool.Spawn("Spin", parent.transform.position, autoSearchWithDelay: true, attachObj: parent.gameObject, radius: lanceAtkRadius, baseRadius: 0f, outlineColor: CastingCircle.enemyColor);
+            this.castingCircle = CastingCirclePool.Spawn("Spin", parent.transform.position, disableWithParentVal: true, parentObj: parent.gameObject, unitSizeX: lanceAtkRadius, unitSizeY: 0f, color: CastingCircle.enemyColor);
 
             this.chargeStopwatch.SetDelay(StdWindupTime * 1.25f, false, true);
 
@@ -158,7 +158,7 @@ public class Lancer : Enemy
                 // before the target.
                 parent.throwScript.ThrowToTargetVector(this.jumpLocation - targetVector * 0.25f);
 
-                PoolManager.GetPoolItem<DustEmitter>().EmitCircle(50, 0.25f, centerPosition: parent.transform.position);
+                PoolManager.GetPoolItem<DustEmitter>().EmitCircle(50, 0.25f, emitPosition: parent.transform.position);
                 SoundManager.PlayAudioWithDistance("StandardJump", parent.transform.position, maxDistFromListener: 24);
 
                 // Turns off the hurt box, floor contact and fall-prevent collider and marks the
@@ -214,7 +214,7 @@ public class Lancer : Enemy
             this.jumpLocation = this.parent.transform.position;
 
             PoolManager.GetPoolItem<ParticleEffect>("FloorCrater").Emit(1, jumpLocation);
-            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(100, 0.25f, centerPosition: jumpLocation);
+            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(100, 0.25f, emitPosition: jumpLocation);
             SoundManager.PlayAudioWithDistance("GroundSlam", this.jumpLocation, maxDistFromListener: 24);
         }
 

@@ -184,6 +184,6 @@ public class LightningMinion : BasicMinion
         // Set before Play so the pooled aura tracks the core rather than staying at the spawn
         // point.
         lightningEmitter.reqFollowTrans = true;
-        lightningEmitter.Play(8, coreTrans.position, LightningAuraEffect.SmallAuraOverride, followTrans: coreTrans, isLooping: true);
+        lightningEmitter.Play(8, coreTrans.position, LightningAuraEffect.SmallAuraOverride, followTransform: coreTrans, loop: true);
     }
 }

@@ -81,7 +81,7 @@ public class MagSphere : MonoBehaviour {
 	void Start() {
 		durationStopwatchID = ChaosStopwatch.Begin(duration);
 		CameraController.ShakeCamera(0.8f);
-		PoolManager.GetPoolItem<DustEmitter>().EmitCircle(120, 4, pos:transform.position, rot:new Vector3(-30,0,0));
+		PoolManager.GetPoolItem<DustEmitter>().EmitCircle(120, 4, emitPosition:transform.position, emitterRotation:new Vector3(-30,0,0));
 		
 		sparkTimer = new ChaosQuickStopwatch(1);
 	}

@@ -57,7 +57,7 @@ public class MeteorStrike : MonoBehaviour {
             // The circle size is the world radius of the hit area: for example, a scale of 2 with
             // a radius of 1.5 gives 3.
             castingCircle = CastingCirclePool.Spawn("Draw", transform.position, true, gameObject, true, false,
-                circleSizeMultiplier: (transform.localScale.x * (attackBox.collider as CircleCollider2D).radius), circleColor: castColor);
+                unitSizeX: (transform.localScale.x * (attackBox.collider as CircleCollider2D).radius), color: castColor);
         }
     }
 

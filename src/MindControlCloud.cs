@@ -29,7 +29,7 @@ public class MindControlCloud : MonoBehaviour {
     }
 
     public void OnActivateSkill() {
-        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(120, 2f, 5f, transformWrapper: transform.position, velocityWrapper: new Vector3(20f, 0, 0f));
+        PoolManager.GetPoolItem<DustEmitter>().EmitCircle(120, 2f, 5f, emitPosition: transform.position, emitterRotation: new Vector3(20f, 0, 0f));
 
         CameraController.ShakeCamera(.8f);
 

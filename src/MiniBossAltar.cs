@@ -135,11 +135,11 @@ public class MiniBossAltar : MonoBehaviour
                                transform.position + Vector3.up, RockDebrisEmitter.FloorExplosionOverride);
 
         DustEmitter dustEmitter = PoolManager.GetPoolItem<DustEmitter>();
-        dustEmitter.EmitDirBurst(8, 0f, 0f, 4f,position: transform.position);
-        dustEmitter.EmitDirBurst(4, 0f, 0f, 3f,position: transform.position - Vector3.right);
-        dustEmitter.EmitDirBurst(4, 0f, 0f, 3f,position: transform.position + Vector3.right);
+        dustEmitter.EmitDirBurst(8, 0f, 0f, 4f,emitPosition: transform.position);
+        dustEmitter.EmitDirBurst(4, 0f, 0f, 3f,emitPosition: transform.position - Vector3.right);
+        dustEmitter.EmitDirBurst(4, 0f, 0f, 3f,emitPosition: transform.position + Vector3.right);
         dustEmitter = PoolManager.GetPoolItem<DustEmitter>();
-        dustEmitter.EmitCircle(40, 0.01f, position: transform.position);
+        dustEmitter.EmitCircle(40, 0.01f, emitPosition: transform.position);
 
         PoolManager.GetPoolItem<ParticleEffect>("ChaosLightningBurst").Emit(2,
             transform.position + Vector3.up * 1.5f);
@@ -193,7 +193,7 @@ public class MiniBossAltar : MonoBehaviour
         teleArinsEmitEffect.Emit(10, transform.position + (Vector3.up * 2),
             ParticleEffectOverrides.StartColorBlackAlpha0p25);
         DustEmitter dustEmiter = PoolManager.GetPoolItem<DustEmitter>();
-        dustEmiter.EmitCircle(80, 0.5f, position: transform.position);
+        dustEmiter.EmitCircle(80, 0.5f, emitPosition: transform.position);
     }
 
 	private void OnLevelGenerated ()

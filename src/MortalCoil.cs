@@ -96,7 +96,7 @@ public class MortalCoil : MonoBehaviour {
 
             // The lightning trail ends one unit short of the end point, while the wire trail
             // reaches all the way to it.
-            PoolManager.GetPoolItem<SectionedTrailEmitter>("ChaosLightningTrail").Emit(lineStartPos, lineEndPos - ((lineEndPos - lineStartPos).normalized), snapEnd: true);
+            PoolManager.GetPoolItem<SectionedTrailEmitter>("ChaosLightningTrail").Emit(lineStartPos, lineEndPos - ((lineEndPos - lineStartPos).normalized), snapToFit: true);
             PoolManager.GetPoolItem<SectionedTrailEmitter>("ChaosWireTrail").Emit(lineStartPos, lineEndPos);
 
             delayStopwatch.IsRunning = true;

@@ -23,7 +23,7 @@ public class PiercingShock : MonoBehaviour {
         lifeStopwatch.IsRunning = true;
         auraEffect = PoolManager.GetPoolItem<ParticleEffect>("LightningAuraEffect");
         auraEffect.reqFollowTrans = true;
-        auraEffect.Play(25, null, ParticleEffectOverrides.WorldSpaceOverride, followTrans: transform);
+        auraEffect.Play(25, null, ParticleEffectOverrides.WorldSpaceOverride, followTransform: transform);
 
         SoundManager.PlayAudioWithDistance("BallLightningEnd", transform.position, overridePitch: Random.Range(1.15f, 1.25f));
     }

@@ -184,12 +184,12 @@ public partial class Player : Entity
                     // One ring direction per index; each projectile spawns ultSpawnRange (1.5)
                     // units out along its direction and flies along it.
                     ultSpawnVector = Globals.GetRotatedCircleVector(ultCount, i, inputVector);
-                    FireProjectile(CreateProjectile(ChaosEraser.Prefab, spawnPosition + (ultSpawnVector * ultSpawnRange), pooled: true), ultSpawnVector);
+                    FireProjectile(CreateProjectile(ChaosEraser.Prefab, spawnPosition + (ultSpawnVector * ultSpawnRange), setAtkInfo: true), ultSpawnVector);
                 }
             }
             else
             {
-                FireProjectile(CreateProjectile(ChaosEraser.Prefab, spawnPosition + (inputVector * spawnRange), pooled: true), inputVector);
+                FireProjectile(CreateProjectile(ChaosEraser.Prefab, spawnPosition + (inputVector * spawnRange), setAtkInfo: true), inputVector);
                 // Recoil: the player moves against the aim at moveSpeed 20.
                 parent.movement.moveVector = -inputVector;
                 parent.movement.MoveToMoveVector(moveSpeed);
@@ -471,9 +471,9 @@ public partial class Player : Entity
             currentWDEmitter = PoolManager.GetPoolItem<WaterDropEmitter>();
             // Three drops land 1.25 units ahead, plus two on each side one perpendicular unit off
             // the aim line, all rotated to face back toward the player.
-            currentWDEmitter.Emit(3, currentPosition + (inputVector * 1.25f), rotationVector: rotateVec);
-            currentWDEmitter.Emit(2, currentPosition + (inputVector * odPauseValue) + perpendVec, rotationVector: rotateVec);
-            currentWDEmitter.Emit(2, currentPosition + (inputVector * odPauseValue) - perpendVec, rotationVector: rotateVec);
+            currentWDEmitter.Emit(3, currentPosition + (inputVector * 1.25f), localEulerAngles: rotateVec);
+            currentWDEmitter.Emit(2, currentPosition + (inputVector * odPauseValue) + perpendVec, localEulerAngles: rotateVec);
+            currentWDEmitter.Emit(2, currentPosition + (inputVector * odPauseValue) - perpendVec, localEulerAngles: rotateVec);
         }
 
         void CreateCreepingTendril(Vector2 givenPosition)

@@ -396,7 +396,7 @@ public partial class Player : Entity {
             atk.SetAttackInfo(parent.skillCategory, staticID, atkLevel);
             atk.knockbackOverwriteVector = knockbackOverwriteVector;
             vineAnim.Play(animStr, -1, 0f);
-            PoolManager.GetPoolItem<LeafEmitter>("FallingLeafBurstEmitter").EmitSingle(8, parent.attackOriginTrans.position + inputVec * 3f, color: LeafEmitter.LeafColor.Green);
+            PoolManager.GetPoolItem<LeafEmitter>("FallingLeafBurstEmitter").EmitSingle(8, parent.attackOriginTrans.position + inputVec * 3f, leafColor: LeafEmitter.LeafColor.Green);
             whipObj.transform.position = parent.attackOriginTrans.position + inputVec / 2;
 
             if (atkLevel == 1)
@@ -712,7 +712,7 @@ public partial class Player : Entity {
             var currentPosition = parent.attackOriginTrans.position;
             var radius = isUltimate ? 4f : 3f;
 
-            LightningBurst.CreateBurst(currentPosition, radius: radius);
+            LightningBurst.CreateBurst(currentPosition, givenScale: radius);
         }
 
         void SummonAllSplinters() {

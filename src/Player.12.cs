@@ -289,7 +289,7 @@ public partial class Player : Entity
 
         private WaterBlast CreateWaterBlast(Vector2 givenPosition, Vector2 givenVector)
         {
-            currentWB = ChaosInst(WaterBlast.Prefab, givenPosition, Globals.GetRotationQuaternion(givenVector));
+            currentWB = ChaosInst<WaterBlast>(WaterBlast.Prefab, givenPosition, Globals.GetRotationQuaternion(givenVector));
             currentWB.attack.SetAttackInfo(parent.skillCategory, skillID, 1);
             currentWB.attack.knockbackOverwriteVector = givenVector;
             currentWB.blastSkillLevel = 2;
@@ -525,7 +525,7 @@ public partial class Player : Entity
 
         private void ThrowVortexBomb(Vector2 givenLocation)
         {
-            currentAV = ChaosInst(AquaVortexBomb.Prefab, parent.transform.position);
+            currentAV = ChaosInst<AquaVortexBomb>(AquaVortexBomb.Prefab, parent.transform.position);
             currentAV.SetSkillData(parent.skillCategory, skillID, 1);
             currentAV.baseFlightTime = 0.3f;
             currentAV.throwHeight = 2f;
@@ -534,7 +534,7 @@ public partial class Player : Entity
 
         private void ThrowWaterBomb(Vector2 givenLocation)
         {
-            currentWB = ChaosInst(WaterBomb.Prefab, parent.transform.position);
+            currentWB = ChaosInst<WaterBomb>(WaterBomb.Prefab, parent.transform.position);
             currentWB.attack.SetAttackInfo(parent.skillCategory, skillID, 3);
             currentWB.initiateOnStart = true;
             currentWB.baseFlightTime = 0.625f;
@@ -547,7 +547,7 @@ public partial class Player : Entity
 
         private void DropWaterBomb()
         {
-            currentWB = ChaosInst(WaterBomb.Prefab, parent.transform.position);
+            currentWB = ChaosInst<WaterBomb>(WaterBomb.Prefab, parent.transform.position);
             currentWB.attack.SetAttackInfo(parent.skillCategory, skillID, 2);
             currentWB.initiateOnStart = true;
             // A flight time of 0 sets the bomb off at the player's position.

@@ -21,15 +21,15 @@ public partial class Player : Entity
 
 			vortexEffect1 = GetPoolItem<ParticleEffect>("AirVortex");
 			vortexEffect1.reqFollowTrans = true;
-			vortexEffect1.Play(6f, parent.attackOriginTrans.position, VortexOverride, followTrans: parent.attackOriginTrans);
+			vortexEffect1.Play(6f, parent.attackOriginTrans.position, VortexOverride, followTransform: parent.attackOriginTrans);
 
 			vortexEffect2 = GetPoolItem<ParticleEffect>("AirVortex");
 			vortexEffect2.reqFollowTrans = true;
-			vortexEffect2.Play(20f, parent.attackOriginTrans.position, VortexOverrideBGWorld, followTrans: parent.attackOriginTrans);
+			vortexEffect2.Play(20f, parent.attackOriginTrans.position, VortexOverrideBGWorld, followTransform: parent.attackOriginTrans);
 
 			twirlEffect1 = GetPoolItem<ParticleEffect>("WindTwirlEffect");
 			twirlEffect1.reqFollowTrans = true;
-			twirlEffect1.Play(2f, parent.attackOriginTrans.position, ParticleEffectOverrides.StartLifeTime0p25, followTrans: parent.attackOriginTrans, startPositionOffset: new Vector3(0f, 0f, -25f));
+			twirlEffect1.Play(2f, parent.attackOriginTrans.position, ParticleEffectOverrides.StartLifeTime0p25, followTransform: parent.attackOriginTrans, localEulerAngles: new Vector3(0f, 0f, -25f));
 		}
 	}
 
@@ -444,11 +444,11 @@ public partial class Player : Entity
                     Vector3 finalDir = (feetPos - (Vector3)parentThrow.targetPosition).normalized;
 
                     GetPoolItem<SectionedTrailEmitter>("WindTrail").Emit(feetPos, (Vector2)parentThrow.targetPosition + Vector2.up,
-                        reqDirection: false, reqColorMid: false, canPersist: true, startOffset: 0.1f, useLifetime: true);
+                        emitEveryOther: false, useEndEmitter: false, snapToFit: true, startLifetime: 0.1f);
                     GetPoolItem<SectionedTrailEmitter>("WindTrail").Emit(feetPos, (Vector2)parentThrow.targetPosition + Vector2.up,
-                        reqDirection: false, reqColorMid: false, canPersist: true, startOffset: 0.2f, useLifetime: true);
+                        emitEveryOther: false, useEndEmitter: false, snapToFit: true, startLifetime: 0.2f);
 
-                    DashAirBurstPool.Burst(feetPos, finalDir, emitEffect: false);
+                    DashAirBurstPool.Burst(feetPos, finalDir, offset: false);
 
                 }
 
@@ -691,7 +691,7 @@ public partial class Player : Entity
 
 			GetPoolItem<WaterDropEmitter>().Emit(2, explosionSpawnPosition, WaterDropEmitter.MedWaterExplosionOverride);
 
-			GetPoolItem<ParticleEffect>("WaterHitSmallEffect").Emit(1, explosionSpawnPosition, rotation: Globals.GetRotationVector(inputVector));
+			GetPoolItem<ParticleEffect>("WaterHitSmallEffect").Emit(1, explosionSpawnPosition, localEulerAngles: Globals.GetRotationVector(inputVector));
 		}
 	}
 

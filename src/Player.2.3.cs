@@ -57,7 +57,7 @@ public partial class Player : Entity
             SpawnChessPieces();
 
             var dustPUObj = PoolManager.GetPoolItem<DustEmitter>();
-            dustPUObj.EmitCircle(100, 0.25f, position: parent.transform.position);
+            dustPUObj.EmitCircle(100, 0.25f, emitPosition: parent.transform.position);
         }
 
         public void SpawnChessPieces()

@@ -76,7 +76,7 @@ public partial class Player : Entity
 
             // Spawns one aim vector ahead of the attack origin. followupAtkLevel is set before
             // FireProjectile, so the empowered value is in place when it fires.
-            currentCB = (CurrentBurst)CreateProjectile(CurrentBurst.Prefab, (Vector2)parent.attackOriginTrans.position + inputVector, pooled: true);
+            currentCB = (CurrentBurst)CreateProjectile(CurrentBurst.Prefab, (Vector2)parent.attackOriginTrans.position + inputVector, setAtkInfo: true);
 
             if (IsEmpowered)
                 currentCB.followupAtkLevel = 3;

@@ -206,7 +206,7 @@
         if (!allowSelfTransition && fsm.currentStateName == skillID) {
           return false;
         }
-        fsm.ChangeState(skillID, forcedTransition: true);
+        fsm.ChangeState(skillID, allowSelfTransition: true);
         return true;
       }
 
@@ -575,7 +575,7 @@
         if (dashSkill != null && !moveSpeedApplied && ChaosStopwatch.Check(speedupStopwatchID)) {
           moveSpeedApplied = true;
           parent.movement.moveSpeedStat.AddMod(moveSpeedMod);
-          DashAirBurstPool.Burst(parent.attackOriginTrans.position, parent.GetInputVector(false, false, false), withRipple: true);
+          DashAirBurstPool.Burst(parent.attackOriginTrans.position, parent.GetInputVector(false, false, false), offset: true);
           SoundManager.PlayAudioWithDistance("RunSpeed", parent.transform.position, maxDistFromListener:24f);
         }
         HandleAnimSpeed();
@@ -668,7 +668,7 @@
         slideMoveSpeedMod.modValue = Mathf.Lerp(slideSpeed * .5f, slideSpeed, slideStopwatch.TimePercentage);
         parent.movement.moveSpeedStat.AddMod(slideMoveSpeedMod);
         parent.movement.MoveToMoveVector(0);
-        parent.dustEmitter.EmitDirBurst(1, -dustAngle, 10f, odPauseValue: odPauseValue);
+        parent.dustEmitter.EmitDirBurst(1, -dustAngle, 10f, startSize: odPauseValue);
       }
 
       public override void OnExit() {

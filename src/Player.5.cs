@@ -233,7 +233,7 @@ public partial class Player : Entity
       spawnPosition = parent.attackOriginTrans.position;
 
       FireExplosion.SpawnExplosion(spawnPosition);
-      PoolManager.GetPoolItem<FireBurst>().EmitSingle(minParticleOverride: 5, spawnPosition: spawnPosition, upOverride: Globals.GetRotationVector(-inputVector));
+      PoolManager.GetPoolItem<FireBurst>().EmitSingle(particleCount: 5, position: spawnPosition, localEulerAngles: Globals.GetRotationVector(-inputVector));
 
       // Camera, audio, and other effects
       CameraController.ShakeCamera(0.125f);
@@ -656,7 +656,7 @@ public partial class Player : Entity
       {
         (currentAttackObject as IceDagger).playBreakAnim = false;
 
-        currentProjectile = this.ChaosInst<Projectile>(IceDaggerProjectile.Prefab, rotationOverride: Globals.GetRotationQuaternion(inputVector));
+        currentProjectile = this.ChaosInst<Projectile>(IceDaggerProjectile.Prefab, givenQuaternion: Globals.GetRotationQuaternion(inputVector));
         currentProjectile.parentObject = parent.gameObject;
         currentProjectile.parentEntity = parent;
         currentProjectile.moveVector = inputVector;
@@ -721,7 +721,7 @@ public partial class Player : Entity
     // Additional Methods
     private void CreateIceDecoy(Vector2 givenLocation, float givenDuration)
     {
-      currentID = this.ChaosInst<IceDecoy>(IceDecoy.Prefab, spawnPosition: givenLocation);
+      currentID = this.ChaosInst<IceDecoy>(IceDecoy.Prefab, givenPosition: givenLocation);
       currentID.gameObject.name = skillID + parent.skillCategory;
       currentID.parentGroup = GameController.allies;
       currentID.attack.SetAttackInfo(parent.skillCategory, skillID);

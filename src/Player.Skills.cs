@@ -107,10 +107,10 @@ public partial class Player : Entity
             // Two dust bursts are mirrored 0.25 units to either side of a point 0.5 units ahead
             // along the input.
             Vector3 offsetPosition = (Vector3)Globals.GetPerpendicular(inputVector) * 0.25f;
-            PoolManager.GetPoolItem<DustEmitter>().EmitDirBurst(countRange: 4, sourceRotation: Globals.GetRotationVector(-inputVector).z, colRange: 4,
-                spawnPosition: parent.transform.position + ((Vector3)inputVector * 0.5f) + offsetPosition);
-            PoolManager.GetPoolItem<DustEmitter>().EmitDirBurst(countRange: 4, sourceRotation: Globals.GetRotationVector(-inputVector).z, colRange: 4,
-                spawnPosition: parent.transform.position + ((Vector3)inputVector * 0.5f) - offsetPosition);
+            PoolManager.GetPoolItem<DustEmitter>().EmitDirBurst(particleCount: 4, targetAngle: Globals.GetRotationVector(-inputVector).z, startSpeed: 4,
+                emitPosition: parent.transform.position + ((Vector3)inputVector * 0.5f) + offsetPosition);
+            PoolManager.GetPoolItem<DustEmitter>().EmitDirBurst(particleCount: 4, targetAngle: Globals.GetRotationVector(-inputVector).z, startSpeed: 4,
+                emitPosition: parent.transform.position + ((Vector3)inputVector * 0.5f) - offsetPosition);
 
             // The camera shakes only on comboCounter 1, not on every hit.
             if (comboCounter == 1) CameraController.ShakeCamera(0.40f);
@@ -382,10 +382,10 @@ public partial class Player : Entity
             currentTB.attackBox.knockbackOverwriteVector = -Entity.GetFacingDirectionVector(parent.facingDirection);
 
             SoundManager.PlayAudioWithDistance("SummonRock", givenSpawnLoc);
-            PoolManager.GetPoolItem<FloorCrackEffect>().Crack(givenSpawnLoc, 0f, odPauseValue, size: 0.5f);
+            PoolManager.GetPoolItem<FloorCrackEffect>().Crack(givenSpawnLoc, 0f, odPauseValue, fadeDuration: 0.5f);
             PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(10, givenSpawnLoc);
             CameraController.ShakeCamera(1);
-            parent.dustEmitter.EmitCircle(40, 0.125f, spawnPosition: givenSpawnLoc);
+            parent.dustEmitter.EmitCircle(40, 0.125f, emitPosition: givenSpawnLoc);
         }
 
         public void ThrowBoulder()

@@ -88,7 +88,7 @@ public partial class Player
             parent.StartCoroutine(EarthEnhanceOn());
             PoolManager.GetPoolItem<RockDebrisEmitter>().Emit(9, parent.transform.position, RockMedDebrisEmitter.FloorExplosionOverrideR2);
             PoolManager.GetPoolItem<RockDebrisEmitter>().Emit(5, parent.hurtBoxTransform.position, RockMedDebrisEmitter.CircleExplosionOverride);
-            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(100, 0.5f, spawnPositon: parent.transform.position);
+            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(100, 0.5f, emitPosition: parent.transform.position);
             SoundManager.PlayAudioWithDistance("ImpactEarthAlt", parent.hurtBoxTransform.position);
             CameraController.ShakeCamera(0.5f, false);
         }

@@ -134,7 +134,7 @@ public partial class Player : Entity {
 
             // Player begins jumping higher. Spawn a puff of dust at their foot.
             PoolManager.GetPoolItem<DustEmitter>().
-                EmitCircle(50, 0.25f, location: startPosition + Vector2.up * 0.5f);
+                EmitCircle(50, 0.25f, emitPosition: startPosition + Vector2.up * 0.5f);
 
             // Flags
             hasLanded = false;
@@ -522,7 +522,7 @@ public partial class Player : Entity {
             effectEmitter = PoolManager.GetPoolItem<ParticleEffect>("FlameCircleBurstEmitter");
             effectEmitter.reqFollowTrans = true;
             effectEmitter.Play(overdriveMaxValue, parent.attackOriginTrans.position,
-                pSysOverride, followTrans: parent.attackOriginTrans, loop: true);
+                pSysOverride, followTransform: parent.attackOriginTrans, loop: true);
         }
 
         // Forceful execution; cancellation options are OR in TransitionStates / Transition to self
@@ -631,7 +631,7 @@ public partial class Player : Entity {
             base.ExecuteSkill();
 
             // Create the object at our position
-            currentFB = this.ChaosInst<FireBlast>(FireBlast.Prefab, rotation:
+            currentFB = this.ChaosInst<FireBlast>(FireBlast.Prefab, givenQuaternion:
                 Globals.GetRotationQuaternion(inputVector));
 
             currentFB.attack.SetAttackInfo(parent.skillCategory, skillID, currentLevel, isUltimate);

@@ -48,7 +48,7 @@ public partial class Player : Entity
             allowSelfTransition = false;
             SetRepeatLock(true);
             // The aim is locked on entry and never zero, so every pellet has a direction.
-            attackVector = GetInputVector(ignoreEight: true, ignoreZero: true);
+            attackVector = GetInputVector(useAimVector: true, ignoreZero: true);
             parent.anim.PlayDirectional(parent.NextHandAnimStr, -1, animStartTime);
             firstFrame = true;
             shotGunFired = false;

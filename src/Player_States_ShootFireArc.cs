@@ -78,7 +78,7 @@ public partial class Player : Entity
             // Knockback pushes along the aim, not along the arc's curve.
             currentFA.attackBox.knockbackOverwriteVector = inputVector;
 
-            PoolManager.GetPoolItem<FireBurst>().EmitSingle(3, parent.attackOriginTrans.position, rotationVector: Globals.GetRotationVector(inputVector));
+            PoolManager.GetPoolItem<FireBurst>().EmitSingle(3, parent.attackOriginTrans.position, localEulerAngles: Globals.GetRotationVector(inputVector));
         }
     }
 }

@@ -139,7 +139,7 @@ public partial class Player : Entity
             currentFB.wallCollider.enabled = true;
             currentFB.autoEmitSmoke = true;
 
-            PoolManager.GetPoolItem<FireBurst>().EmitSingle(3, parent.attackOriginTrans.position, rotationVector: Globals.GetRotationVector(inputVector));
+            PoolManager.GetPoolItem<FireBurst>().EmitSingle(3, parent.attackOriginTrans.position, localEulerAngles: Globals.GetRotationVector(inputVector));
         }
     }
 }

@@ -26,15 +26,6 @@ public class SmallFireballExplosion : ParticleEffect
     }
 
     /// <summary>
-    /// Without an element argument the Neutral blast is used.
-    /// </summary>
-    public void EmitSingle(int? particleCount = null, Vector3? position = null, ParticleSystemOverride overrides = null,
-    Vector3? localEulerAngles = null, float delayTime = 0f, float? sortYOffset = null)
-    {
-        EmitSingle(particleCount, position, overrides, localEulerAngles, delayTime, sortYOffset, ElementType.Neutral);
-    }
-
-    /// <summary>
     /// Swaps the active emitter; elements with no entry fall back to the Neutral blast.
     /// </summary>
     public void InitElementType(ElementType element)

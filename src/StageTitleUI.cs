@@ -182,31 +182,31 @@ public class StageTitleUI : MonoBehaviour {
         // The central burst follows the camera transform, while the two side bursts stay where
         // they were emitted, 2.5 units to either side.
         confetti.reqFollowTrans = true;
-        confetti.Emit(reqAmt: 24,
-                      reqEmitPos: GameController.cameraController.cameraWorldTrans.position,
-                      useOverride: ParticleEffectOverrides.LocalSpaceOverride,
-                      emissionArea: null,
-                      minEmitDelay: 0.1f,
-                      reqAngle: null,
-                      positionReferenceTrans: GameController.cameraController.cameraWorldTrans);
+        confetti.Emit(particleCount: 24,
+                      position: GameController.cameraController.cameraWorldTrans.position,
+                      overrides: ParticleEffectOverrides.LocalSpaceOverride,
+                      sortYOffset: null,
+                      delayTime: 0.1f,
+                      localEulerAngles: null,
+                      followTransform: GameController.cameraController.cameraWorldTrans);
         
         confetti = PoolManager.GetPoolItem<ConfettiEffect>();
-        confetti.Emit(reqAmt: 8,
-                      reqEmitPos: GameController.cameraController.cameraWorldTrans.position - (Vector3.right * 2.5f),
-                      useOverride: ParticleEffectOverrides.LocalSpaceOverride,
-                      emissionArea: null,
-                      minEmitDelay: 0.1f,
-                      reqAngle: null,
-                      positionReferenceTrans: null);
+        confetti.Emit(particleCount: 8,
+                      position: GameController.cameraController.cameraWorldTrans.position - (Vector3.right * 2.5f),
+                      overrides: ParticleEffectOverrides.LocalSpaceOverride,
+                      sortYOffset: null,
+                      delayTime: 0.1f,
+                      localEulerAngles: null,
+                      followTransform: null);
         
         confetti = PoolManager.GetPoolItem<ConfettiEffect>();
-        confetti.Emit(reqAmt: 8,
-                      reqEmitPos: GameController.cameraController.cameraWorldTrans.position + (Vector3.right * 2.5f),
-                      useOverride: ParticleEffectOverrides.LocalSpaceOverride,
-                      emissionArea: null,
-                      minEmitDelay: 0.1f,
-                      reqAngle: null,
-                      positionReferenceTrans: null);
+        confetti.Emit(particleCount: 8,
+                      position: GameController.cameraController.cameraWorldTrans.position + (Vector3.right * 2.5f),
+                      overrides: ParticleEffectOverrides.LocalSpaceOverride,
+                      sortYOffset: null,
+                      delayTime: 0.1f,
+                      localEulerAngles: null,
+                      followTransform: null);
     }
 
     public void AnnounceCombo(int comboCount = 99) {

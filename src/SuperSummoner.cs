@@ -133,7 +133,7 @@ public class SuperSummoner : MiniBoss {
                     rotVec = Globals.GetRotationVector(-targetVector);
                     rotAngle = rotVec.z;
                     Vector3? emitPos = parent.transform.position;
-                    dust.EmitDirBurst(burstLargeCount, rotAngle, emitPos: emitPos);
+                    dust.EmitDirBurst(burstLargeCount, rotAngle, emitPosition: emitPos);
                 }
                 else if (castAnimPlayed && parent.anim.AnimPlayed(0.4f))
                 {
@@ -395,7 +395,7 @@ public class SuperSummoner : MiniBoss {
         public override void SummonEnemy(Vector2 givenPosition)
         {
             currentOC = (OrbChargeFamiliar)Spawn(EName.OrbChargeFamiliar,
-                                    givenPosition, parent.transform.parent, minion:true, active: true, showWarning: false);
+                                    givenPosition, parent.transform.parent, overrideCountDeath:true, alerted: true, spawnCard: false);
             // The death handler runs RemoveMinion, which also drives the boss into Hurt when the
             // last minion dies.
             currentOC.health.deathEventHandlers += RemoveMinion;
@@ -477,7 +477,7 @@ public class SuperSummoner : MiniBoss {
                 rotVec = Globals.GetRotationVector(-targetVector);
                 rotAngle = rotVec.z;
                 Vector3? emitPos = parent.transform.position;
-                dust.EmitDirBurst(burstLargeCount, rotAngle, emitPos: emitPos);
+                dust.EmitDirBurst(burstLargeCount, rotAngle, emitPosition: emitPos);
                 CameraController.ShakeCamera();
                 fireEffectPlayed = true;
             }

@@ -72,7 +72,7 @@ public class Tornado : MonoBehaviour {
 				// effects play only once.
 				this.hitCompleted = true;
 
-				PoolManager.GetPoolItem<DustEmitter>().EmitCircle(150, 1.5f, position: this.transform.position);
+				PoolManager.GetPoolItem<DustEmitter>().EmitCircle(150, 1.5f, emitPosition: this.transform.position);
 				SoundManager.PlayAudioWithDistance("TornadoEnd", this.transform.position);
 				break;
 		}

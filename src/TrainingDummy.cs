@@ -53,7 +53,7 @@ public class TrainingDummy : Enemy
     {
         if (spawnPortal)
         {
-            Player.SpawnAllyPortal(transform.position, shakeCameraEffect: shakeCameraOnReset);
+            Player.SpawnAllyPortal(transform.position, shakeCamera: shakeCameraOnReset);
         }
         health.healthStat.CurrentValue = startingHealthValue;
         transform.position = myOrigin;
@@ -61,7 +61,7 @@ public class TrainingDummy : Enemy
         hasReset = true;
         if (spawnPortal)
         {
-            Player.SpawnAllyPortal(transform.position, shakeCameraEffect: shakeCameraOnReset);
+            Player.SpawnAllyPortal(transform.position, shakeCamera: shakeCameraOnReset);
         }
     }
 

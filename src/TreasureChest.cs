@@ -96,6 +96,6 @@ public class TreasureChest : Destructible
 
     public void PlaySpawnEffect()
     {
-        PoolManager.GetPoolItem<ParticleEffect>("SparkleAura").Emit(particleCount: 10, position: spriteRenderer.transform.position - Vector3.up * 0.5f, overrideProperties: ParticleEffectOverrides.Radius1p5);
+        PoolManager.GetPoolItem<ParticleEffect>("SparkleAura").Emit(particleCount: 10, position: spriteRenderer.transform.position - Vector3.up * 0.5f, overrides: ParticleEffectOverrides.Radius1p5);
     }
 }

@@ -50,6 +50,6 @@ public class TremorWave : Wave {
 		DustEmitter ptEmitter = PoolManager.GetPoolItem<DustEmitter>();
 		Vector3 euler = Globals.GetRotationVector(this.moveVector);
 		// A dust burst is thrown in the wave's travel direction at the segment just activated.
-		ptEmitter.EmitDirBurst(10, euler.z, 0.75f, positionV3: this.wavePoolTrans[this.waveCount].position);
+		ptEmitter.EmitDirBurst(10, euler.z, 0.75f, emitPosition: this.wavePoolTrans[this.waveCount].position);
 	}
 }

@@ -41,7 +41,7 @@ public class TumbleFist : MonoBehaviour {
 
 		this.windBallEffect = PoolManager.GetPoolItem<ParticleEffect>("WindBallEffect");
 		this.windBallEffect.Emit(3, this.transform.position);
-		this.windBallEffect.Play(60f, this.transform.position, attachTo: this.transform);
+		this.windBallEffect.Play(60f, this.transform.position, followTransform: this.transform);
 	}
 
 	private void FixedUpdate() {
@@ -62,7 +62,7 @@ public class TumbleFist : MonoBehaviour {
 				// Dust is emitted only on ticks where the remaining interval count is a multiple
 				// of 4, which keeps particle spam down.
 				if (ChaosStopwatch.GetRemainingIntervals(this.hitStopwatchID) % 4 == 0) {
-					PoolManager.GetPoolItem<DustEmitter>().EmitCircle(20, 0.25f, position: this.currentPosition + runOffsetVector);
+					PoolManager.GetPoolItem<DustEmitter>().EmitCircle(20, 0.25f, emitPosition: this.currentPosition + runOffsetVector);
 				}
 				break;
 			case StopwatchState.Done:
@@ -75,10 +75,10 @@ public class TumbleFist : MonoBehaviour {
 					this.windBallEffect.Stop();
 				}
 				PoolManager.GetPoolItem<ParticleEffect>("WindBurstEffect").Emit(5, this.currentPosition);
-				PoolManager.GetPoolItem<ParticleEffect>("WindTwirlEffect").Emit(1, this.currentPosition, eulerV3: new Vector3(0f, 0f, 33f));
-				PoolManager.GetPoolItem<ParticleEffect>("WindTwirlEffect").Emit(1, this.currentPosition, eulerV3: new Vector3(0f, 0f, -33f));
+				PoolManager.GetPoolItem<ParticleEffect>("WindTwirlEffect").Emit(1, this.currentPosition, localEulerAngles: new Vector3(0f, 0f, 33f));
+				PoolManager.GetPoolItem<ParticleEffect>("WindTwirlEffect").Emit(1, this.currentPosition, localEulerAngles: new Vector3(0f, 0f, -33f));
 
-				PoolManager.GetPoolItem<DustEmitter>().EmitCircle(80, 0.25f, position: this.currentPosition + runOffsetVector);
+				PoolManager.GetPoolItem<DustEmitter>().EmitCircle(80, 0.25f, emitPosition: this.currentPosition + runOffsetVector);
 
 				Destroy(this.gameObject, 0.5f);
 				break;

@@ -188,7 +188,7 @@ public class Turret : Entity
         }
         // Collects candidates within attackRange, leaving out the parent player's summons.
         targetsInRange = Entity.GetAllTargetsInRange(targetList, transform.position, curTurretProp.attackRange,
-            false, skipList: friendList, njs: false, mask: 0);
+            false, excludeList: friendList, requireLOS: false, LOSLayerMask: 0);
 
         //Find the closest target with a line of sight, omit target if otherwise
         closestTargetInfo = null;
@@ -197,7 +197,7 @@ public class Turret : Entity
         while (targetsInRange.Count > 0)
         {
             closestTargetInfo = Entity.GetClosestTarget(targetsInRange, transform.position, curTurretProp.attackRange
-                , false, friendList, njs: false);
+                , false, friendList, requireLOS: false);
             if (closestTargetInfo != null && Entity.HasLineOfSight(transform.position, closestTargetInfo.position, curTurretProp.attackRange, lineOfSightLayerMask))
             {
                 break;

@@ -153,7 +153,7 @@ public partial class Player
             // While the chain runs only a dash cancel is allowed; FixedUpdate drives the hits.
             if (!comboFinished)
             {
-                CancelToDash(setInput: false);
+                CancelToDash(enableButtonHeld: false);
                 return;
             }
             else if (!finalAttackFinished)

@@ -12,7 +12,7 @@ public partial class Player
         public UseChaosBall(FSM parentFSM, Player parentEntity) : base(staticID, parentFSM, parentEntity)
         {
             SetAnimTimes(0.2f, 0.2f, 0.3f, 0.5f, odPauseValue, 1f);
-            InitChargeSkillSettings(2, 0.25f, parentSkillData: skillData, parentData: this);
+            InitChargeSkillSettings(2, 0.25f, statData: skillData, skillState: this);
 
             // The skill may re-enter itself and repeat.
             allowSelfTransition = true;

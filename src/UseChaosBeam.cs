@@ -47,7 +47,7 @@ public partial class Player
 
             SetAnimTimes(0.15f, 0.2f, 0.3f, 0.7f, 0.8f, 1f);
 
-            InitChargeSkillSettings(2, 0f, parentSkillData: skillData, parentData: this);
+            InitChargeSkillSettings(2, 0f, statData: skillData, skillState: this);
         }
 
         /// <summary>

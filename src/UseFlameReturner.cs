@@ -87,7 +87,7 @@ public partial class Player : Entity {
     }
 
     void CreateFlameReturner(int givenCount, Vector2 givenPosition, bool givenArc) {
-      currentFR = (FlameReturner)CreateProjectile(FlameReturner.Prefab, givenPosition, isFollowEnemy: true);
+      currentFR = (FlameReturner)CreateProjectile(FlameReturner.Prefab, givenPosition, setAtkInfo: true);
       currentFR.parentTrans = parent.attackOriginTrans;
       currentFR.isEmpowered = IsEmpowered;
       
@@ -101,7 +101,7 @@ public partial class Player : Entity {
       currentFR.positiveArc = givenArc;
 
       FireProjectile(currentFR, inputVector);
-      PoolManager.GetPoolItem<FireBurst>().EmitSingle(3, givenPosition, rotVector: Globals.GetRotationVector(inputVector));
+      PoolManager.GetPoolItem<FireBurst>().EmitSingle(3, givenPosition, localEulerAngles: Globals.GetRotationVector(inputVector));
     }
 
   }

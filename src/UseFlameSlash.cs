@@ -42,7 +42,7 @@ public partial class Player : Entity {
 
     void CreateFlameSlash(Vector2 givenPosition, bool flipX = false) {
       CameraController.ShakeCamera(0.4f);
-      currentFS = (FlameSlash) CreateProjectile(FlameSlash.Prefab, givenPosition, Globals.GetRotationQuaternion(inputVector), isFollowEnemy: true);
+      currentFS = (FlameSlash) CreateProjectile(FlameSlash.Prefab, givenPosition, Globals.GetRotationQuaternion(inputVector), setAtkInfo: true);
       if (IsEmpowered) {
         // Empowered slashes fly 25% longer.
         currentFS.flyTime *= 1.25f;

@@ -124,7 +124,7 @@ public partial class Player : Entity {
     }
 
     FlameSwirl CreateFlameSwirl(Vector2 givenVector) {
-      currentFS = ChaosInst<FlameSwirl>(FlameSwirl.Prefab, parent.attackOriginTrans.position, rotation: Globals.GetRotationQuaternion(givenVector));
+      currentFS = ChaosInst<FlameSwirl>(FlameSwirl.Prefab, parent.attackOriginTrans.position, givenQuaternion: Globals.GetRotationQuaternion(givenVector));
       currentFS.isEmpowered = IsEmpowered;
       currentFS.followTrans = parent.attackOriginTrans;
       currentFS.attack.SetAttackInfo(parent.skillCategory, skillID, calcSkillLevel, isUltimate);

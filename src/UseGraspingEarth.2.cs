@@ -36,7 +36,7 @@ public partial class Player
             // effects 
             PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(10, overrides: RockMedDebrisEmitter.FloorExplosionOverride, position: currentPosition);
             PoolManager.GetPoolItem<FloorCrackEffect>().Crack(currentPosition);
-            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(50, 1f, 6f, position: currentPosition);
+            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(50, 1f, 6f, emitPosition: currentPosition);
             SoundManager.PlayAudioWithDistance(gslamAnimStr, currentPosition, overridePitch: SoundManager.StandardPitchRange);
             CameraController.ShakeCamera(1f);
 

@@ -286,7 +286,7 @@ public partial class Player
         /// </summary>
         private void CreateDashAttack()
         {
-            currentAttack = this.ChaosInst<Attack>(Attack.CirclePrefab, parent: parent.attackOriginTrans);
+            currentAttack = this.ChaosInst<Attack>(Attack.CirclePrefab, parentTransform: parent.attackOriginTrans);
             // Starts at level 3; FinalHitEnemy raises it to 4 for the landing hit.
             currentAttack.SetAttackInfo(parent.skillCategory, skillID, 3);
             currentAttack.entityCollisionEventHandlers += SetHitTarget;

@@ -109,7 +109,7 @@ public partial class Player
                 currentIC.resetDelay = 2f;
             }
 
-            currentIC.attack.SetAttackInfo(parent.skillCategory, skillID, isUltimate: isUltimate);
+            currentIC.attack.SetAttackInfo(parent.skillCategory, skillID, newIsUltimate: isUltimate);
             return currentIC;
         }
 

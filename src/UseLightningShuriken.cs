@@ -64,13 +64,13 @@ public partial class Player
             ParticleEffect auraEffect = PoolManager.GetPoolItem<ParticleEffect>("LightningAuraEffect");
             // The aura follows the shuriken for 7 seconds, while the trail below is given 12.
             auraEffect.reqFollowTrans = true;
-            auraEffect.Play(duration: 7, followTransform: currentProj.transform,
-                    inherentOverrides: LightningAuraEffect.SmallAuraOverride);
+            auraEffect.Play(playTime: 7, followTransform: currentProj.transform,
+                    overrides: LightningAuraEffect.SmallAuraOverride);
 
             ParticleEffect trailEffect = PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningSectionedTrail");
             trailEffect.followTransform = currentProj.transform;
             trailEffect.reqFollowTrans = true;
-            trailEffect.Play(duration: 12, inherentOverrides: new ParticleSystemOverride()
+            trailEffect.Play(playTime: 12, overrides: new ParticleSystemOverride()
                 {
                     startRotation = Globals.GetRotationVector(inputVector).z + -90,
                     startLifetime = 0.12f,

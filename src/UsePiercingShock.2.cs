@@ -32,11 +32,11 @@ public partial class Player : Entity {
             LightningBurst.CreateBurst(atkPosition, parent.gameObject, "ParticleEffects");
             PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect").Emit(10, atkPosition, LightningAuraEffect.SmallMedAuraOverride);
 
-            PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningSectionedTrail").Emit(atkPosition, mainLS.targetLocation, transitionFrames:0);
+            PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningSectionedTrail").Emit(atkPosition, mainLS.targetLocation, delayTime:0);
 
             lightningStartEffect = PoolManager.GetPoolItem<ParticleEffect>("LightningStart");
-            lightningStartEffect.Play(speed:8f, position:atkPosition + (inputVector * odPauseValue), 
-            dir:Globals.GetRotationVector(inputVector));
+            lightningStartEffect.Play(emissionRate:8f, position:atkPosition + (inputVector * odPauseValue), 
+            localEulerAngles:Globals.GetRotationVector(inputVector));
 
             // Extra streams only appear for two or more targets. Their hit count is the smaller of
             // streamHitCount and targetHitCount.

@@ -34,7 +34,7 @@ public partial class Player : Entity {
             // The tuning below is assigned between creation and FireProjectile.
             currentSL = (ShockLine)CreateProjectile(ShockLine.Prefab,
                                                     givenPosition:parent.attackOriginTrans.position,
-                                                    givenRotation:Globals.GetRotationQuaternion(inputVector));
+                                                    givenQuaternion:Globals.GetRotationQuaternion(inputVector));
             if (IsEmpowered) {
                 currentSL.moveSpeed = empoweredSpeed;
                 currentSL.expandTime = empoweredExpTime;
@@ -47,7 +47,7 @@ public partial class Player : Entity {
                 currentSL.endWidth = baseWidth;
                 currentSL.flyTime = baseDuration;
             }
-            FireProjectile(currentSL, inputVector, meteor:true);
+            FireProjectile(currentSL, inputVector, setKnockbackVector:true);
             CameraController.ShakeCamera(0.2f);
             // The hit effect appears one unit ahead of the spawn point.
             PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect").Emit(5, (currentSL.transform.position + (Vector3)inputVector), LightningAuraEffect.SmallLongAuraOverride);

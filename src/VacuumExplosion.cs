@@ -41,7 +41,7 @@ public class VacuumExplosion : MonoBehaviour {
 		// Progress then depends on how ChaosStopwatch.Check treats that id.
 		if (this.delayDuration > 0f) {
 			this.tempStopwatchID = ChaosStopwatch.Begin(this.delayDuration);
-			this.castingCircle = CastingCirclePool.Spawn("Draw", this.transform.position, true, this.gameObject, true, rV: 0f, size: 2.5f, color: CastingCircle.enemyColor, duration: this.delayDuration);
+			this.castingCircle = CastingCirclePool.Spawn("Draw", this.transform.position, true, this.gameObject, true, unitSizeY: 0f, unitSizeX: 2.5f, color: CastingCircle.enemyColor, drawTime: this.delayDuration);
 		}
 		this.attackCircleCol = this.attack.collider as CircleCollider2D;
 	}

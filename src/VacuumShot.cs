@@ -134,9 +134,9 @@ public class VacuumShot : Projectile {
 
         if (hitList.Count > 0) {
             PoolManager.GetPoolItem<ParticleEffect>("WindBurstEffect").Emit(8, transform.position);
-            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(80, 0.25f, pos: transform.position);
+            PoolManager.GetPoolItem<DustEmitter>().EmitCircle(80, 0.25f, emitPosition: transform.position);
         } else {
-            PoolManager.GetPoolItem<ParticleEffect>("WindWallHitEffect").Emit(1, transform.position, rot: Globals.GetRotationVector(moveVector));
+            PoolManager.GetPoolItem<ParticleEffect>("WindWallHitEffect").Emit(1, transform.position, localEulerAngles: Globals.GetRotationVector(moveVector));
         }
 
         // Wall hit uses its own attack level; knockback follows the travel direction, taken before

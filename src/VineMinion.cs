@@ -77,13 +77,13 @@ public class VineMinion : BasicMinion
             // Only looks for targets within attackRadius, skipping the owner's summons. The vine
             // never moves toward a target.
             parent.closestTargetInfo = Entity.GetClosestTarget(
-                givenTargets: parent.targetList,
-                givenPosition: parent.transform.position,
-                givenMaxRange: parent.attackRadius,
-                njs: false,
-                skipList: parent.parentSummonList,
-                skipObject: null,
-                mask: 0);
+                targetList: parent.targetList,
+                originatorPosition: parent.transform.position,
+                range: parent.attackRadius,
+                requireLOS: false,
+                excludeList: parent.parentSummonList,
+                excludeTarget: null,
+                LOSLayerMask: 0);
 
             if (parent.closestTargetInfo != null) fsm.ChangeState("Attack");
         }
@@ -104,11 +104,11 @@ public class VineMinion : BasicMinion
         {
             // Entered only from Idle with a non-null target, so closestTargetInfo is assumed to be
             // set here.
-            parent.FaceTarget(target: parent.closestTargetInfo.position);
+            parent.FaceTarget(targetPosition: parent.closestTargetInfo.position);
 
             parent.attack.SetAttackInfo(
-                givenSkillCategory: parent.skillCategory,
-                givenSkillID: parent.attackSkillID);
+                newSkillCat: parent.skillCategory,
+                newSkillID: parent.attackSkillID);
 
             parent.anim.Play("Attack");
             // The attack box is turned toward the target's hurtbox, and the angle is flipped when

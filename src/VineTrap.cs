@@ -108,7 +108,7 @@ public class VineTrap : MonoBehaviour
     public void EmitSpawnEffect()
     {
         if (!markedForDestroy)
-            PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(type: RockDebrisType.Default, particleCount: 2, position: transform.position, overrides: RockDebrisEmitter.SmallCircleExplosionOverride, sortYOffset: -2f);
+            PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(RockDebrisType.Default, particleCount: 2, position: transform.position, overrides: RockDebrisEmitter.SmallCircleExplosionOverride, sortYOffset: -2f);
     }
 
 

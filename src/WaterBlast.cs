@@ -75,6 +75,6 @@ public class WaterBlast : MonoBehaviour
         Destroy(gameObject, 1f);
         anim.Play("Dissipate");
 
-        WaterDropEmitter.EmitCircle(origin: transform.position, numCircle: 2, numArc: 18, spawnRadius: 1.25f);
+        WaterDropEmitter.EmitCircle(position: transform.position, particleCount: 2, circlePointCount: 18, radius: 1.25f);
     }
 }

@@ -208,7 +208,7 @@ public class Wave : MonoBehaviour {
 	// Homing
 	public virtual void InitHomingVars() {
 		homingVector = moveVector;
-		homingStopwatchID = ChaosStopwatch.Begin(homingDelay, isRepeating:false);
+		homingStopwatchID = ChaosStopwatch.Begin(homingDelay, useInterval:false);
 	}
 
 	public virtual void SetSkillData(string skillCategory, string skillID, int skillLevel = -1, bool isUltimate = false, bool apply = false) {
@@ -219,9 +219,8 @@ public class Wave : MonoBehaviour {
 
 		var trial = StatManager.GetSkillData(waveSkillCategory, waveSkillID);
 		if (trial != null) {
-			// A missing damage entry yields -1, which ApplyDamageOverride would treat as already
-			// spent.
-			calculatedDamage = trial.GetValue<int>("damage", defaultVal:-1);
+			// Level -1 reads the damage at the skill data's current level.
+			calculatedDamage = trial.GetValue<int>("damage", level:-1);
 		}
 
 		if (apply) {
@@ -309,7 +308,7 @@ public class Wave : MonoBehaviour {
 			}
 		case StopwatchState.Done: {
 				destroyQueued = true;
-				destroyStopwatchID = ChaosStopwatch.Begin(destroyDelay, isRepeating:false);
+				destroyStopwatchID = ChaosStopwatch.Begin(destroyDelay, useInterval:false);
 				StopWave();
 				break;
 			}

@@ -100,7 +100,7 @@ public class WindBall : Projectile
         attackBox.attackCollisionEventHandlers += OnTargetHit;
         windBallSmallEffect = PoolManager.GetPoolItem<ParticleEffect>("WindBallSmallEffect");
         windBallSmallEffect.reqFollowTrans = true;
-        windBallSmallEffect.Play(40, transform.position, followTrans: transform);
+        windBallSmallEffect.Play(40, transform.position, followTransform: transform);
     }
 
     public override void Update()

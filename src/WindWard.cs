@@ -37,11 +37,11 @@ public class WindWard : Ward {
 		PoolManager.GetPoolItem<ParticleEffect>("AirSpinnerBurst").Emit(
 			1, windBurstPos, ParticleEffectOverrides.StartSize6);
 		PoolManager.GetPoolItem<ParticleEffect>("AirVortex").Emit(
-			1, windBurstPos, startRot:new Vector3(0.0F, 0.0F, Random.Range(0.0F, 360.0F/11.0F)));
+			1, windBurstPos, localEulerAngles:new Vector3(0.0F, 0.0F, Random.Range(0.0F, 360.0F/11.0F)));
 		PoolManager.GetPoolItem<ParticleEffect>("AirVortex").Emit(
-			1, windBurstPos, startRot:new Vector3(0.0F, 0.0F, Random.Range(540.0F/3.0F, 720.0F/3.0F)));
+			1, windBurstPos, localEulerAngles:new Vector3(0.0F, 0.0F, Random.Range(540.0F/3.0F, 720.0F/3.0F)));
 		PoolManager.GetPoolItem<ParticleEffect>("AirVortex").Emit(
-			1, windBurstPos, startRot:new Vector3(0.0F, 0.0F, Random.Range(0.0F, 360.0F)));
+			1, windBurstPos, localEulerAngles:new Vector3(0.0F, 0.0F, Random.Range(0.0F, 360.0F)));
 		PoolManager.GetPoolItem<ParticleEffect>("WindTwirlEffect").Emit(
 			1, this.transform.position);
 

@@ -18,7 +18,7 @@ namespace UnityEngine
 		public static object FromJson(string json, Type type)
 		{
 			if (string.IsNullOrEmpty(json)) return null;
-			object target = Activator.CreateInstance(type, true);
+			object target = Create(type);
 			FromJsonOverwrite(json, target);
 			return target;
 		}
@@ -45,6 +45,14 @@ namespace UnityEngine
 					Write(writer, obj, obj.GetType());
 				return Encoding.UTF8.GetString(stream.ToArray());
 			}
+		}
+
+		/// <summary>As the engine's serializer, a class needs no parameterless constructor.</summary>
+		private static object Create(Type t)
+		{
+			if (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+				return Activator.CreateInstance(t, true);
+			return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 		}
 
 		private static IEnumerable<FieldInfo> Fields(Type t)
@@ -110,8 +118,8 @@ namespace UnityEngine
 					foreach (JsonElement item in v.EnumerateArray()) list.Add(Read(item, et, null));
 				return list;
 			}
-			if (v.ValueKind != JsonValueKind.Object) return existing ?? Activator.CreateInstance(t, true);
-			object target = existing ?? Activator.CreateInstance(t, true);
+			if (v.ValueKind != JsonValueKind.Object) return existing ?? Create(t);
+			object target = existing ?? Create(t);
 			Fill(v, target);
 			return target;
 		}
