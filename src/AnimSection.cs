@@ -344,7 +344,7 @@ public class AnimSpeedHandler
 		}
 	}
 
-	public void Modify(NumVarStatMod givenMod, bool givenStatus)
+	public void Modify(NumVarStatMod givenMod, bool givenStatus = true)
 	{
 		if(anim == null)
 			return;

@@ -384,7 +384,7 @@ public class Attack : ComponentBase
     /// Player entities are chosen by the trailing 0 or 1 in the category. Other digits leave
     /// generatedEntity unchanged from the previous call.
     /// </summary>
-    public AttackInfo GenerateAttackInfo(StatData curStatData, int skillLevel, bool isUltimate, bool calculateCritical = false)
+    public AttackInfo GenerateAttackInfo(StatData curStatData, int skillLevel, bool isUltimate = false, bool calculateCritical = false)
     {
         if (curStatData == null)
         {

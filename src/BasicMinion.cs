@@ -224,7 +224,7 @@ public class BasicMinion : Entity
     {
         // Candidates are gathered around the parent rather than the minion, so minions never chase
         // foes far from their owner. With the defaults the search radius is 12 + 1 = 13.
-        List<TargetInfo> possibleTargets = GetAllTargetsInRange(targetList, 
+        List<GameObject> possibleTargets = GetAllTargetsInRange(targetList, 
             parentTrans.position, maxDistToParent + attackRadius, false, 
             parentSummonList);
         // The closest candidate is measured from the minion itself, within 2.5 times
@@ -530,7 +530,7 @@ public class BasicMinion : Entity
                 // Line of sight within attackRadius is required to attack. Without it the minion
                 // falls back to FollowParent.
                 transitionToAttack = 
-                    parent.HasLineOfSight(currentPosition, targetPosition, 
+                    Entity.HasLineOfSight(currentPosition, targetPosition, 
                     parent.attackRadius, parent.lineOfSightLayerMask, false);
                 fsm.ChangeState((transitionToAttack) 
                     ? "Attack" : "FollowParent");

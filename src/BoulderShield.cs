@@ -89,7 +89,7 @@ public class BoulderShield : MonoBehaviour {
 		audioStopwatchID = ChaosStopwatch.Begin(Random.Range(0f, maxOrbitTime * 0.8f));
 		if(!disableOrbit) {
 			orbitStopwatchID = ChaosStopwatch.Begin(maxOrbitTime);
-			movement.InitOrbitAngle(spawnAngle, true);
+			movement.InitOrbitAngle(new Vector2(Mathf.Cos(spawnAngle), Mathf.Sin(-spawnAngle)), true);
 			movement.orbit = true;
 			movement.orbitSpeed = initOrbitSpeed;
 			initOrbitRadius = movement.orbitRadius;

@@ -56,7 +56,7 @@ public class ChaosBasic : Projectile
 			shrinkLerpValue = shrinkStopwatch.TimePercentage;
 			// The attack radius is held at the small value for the whole shrink phase while the
 			// light dims from 5 to 1.
-			attackBox.collider.radius = shrinkAttackRadius;
+			(attackBox.collider as CircleCollider2D).radius = shrinkAttackRadius;
 			chaosLight.intensity = Mathf.Lerp(5f, 1f, shrinkLerpValue);
 			shrinkCompleted = shrinkLerpValue >= 1f;
 			if(shrinkCompleted)

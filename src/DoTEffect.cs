@@ -8,7 +8,7 @@ using Chaos.VectorExtensions;
 public class BabylonScalesDotEffect : SlowDotEffect
 {
     public BabylonScalesDotEffect(Entity targetEntity, float givenDuration, float givenValue, bool givenStatus)
-        : base(string.Empty, string.Empty, 0, targetEntity)
+        : base(string.Empty, string.Empty, 0, targetEntity, null)
     {
         useInterval = false;
         // With useInterval off, the duration is one interval and the stopwatch is a plain timer,
@@ -173,7 +173,7 @@ public class DoTEffect
 
     public bool randomFacingDir;
 
-    public DoTEffect(string skillCat, string skillID, int newSkillLevel, Entity hurtEntity, Entity attackerEntity, bool instant = true)
+    public DoTEffect(string skillCat, string skillID, int newSkillLevel, Entity hurtEntity, Entity attackerEntity = null, bool instant = true)
     {
         ID = skillID;
         category = skillCat;
@@ -233,7 +233,7 @@ public class DoTEffect
         firstHit = true;
         // Skill data only covers levels 1 to 5, so levels are clamped into that range.
         skillLevel = Mathf.Clamp(skillLevel, 1, 5);
-        atkInfo = AttackInfo.GetInfoFromData(attackEntity, statData, skillLevel);
+        atkInfo = AttackInfo.GetInfoFromData(attackEntity, statData, skillLevel, false, false);
         baseShowDamageEffect = atkInfo.showDamageEffect;
         damageInterval = statData.GetValue<float>("damageInterval", skillLevel);
         // Truncated, for example a duration of 5 with an interval of 2 gives 2 hits.

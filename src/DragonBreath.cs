@@ -278,7 +278,8 @@ public class DragonBreath : MonoBehaviour
         onHitInfo.knockbackVector = attack.GetKnockbackVector(
             otherPosition, 
             startPosition,
-            reverseKBMod ? distToOther * -5.5f : Mathf.Lerp(80, 5, distToOther * 0.167f)
+            reverseKBMod ? distToOther * -5.5f : Mathf.Lerp(80, 5, distToOther * 0.167f),
+            false
             );
         givenEnt.ApplyKnockback(onHitInfo);
     }

@@ -218,7 +218,7 @@ public class EndingRoomEventHandler : MonoBehaviour
 			{
 				yield return null;
 			}
-			GameController.activePlayers[0].HandleSkillUnlock(arcanaID);
+			GameController.activePlayers[0].HandleSkillUnlock(arcanaID, false);
 			AchievementManager.UnlockAchievement(Achievement.UnlockThreeChaos);
 			yield return new WaitForSeconds(1.5f);
 		}

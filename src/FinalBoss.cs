@@ -684,7 +684,7 @@ public class FinalBoss : Boss
                 animName = "Hurt";
             }
 
-            parent.AllowKnockback();
+            parent.AllowKnockback(true);
             base.OnEnter();
         }
         public override void OnExit()

@@ -72,7 +72,7 @@ public class MiniBoss : Enemy
     /// Status true breaks the armor, letting hits cause hurt and knockback; false restores it and
     /// shows the armor outline.
     /// </summary>
-    public virtual void AllowHurtState(bool status, bool skipBreakEffect = false, bool skipOutline = false)
+    public virtual void AllowHurtState(bool status = true, bool skipBreakEffect = false, bool skipOutline = false)
     {
         if (health == null)
             return;

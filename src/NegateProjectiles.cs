@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Put on an attack or shield object: enemy projectiles that enter its trigger are negated (reset),
-/// or, when reflectProjectiles is set, sent back (mirrored off givenNormal when one is given,
-/// otherwise straight back) to hit their own side. Projectiles of its own skill category, of its
+/// or, with reflectChance, sent back (mirrored off givenNormal when one is given, otherwise
+/// straight back) to hit their own side. Projectiles of its own skill category, of its
 /// parentObject, or (outside PvP) player-versus-player are left alone. Works only while enabled.
 /// </summary>
 public class NegateProjectiles : MonoBehaviour
@@ -21,8 +21,15 @@ public class NegateProjectiles : MonoBehaviour
 	public string skillCategory = string.Empty;
 	public GameObject parentObject;
 	public Vector2 givenNormal;
-	public bool reflectProjectiles;
+	// chance (0 to 1) that a projectile is reflected rather than negated
+	public float reflectChance;
 	public float reflectDamageModifier = 1f;
+
+	public bool reflectProjectiles
+	{
+		get { return reflectChance >= 1f; }
+		set { reflectChance = value ? 1f : 0f; }
+	}
 
 	private void OnTriggerEnter2D(Collider2D other)
 	{
@@ -42,7 +49,7 @@ public class NegateProjectiles : MonoBehaviour
 			return;
 		}
 
-		if (reflectProjectiles && Reflect(projectile, category))
+		if ((reflectChance >= 1f || Random.value < reflectChance) && Reflect(projectile, category))
 		{
 			PoolManager.GetPoolItem<ParticleEffect>("ReflectEffect").Emit(1, projectile.transform.position);
 			SoundManager.PlayAudioWithDistance("ImpactNegate", projectile.transform.position);

@@ -758,9 +758,9 @@ public partial class Player : Entity
                     yield break;
                 }
 
-                // The air vortex waits until dmgTrans has shrunk below 0.2 on x. Leaving the state
+                // The air vortex waits until the sprite has shrunk below 0.2 on x. Leaving the state
                 // first ends the wait without playing anything.
-                if (parent.dmgTrans.localScale.x < 0.2f)
+                if (parent.spriteRenderer.transform.localScale.x < 0.2f)
                 {
                     // This leaves only the loop, so the effects below still play. The yield break
                     // above skips them.

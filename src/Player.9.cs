@@ -235,12 +235,12 @@ public partial class Player : Entity {
 			if (isUltimate) {
 				SetSkillLevel(2);
 				for(int i = 0; i < ultCloneCount; i++) {
-					teleStrikeHistoryList.Add(new TeleStrikeHistoryObjectVars(transform.position, calcStrikeDelay, ultNumberOfStrikes));
+					teleStrikeHistoryList.Add(new TeleStrikeHistoryObjectVars(parent.transform.position, calcStrikeDelay, ultNumberOfStrikes));
 				}
 			}
 			else {
 				SetSkillLevel(1);
-				teleStrikeHistoryList.Add(new TeleStrikeHistoryObjectVars(transform.position, calcStrikeDelay, numberOfStrikes, calcStrikeDelay));
+				teleStrikeHistoryList.Add(new TeleStrikeHistoryObjectVars(parent.transform.position, calcStrikeDelay, numberOfStrikes, calcStrikeDelay));
 			}
 			returnedToStartPosition = strikeFinished = false;
 		}
@@ -268,7 +268,7 @@ public partial class Player : Entity {
 		}
 
 		Vector3 GetTargetPosition(Vector3 givenPosition, float range) {
-			targetsInArea = GetAllTargetsInRange(GameController.enemies, givenPosition, range, false, parent.playerSummonsList, gameObject, true, ChaosCollisions.layerUpperWall);
+			targetsInArea = GetAllTargetsInRange(GameController.enemies, givenPosition, range, false, parent.playerSummonsList, parent.gameObject, true, ChaosCollisions.layerUpperWall);
 
 			//pick a target at random
 			if (targetsInArea.Count > 0) {
@@ -514,7 +514,7 @@ public partial class Player : Entity {
 			CreateWave();
 			CameraController.ShakeCamera(0.4f);
 			PoolManager.GetPoolItem<DustEmitter>()
-				.EmitDirBurst(18, Globals.GetRotationVector(-inputVector).z, 16, -1, 0.4f, transform.position + (Vector3)inputVector * 0.5f);
+				.EmitDirBurst(18, Globals.GetRotationVector(-inputVector).z, 16, -1, 0.4f, parent.transform.position + (Vector3)inputVector * 0.5f);
 		}
 
 		public void CreateWave() {
@@ -636,7 +636,7 @@ public partial class Player : Entity {
             // gradually. For example, with target (1,0), input (0,1) and dt 0.02, the result is
             // about (0.9994, 0.035), a turn of about 2 degrees.
             targetVector = (targetVector + inputVector * targettingSpeed * Time.deltaTime).normalized;
-			parent.FaceTarget((Vector2)transform.position + targetVector);
+			parent.FaceTarget((Vector2)parent.transform.position + targetVector);
 		}
 	}
 
@@ -770,8 +770,8 @@ public partial class Player : Entity {
 		public override void OnEnter() {
 			base.OnEnter();
 			CreateBabylonScales();
-			SoundManager.PlayAudioWithDistance("StandardSlam", transform.position);
-			SoundManager.PlayAudioWithDistance("TornadoStart", transform.position);
+			SoundManager.PlayAudioWithDistance("StandardSlam", parent.transform.position);
+			SoundManager.PlayAudioWithDistance("TornadoStart", parent.transform.position);
 		}
 	}
 	#endregion 3rd

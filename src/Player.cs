@@ -547,7 +547,7 @@ public partial class Player : Entity
         statusBar = PlayerStatusBar.ClaimPlayerStatusBar(this);
         overheadPrompt = Globals.ChaosInst<OverheadPrompt>(OverheadPrompt.Prefab, playerObjTrans);
         overheadPrompt.name = "PlayerOverheadPrompt" + playerID;
-        overheadPrompt.Initialize(transform, inputDevice.inputScheme);
+        overheadPrompt.Initialize(transform, inputDevice.inputScheme, 2.5f);
         throwScript.spriteTrans = spriteRenderer.transform;
         throwScript.floorContact = floorContact;
 

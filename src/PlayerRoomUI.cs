@@ -241,9 +241,8 @@ public class PlayerRoomUI : MonoBehaviour
 		{
 			for( int i = 0; i < playerCount; ++i )
 			{
-				// True when a spell book is open with focus on something other than the player or
-				// off-screen.
-				if( spellBooks[i].isActive == true && spellBooks[i].currentFocus != SpellBookUI.SBFocus.Player && spellBooks[i].currentFocus != SpellBookUI.SBFocus.OffScreen )
+				// True when a spell book is open with focus on something other than the player.
+				if( spellBooks[i].isActive == true && spellBooks[i].currentFocus != SpellBookUI.SBFocus.Player )
 				{
 					return true;
 				}

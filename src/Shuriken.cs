@@ -46,7 +46,7 @@ public class Shuriken : Projectile
         durationStopwatch.IsRunning = true;
         SoundManager.PlayAudioWithDistance ("StandardThrow", transform.position);
         SoundManager.PlayAudioWithDistance ("FireBlastODEnd", transform.position);
-        SoundManager.PlayAudioWithDistance ("StandardSpin", transform, -1, 1f);
+        SoundManager.PlayAudioWithDistance ("StandardSpin", originTrans: transform, overrideVol: -1, overridePitch: 1f);
     }
 
     public override void FixedUpdate()

@@ -22,7 +22,7 @@ public class SpikeRing : Wave
 
     public override void Start()
     {
-        stopLayerMask = ChaosCollisions.groundTriggerMask;
+        stopLayerMask = ChaosCollisions.layerAll;
 
         // Empowered casts spawn all but one ring at once, then leave a single wave for the base
         // class to play as the outer ring.
@@ -99,7 +99,7 @@ public class SpikeRing : Wave
 
         for (int i = (!offsetSpawn ? 0 : 1); i < totalSpikeCount; i += 2)
         {
-            calcPos = Globals.GetCirclePositionVector(totalSpikeCount, i) * currentRadius + center;
+            calcPos = (Vector3)(Globals.GetCirclePositionVector(totalSpikeCount, i) * currentRadius) + center;
 
             // Spikes whose point fails the circle check are not spawned, leaving gaps in the ring.
             if (!Globals.CheckCircle(calcPos, 0.25f, ChaosCollisions.layerAll))

@@ -84,7 +84,7 @@ public class SwordStorm : Projectile
 
         // Audio
         if (swordAudioSource == null || !swordAudioSource.isPlaying) 
-            swordAudioSource = SoundManager.PlayAudioWithDistance ("SwordStorm", transform);
+            swordAudioSource = SoundManager.PlayAudioWithDistance ("SwordStorm", originTrans: transform);
     }
 
     private void IncrementHitCounter(Collider2D col)

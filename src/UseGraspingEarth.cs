@@ -44,7 +44,7 @@ public partial class Player : Entity {
         calcRadius = minRadius;
         parent.hud.castBar.StartCountUp(scaleStopwatch.Delay + 0.05f);
       }
-      castCircle = CastingCirclePool.Spawn("Spin", parent.transform.position, false, parent,
+      castCircle = CastingCirclePool.Spawn("Spin", parent.transform.position, false, parent.gameObject,
         true, false, 0f, calcRadius, calcRadius, CastingCircle.defaultColor, 0f);
       castStopwatch.IsRunning = true;
       scaleStopwatch.IsRunning = true;

@@ -41,7 +41,7 @@ public partial class Player : Entity
 			}
 			SoundManager.PlayAudioWithDistance("SummonRock", this.parent.transform.position, null, 24f, -1f, SoundManager.StandardPitchRange, false);
 			CameraController.ShakeCamera(0.25f, false);
-			PoolManager.GetPoolItem<ParticleEffect>("EarthJumpPlatformEmitter").Emit(new int?(1), new Vector3?(this.parent.transform.position + Vector3.up * 0.5f), default(Quaternion?), default(Vector3?), 0f, default(float?), null);
+			PoolManager.GetPoolItem<ParticleEffect>("EarthJumpPlatformEmitter").Emit(new int?(1), new Vector3?(this.parent.transform.position + Vector3.up * 0.5f), null, default(Vector3?), 0f, default(float?), null);
 			PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(new int?(3), new Vector3?(this.parent.transform.position + Vector3.up * 0.7f), null, default(Vector3?), Player.odPauseValue, default(float?));
 			PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(new int?(2), new Vector3?(this.parent.transform.position), null, default(Vector3?), Player.odPauseValue, default(float?));
 			PoolManager.GetPoolItem<FloorCrackEffect>().Crack(this.parent.transform.position, 0.15f, Player.odPauseValue, 0.5f, FloorCrackEffectType.Default);
@@ -192,8 +192,8 @@ public partial class Player : Entity
 			earthExplosion.attackRadius = 2.5f;
 			earthExplosion.emitCountOverride = 4;
 			earthExplosion.emitRadiusOverride = 1.75f;
-			PoolManager.GetPoolItem<ParticleEffect>("FloorCrater").Emit(new int?(1), new Vector3?(targetPos), default(Quaternion?), default(Vector3?), 0f, default(float?), null);
-			SoundManager.PlayAudioWithDistance(this.gslamAnimStr, targetPos, null, 24f, -1f, SoundManager.StandardPitchRange, false);
+			PoolManager.GetPoolItem<ParticleEffect>("FloorCrater").Emit(new int?(1), new Vector3?(targetPos), null, default(Vector3?), 0f, default(float?), null);
+			SoundManager.PlayAudioWithDistance(gslamAnimStr, targetPos, null, 24f, -1f, SoundManager.StandardPitchRange, false);
 		}
 
 		private void CreateLightningBurst(Vector3 targetPos)
@@ -241,12 +241,12 @@ public partial class Player : Entity
 			this.parent.movement.moveVector = this.inputVector;
 			this.parent.movement.MoveToMoveVector(this.airMoveSpeed, false);
 			this.parent.anim.PlayDirectional(this.parent.ForehandAnimStr, -1, this.animExecTime);
-			PoolManager.GetPoolItem<ParticleEffect>("WindBallEffect").Emit(new int?(6), new Vector3?(targetPos), default(Quaternion?), default(Vector3?), 0f, default(float?), null);
-			PoolManager.GetPoolItem<ParticleEffect>("AirSpinnerBurst").Emit(new int?(1), new Vector3?(targetPos), default(Quaternion?), default(Vector3?), 0f, default(float?), null);
-			PoolManager.GetPoolItem<ParticleEffect>("WindBurstEffect").Emit(new int?(5), new Vector3?(targetPos), default(Quaternion?), default(Vector3?), 0f, default(float?), null);
-			PoolManager.GetPoolItem<ParticleEffect>("WindTwirlEffect").Emit(new int?(1), new Vector3?(targetPos), default(Quaternion?), new Vector3?(new Vector3(0f, 0f, 33f)), 0f, default(float?), null);
-			PoolManager.GetPoolItem<ParticleEffect>("WindTwirlEffect").Emit(new int?(1), new Vector3?(targetPos), default(Quaternion?), new Vector3?(new Vector3(0f, 0f, -33f)), 0f, default(float?), null);
-			PoolManager.GetPoolItem<ParticleEffect>("WindTwirlEffect").Emit(new int?(1), new Vector3?(targetPos), default(Quaternion?), default(Vector3?), 0f, default(float?), null);
+			PoolManager.GetPoolItem<ParticleEffect>("WindBallEffect").Emit(new int?(6), new Vector3?(targetPos), null, default(Vector3?), 0f, default(float?), null);
+			PoolManager.GetPoolItem<ParticleEffect>("AirSpinnerBurst").Emit(new int?(1), new Vector3?(targetPos), null, default(Vector3?), 0f, default(float?), null);
+			PoolManager.GetPoolItem<ParticleEffect>("WindBurstEffect").Emit(new int?(5), new Vector3?(targetPos), null, default(Vector3?), 0f, default(float?), null);
+			PoolManager.GetPoolItem<ParticleEffect>("WindTwirlEffect").Emit(new int?(1), new Vector3?(targetPos), null, new Vector3?(new Vector3(0f, 0f, 33f)), 0f, default(float?), null);
+			PoolManager.GetPoolItem<ParticleEffect>("WindTwirlEffect").Emit(new int?(1), new Vector3?(targetPos), null, new Vector3?(new Vector3(0f, 0f, -33f)), 0f, default(float?), null);
+			PoolManager.GetPoolItem<ParticleEffect>("WindTwirlEffect").Emit(new int?(1), new Vector3?(targetPos), null, default(Vector3?), 0f, default(float?), null);
 			SoundManager.PlayAudioWithDistance("StandardHeavySwing", targetPos, null, 24f, -1f, 1.4f, false);
 			Attack attack = Globals.ChaosInst<Attack>(Attack.CirclePrefab, null, new Vector3?(targetPos), default(Quaternion?));
 			// Radius is set before the single-frame enable so the hit uses 2.75.
@@ -256,6 +256,10 @@ public partial class Player : Entity
 		}
 
 		public static string staticID = "UsePentaVortex";
+
+		public UsePentaVortex(FSM parentFSM, Player parentEntity) : base(staticID, parentFSM, parentEntity)
+		{
+		}
 
 		private Dictionary<ElementType, int> attackIndex;
 

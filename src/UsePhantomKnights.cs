@@ -67,6 +67,10 @@ public partial class Player : Entity
 
 		public static string staticID = "UsePhantomKnights";
 
+		public UsePhantomKnights(FSM parentFSM, Player parentEntity) : base(staticID, parentFSM, parentEntity)
+		{
+		}
+
 		private List<int> skillLevelList;
 
 		private float spawnRange;

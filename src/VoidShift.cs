@@ -147,7 +147,7 @@ public class VoidShift : ThrownItem
 
             PoolManager.GetPoolItem<ParticleEffect>("ChaosLightningBurst").Emit(3, transform.position);
             SoundManager.PlayAudioWithDistance("ChaosLightningCrackle", transform.position);
-            CameraController.ShakeCamera(ParticleEffect.CameraShake.Medium);
+            CameraController.ShakeCamera(0.5f);
 
             PoolManager.GetPoolItem<DustEmitter>().EmitCircle(20, 0.25f, -1f, -1f, transform.position);
             SoundManager.PlayAudioWithDistance("Thud", transform.position);

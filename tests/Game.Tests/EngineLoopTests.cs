@@ -5,7 +5,6 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>The frame loop the game's scripts run on: messages in the engine's order, coroutines, destroy.</summary>
-	[Collection("engine")]
 	public class EngineLoopTests
 	{
 		private class Probe : MonoBehaviour
@@ -28,7 +27,7 @@ namespace Game.Tests
 		[Fact]
 		public void MessagesCoroutinesAndDestroyRunInTheEnginesOrder()
 		{
-			EngineLoop.Reset();
+			Host.Begin();
 			var probe = new GameObject("probe").AddComponent<Probe>();
 			Assert.Equal("AE", probe.log);
 			EngineLoop.Step(1);

@@ -83,10 +83,26 @@ namespace UnityEngine
 			return ext == ".json" || ext == ".txt" || ext == ".tmx" || ext == ".xml" || ext == ".csv" || ext == ".bytes";
 		}
 
+		/// <summary>
+		/// A sheet's slices are art too: blank placeholders, named by the lines of the text file
+		/// "&lt;asset path&gt;.slices" beside it in the bundle, where there is one.
+		/// </summary>
 		public T[] LoadAssetWithSubAssets<T>(string assetPath) where T : Object
 		{
 			T main = LoadAsset<T>(assetPath);
-			return main == null ? new T[0] : new[] { main };
+			var list = new List<T>();
+			if (main != null) list.Add(main);
+			string slices = Path.Combine(folder, assetPath + ".slices");
+			if (File.Exists(slices) && !typeof(Component).IsAssignableFrom(typeof(T)))
+				foreach (string line in File.ReadAllLines(slices))
+				{
+					string key = assetPath + "#" + line.Trim();
+					if (line.Trim().Length == 0) continue;
+					if (!cache.TryGetValue(key, out Object sub))
+						cache[key] = sub = Placeholder(line.Trim(), typeof(T));
+					list.Add((T)sub);
+				}
+			return list.ToArray();
 		}
 
 		public T[] LoadAllAssets<T>() where T : Object

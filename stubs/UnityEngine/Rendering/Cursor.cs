@@ -1,4 +1,4 @@
-// Stands in for the engine's Cursor and CursorLockMode: keeps how the system cursor is locked.
+// Stands in for the engine's Cursor and CursorLockMode: keeps how the system cursor is locked and whether it shows.
 namespace UnityEngine
 {
 	public enum CursorLockMode
@@ -11,5 +11,6 @@ namespace UnityEngine
 	public static class Cursor
 	{
 		public static CursorLockMode lockState { get; set; } = CursorLockMode.None;
+		public static bool visible { get; set; } = true;
 	}
 }
