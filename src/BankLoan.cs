@@ -43,7 +43,7 @@ public class BankLoan : Item {
 	private void OnWithdraw(int givenAmount) {
 		// Once the debt is paid off the item removes itself.
 		if (CurrentDebt <= 0 && parentEntity != null) {
-			parentEntity.inventory.RemoveItem(staticID);
+			parentEntity.inventory.RemoveItem(staticID, true);
 		}
 	}
 

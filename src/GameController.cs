@@ -549,6 +549,7 @@ public class GameController : MonoBehaviour {
     if (GOGManager.initialized) {
       Galaxy.Api.GalaxyInstance.ProcessData();
     }
+    InitDebugOptions();
     
     // With no active players, character select opens as soon as loading ends.
     if (activePlayers.Length == 0) {

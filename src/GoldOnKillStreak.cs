@@ -18,11 +18,13 @@ public class GoldOnKillStreak : ModWithKills
 
     public override void Activate()
     {
+        base.Activate();
         SetEventHandlers(true);
     }
 
     public override void Deactivate()
     {
+        base.Deactivate();
         SetEventHandlers(false);
     }
 

@@ -958,7 +958,7 @@ public class LayoutGenerator
     static Room GetRoomFromLevelDict(string roomName)
     {
         if (!Level.LoadedRoomDict.ContainsKey(roomName) || Level.LoadedRoomDict[roomName] != null)
-            Level.LoadedRoomDict[roomName] = Room.Load(roomName);
+            Level.LoadedRoomDict[roomName] = Room.Load(roomName, false);
 
         return Level.LoadedRoomDict[roomName];
     }

@@ -428,9 +428,9 @@ public partial class Player : Entity
 
     #region NewSpell
 
-    public static Dictionary<ElementType, List<string>> elementSkillDict;
+    public static Dictionary<ElementType, List<string>> elementSkillDict = Enum.GetValues(typeof(ElementType)).Cast<ElementType>().ToDictionary(e => e, e => new List<string>());
 
-    public static Dictionary<Item.Category, List<string>> newItems;
+    public static Dictionary<Item.Category, List<string>> newItems = Enum.GetValues(typeof(Item.Category)).Cast<Item.Category>().ToDictionary(c => c, c => new List<string>());
 
     private static NewSpellHandler _newSpellHandler;
     public static NewSpellHandler NewSpellManager

@@ -680,7 +680,7 @@ public class RelicChestUI : MonoBehaviour
             currentPlayer.designatedItemID = id;
             currentPlayer.GiveDesignatedItem(id);
 
-            GameDataManager.Save();
+            GameDataManager.Save(true, true);
 
             // Heals by 9999, which the menu relies on to refill the player completely.
             currentPlayer.health.RestoreHealth(9999);

@@ -7,9 +7,31 @@ using UnityEngine;
 /// origin.
 /// </summary>
 [Serializable]
-public class TileGrid
+public class TileGrid : ISerializationCallbackReceiver
 {
 	protected Tile[,] tiles;
+	// The engine serializes no two-dimensional array: a copy (a room prefab's instance) gets the
+	// tiles row by row.
+	[SerializeField] private Tile[] serializedTiles;
+	[SerializeField] private int serializedColCount;
+
+	public void OnBeforeSerialize()
+	{
+		if (tiles == null) return;
+		serializedColCount = tiles.GetLength(1);
+		serializedTiles = new Tile[tiles.Length];
+		for (int r = 0; r < tiles.GetLength(0); r++)
+			for (int c = 0; c < serializedColCount; c++)
+				serializedTiles[r * serializedColCount + c] = tiles[r, c];
+	}
+
+	public void OnAfterDeserialize()
+	{
+		if (serializedTiles == null || serializedColCount == 0) return;
+		tiles = new Tile[serializedTiles.Length / serializedColCount, serializedColCount];
+		for (int i = 0; i < serializedTiles.Length; i++)
+			tiles[i / serializedColCount, i % serializedColCount] = serializedTiles[i];
+	}
 
 	protected TileGrid()
 	{

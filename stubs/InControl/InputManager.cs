@@ -55,6 +55,15 @@ namespace InControl
 			}
 		}
 
+		// A program start: no device attached, nobody listening.
+		internal static void ResetState()
+		{
+			devices.Clear();
+			activeDevice = null;
+			OnDeviceAttached = null;
+			OnDeviceDetached = null;
+		}
+
 		// Reads every device's sources into its controls; a device whose controls changed becomes active.
 		public static void Update()
 		{

@@ -1,10 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("Game.Tests.ByName", "Game.Tests")]
+[assembly: TestCaseOrderer("Game.Tests.ByName", "Game.Tests")]
 
 namespace Game.Tests
 {
@@ -17,10 +23,15 @@ namespace Game.Tests
 		public static string Begin(string sceneName = "InitialLoad")
 		{
 			EngineLoop.Reset();
+			UnityEngine.Random.InitState(20261214);
 			string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
 			EngineLoop.persistentDataPath = dir;
 			SceneManager.StartWithScene(sceneName);
+			// The game reads its save paths once per process; each test gets its own folder.
+			var flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+			typeof(GameDataManager).GetField("saveSettingsPathString", flags).SetValue(null, dir + "/GameSettings.gs");
+			typeof(GameDataManager).GetField("saveDataPathString", flags).SetValue(null, dir + "/GameData.gd");
 			return dir;
 		}
 
@@ -39,6 +50,20 @@ namespace Game.Tests
 			var go = new GameObject(name ?? typeof(T).Name);
 			foreach (Type t in more) go.AddComponent(t);
 			return go.AddComponent<T>();
+		}
+	}
+
+	/// <summary>Runs the areas and their tests in name order, so a run is the same every time.</summary>
+	public class ByName : ITestCollectionOrderer, ITestCaseOrderer
+	{
+		public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+		{
+			return collections.OrderBy(c => c.DisplayName, StringComparer.Ordinal);
+		}
+
+		public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> testCases) where T : ITestCase
+		{
+			return testCases.OrderBy(t => t.TestMethod.TestClass.Class.Name + "." + t.TestMethod.Method.Name, StringComparer.Ordinal);
 		}
 	}
 }

@@ -46,6 +46,7 @@ namespace UnityEngine
 			endOfFrameActions.Clear();
 			Time.ResetClock();
 			Input.ResetState();
+			InControl.InputManager.ResetState();
 			Physics2D.ResetState();
 			SceneManager.ResetState();
 		}
@@ -78,6 +79,7 @@ namespace UnityEngine
 		{
 			Time.BeginFrame(frameStep);
 			Input.BeginFrame();
+			StartPending();
 
 			while (Time.NextFixedStep())
 			{
@@ -101,6 +103,17 @@ namespace UnityEngine
 		}
 
 		internal static void AtEndOfFrame(Action action) { endOfFrameActions.Add(action); }
+
+		/// <summary>The engine calls Start on every behaviour that has none yet before the frame's first update.</summary>
+		private static void StartPending()
+		{
+			foreach (MonoBehaviour mb in behaviours.ToArray())
+			{
+				if (mb.started || mb.isDestroyed || !mb.enabled || !mb.gameObject.activeInHierarchy) continue;
+				mb.started = true;
+				Send(mb, "Start", null);
+			}
+		}
 
 		private static void ForEachBehaviour(string message)
 		{

@@ -72,7 +72,11 @@ namespace UnityEngine
 			clone.name = sourceRoot.name + "(Clone)";
 			foreach (KeyValuePair<object, object> pair in new List<KeyValuePair<object, object>>(map))
 				if (pair.Key is Component src && !(src is Transform))
+				{
+					(src as ISerializationCallbackReceiver)?.OnBeforeSerialize();
 					CopyFields(src, pair.Value, map, 0);
+					(pair.Value as ISerializationCallbackReceiver)?.OnAfterDeserialize();
+				}
 
 			Transform t = clone.transform;
 			if (parent != null) t.SetParent(parent, worldPositionStays);
@@ -146,8 +150,35 @@ namespace UnityEngine
 				if (bookkeeping.Contains(f.DeclaringType) || f.IsStatic || f.IsLiteral) continue;
 				bool engine = f.DeclaringType.Assembly == typeof(Object).Assembly;
 				if (!engine && !IsSerializedField(f)) continue;
-				f.SetValue(target, CopyValue(f.GetValue(source), map, depth));
+				// The engine serializes no field of a plain class that is not [Serializable]: the copy
+				// keeps its own (its initializer's).
+				if (!engine && IsUnserializedClass(f.FieldType)) continue;
+				object value = f.GetValue(source);
+				// Serialized data holds no null string, array or list: the copy gets an empty one.
+				if (value == null && !engine) value = EmptyValue(f.FieldType);
+				f.SetValue(target, CopyValue(value, map, depth));
 			}
+		}
+
+		private static bool IsUnserializedClass(Type t)
+		{
+			return t.IsClass && !t.IsArray && !t.IsGenericType && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !IsSerializableClass(t);
+		}
+
+		private static object EmptyValue(Type t)
+		{
+			if (t == typeof(string)) return string.Empty;
+			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
+			return null;
+		}
+
+		// [Serializable] on the class or on a class it derives from.
+		private static bool IsSerializableClass(Type t)
+		{
+			for (; t != null && t != typeof(object); t = t.BaseType)
+				if (t.IsSerializable) return true;
+			return false;
 		}
 
 		private static object CopyValue(object value, Dictionary<object, object> map, int depth)
@@ -174,13 +205,17 @@ namespace UnityEngine
 				foreach (DictionaryEntry e in (IDictionary)value) copy[e.Key] = CopyValue(e.Value, map, depth + 1);
 				return copy;
 			}
-			if (t.IsValueType || !t.IsSerializable || t.Assembly == typeof(object).Assembly) return value;
+			if (t.IsValueType || !IsSerializableClass(t) || t.Assembly == typeof(object).Assembly) return value;
 			if (map.TryGetValue(value, out object done)) return done;
+			// A serializable class without a parameterless constructor is still copied, made without
+			// one as the engine's deserializer makes it, and told it was deserialized.
 			object inst;
 			try { inst = Activator.CreateInstance(t, true); }
-			catch (MissingMethodException) { return value; }
+			catch (MissingMethodException) { inst = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t); }
 			map[value] = inst;
+			(value as ISerializationCallbackReceiver)?.OnBeforeSerialize();
 			CopyFields(value, inst, map, depth + 1);
+			(inst as ISerializationCallbackReceiver)?.OnAfterDeserialize();
 			return inst;
 		}
 

@@ -55,12 +55,18 @@ namespace UnityEngine
 			var shapes = new Dictionary<Collider2D, Collider2D.Shape>();
 			foreach (Collider2D c in cols) shapes[c] = c.GetShape();
 			var now = new HashSet<(Collider2D, Collider2D)>();
+			// As in the engine, two colliders without a body (static ones) never touch each other.
+			var bodies = new Rigidbody2D[cols.Count];
+			var boxes = new Rect[cols.Count];
+			for (int i = 0; i < cols.Count; i++) { bodies[i] = cols[i].attachedRigidbody; boxes[i] = BoundsOf(shapes[cols[i]]); }
 			for (int i = 0; i < cols.Count; i++)
 				for (int j = i + 1; j < cols.Count; j++)
 				{
+					Rigidbody2D ra = bodies[i], rbb = bodies[j];
+					if ((object)ra == null && (object)rbb == null) continue;
+					if (!boxes[i].Overlaps(boxes[j])) continue;
 					Collider2D a = cols[i], b = cols[j];
 					if (a.gameObject == b.gameObject || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
-					Rigidbody2D ra = a.attachedRigidbody, rbb = b.attachedRigidbody;
 					if (ra != null && ra == rbb) continue;
 					if (Overlaps(shapes[a], shapes[b])) now.Add(Order(a, b));
 				}
@@ -71,6 +77,15 @@ namespace UnityEngine
 				if (!now.Contains((a, b)) && a && b) SendPair(a, b, "Exit");
 			contacts.Clear();
 			contacts.UnionWith(now);
+		}
+
+		/// <summary>The shape's axis-aligned box, grown by a little so touching shapes still meet.</summary>
+		private static Rect BoundsOf(Collider2D.Shape s)
+		{
+			if (s.points == null) return new Rect(s.center.x - s.radius - 0.01f, s.center.y - s.radius - 0.01f, 2f * s.radius + 0.02f, 2f * s.radius + 0.02f);
+			float minX = float.MaxValue, minY = float.MaxValue, maxX = float.MinValue, maxY = float.MinValue;
+			foreach (Vector2 p in s.points) { minX = Math.Min(minX, p.x); minY = Math.Min(minY, p.y); maxX = Math.Max(maxX, p.x); maxY = Math.Max(maxY, p.y); }
+			return new Rect(minX - 0.01f, minY - 0.01f, maxX - minX + 0.02f, maxY - minY + 0.02f);
 		}
 
 		private static (Collider2D, Collider2D) Order(Collider2D a, Collider2D b)

@@ -57,6 +57,9 @@ namespace UnityEngine.SceneManagement
 			loaded.Clear();
 			pending.Clear();
 			activeHandle = 0;
+			sceneLoaded = null;
+			sceneUnloaded = null;
+			activeSceneChanged = null;
 			Application.ResetQuit();
 		}
 
@@ -142,7 +145,8 @@ namespace UnityEngine.SceneManagement
 				}
 				Scene scene = new Scene { m_Handle = handle };
 				if (mode == LoadSceneMode.Single) EngineLoop.BroadcastToAll("OnLevelWasLoaded", scene.buildIndex);
-				sceneLoaded?.Invoke(scene, mode);
+				try { sceneLoaded?.Invoke(scene, mode); }
+				catch (Exception e) { Debug.LogException(e); }
 				op?.Complete();
 			}
 		}

@@ -1,0 +1,61 @@
+using InControl;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class InputTests
+	{
+		[Fact]
+		public void J06_DevicesAreClaimedPerPlayerAndAnUnpluggedPadQueuesAPause()
+		{
+			PlayerHost.Begin();
+			GameController.coopOn = true;
+			GameController.pauseQueued = false;
+			var pad = new UnityInputDevice(new PadProfile());
+			InputManager.AttachDevice(pad);
+			global::Player p1 = PlayerHost.Spawn(0);
+			global::Player p2 = global::Player.Spawn(InputController.ClaimInputDevice(new ChaosInputDevice(pad)));
+			p2.AssignPlayerID(1);
+			global::Player.UpdateActivePlayers();
+			EngineLoop.Step(1);
+
+			// Each device has one owner, with its own scheme and pad family.
+			Assert.Null(InputController.ClaimInputDevice());
+			Assert.Equal(ChaosInputDevice.InputScheme.Keyboard, p1.inputDevice.inputScheme);
+			Assert.Equal(ChaosInputDevice.InputScheme.Gamepad, p2.inputDevice.inputScheme);
+			Assert.Equal(ChaosInputDevice.GamePadType.XBox, p2.inputDevice.gamePadType);
+
+			// Logical buttons and the move vector read each player's own device.
+			Input.SetKey(KeyCode.JoystickButton0, true);
+			Input.SetKey(KeyCode.W, true);
+			Input.SetKey(KeyCode.D, true);
+			EngineLoop.Step(1);
+			Assert.True(p2.inputDevice.GetButtonDown("Confirm"));
+			Assert.True(p2.inputDevice.GetButton("Skill1"));
+			Assert.False(p1.inputDevice.GetButton("Confirm"));
+			Assert.Equal(new Vector2(0.7071f, 0.7071f), p1.inputDevice.GetMoveVector(), new Vector2Comparer());
+			Assert.Equal(Vector2.zero, p2.inputDevice.GetMoveVector());
+			EngineLoop.Step(1);
+			Assert.False(p2.inputDevice.GetButtonDown("Confirm"));
+			Input.SetKey(KeyCode.JoystickButton0, false);
+			Input.SetKey(KeyCode.W, false);
+			Input.SetKey(KeyCode.D, false);
+
+			// Unplugging player 2's pad drops its claim and queues a pause; plugging it back hands it over again.
+			InputManager.DetachDevice(pad);
+			Assert.Null(p2.inputDevice.inputDev);
+			Assert.DoesNotContain(p2.inputDevice, InputController.claimedInputDevices);
+			Assert.True(GameController.pauseQueued);
+			InputManager.AttachDevice(pad);
+			Assert.Same(pad, p2.inputDevice.inputDev);
+			Assert.Same(p1.inputDevice.inputDev, PlayerHost.Keyboard);
+		}
+
+		private class Vector2Comparer : System.Collections.Generic.IEqualityComparer<Vector2>
+		{
+			public bool Equals(Vector2 a, Vector2 b) { return (a - b).magnitude < 0.001f; }
+			public int GetHashCode(Vector2 v) { return 0; }
+		}
+	}
+}

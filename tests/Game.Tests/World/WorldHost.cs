@@ -1,0 +1,291 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The host's part for the world around the players: the enemy skill categories and pools that
+	/// GameController.Awake and its LoadEffectsPools make, the item spawner, and the enemy prefabs
+	/// (Assets/Prefabs/Enemies/*.prefab) with the children Entity, Enemy, Health and Fall look up.
+	/// Builds on PlayerHost.Begin.
+	/// </summary>
+	public static class WorldHost
+	{
+		public const float EnemyMaxHealth = 100f;
+
+		/// <summary>PlayerHost.Begin, plus the world's data and pools.</summary>
+		public static string Begin(string sceneName = "PlayerRoom")
+		{
+			string dir = PlayerHost.Begin(sceneName);
+			RegisterPrefabs();
+
+			// GameController.InitData: the enemy skill variants.
+			StatManager.LoadEnemySkills("FFA");
+			StatManager.LoadEnemySkills("Only");
+			StatManager.LoadEnemySkills("Scaled");
+			StatManager.LoadEnemySkills("AsAlly");
+
+			// The game's statics outlive a test: the enemy prefab cache and the run's counters.
+			Enemy._enemyPrefabObjects = null;
+			Level.enemiesDefeatedCount = 0;
+			GameController.tierCount = 0;
+			GameController.baseDifficulty = 0;
+
+			// GameController.LoadEffectsPools: the spawn card of enemies.
+			PoolManager.CreatePool<Arcana>("Assets/Prefabs/Items/Arcana.prefab", 4);
+
+			PoolManager.CreatePool<ConfettiEffect>("Assets/Prefabs/Effects/ConfettiEffect.prefab", 3);
+			PoolManager.CreatePool<StunEffect>("Assets/Prefabs/Effects/StunEffect.prefab", 4);
+			PoolManager.CreatePool<PowerUpEffect>("Assets/Prefabs/Effects/PowerUpEffect.prefab", 4);
+			PoolManager.CreatePool<ParticleEffect>("Assets/Prefabs/Effects/IceFloorBurst.prefab", 4);
+			PoolManager.CreatePool<ParticleEffect>("Assets/Prefabs/Effects/WaterExplosion.prefab", 4);
+			PoolManager.CreatePool<ParticleEffect>("Assets/Prefabs/Effects/ArmorDissipateEffect.prefab", 2);
+			PoolManager.CreatePool<ParticleEffect>("Assets/Prefabs/Effects/SparkleAura.prefab", 5);
+			PoolManager.CreatePool<WaterDropEmitter>("Assets/Prefabs/Effects/WaterDropEmitter.prefab", 4);
+			PoolManager.CreatePool<IcicleFormEffect>("Assets/Prefabs/Effects/IcicleFormEffect.prefab", 4);
+
+			// GameController.LoadSecondaryDependencies: the item spawner (PlayerHost's, its pools made
+			// at its Start) holds a pool of coins too; the stage title banner.
+			AddPool(ItemSpawner.PoolType.Gold, "Gold", typeof(Gold), 10);
+			AddPool(ItemSpawner.PoolType.Platinum, "Platinum", typeof(Platinum), 5);
+			AddPool(ItemSpawner.PoolType.HealthPowerup, "HealthPowerup", typeof(HealthPowerup), 5);
+			AddPool(ItemSpawner.PoolType.SoulPowerup, "SoulPowerup", typeof(SoulPowerup), 5);
+			UnityEngine.Object.Instantiate(ChaosBundle.Get("Assets/Prefabs/Effects/CastingCirclePool.prefab")).name = "CastingCirclePool";
+			GameController.stageTitleUI = UnityEngine.Object.Instantiate(ChaosBundle.Get("Assets/Prefabs/UI/StageTitleUI.prefab")).GetComponent<StageTitleUI>();
+
+			// The death summary's slideshow of the run's moments (GameUI.prefab's DeathSummary/Moments).
+			GameObject moments = PlayerHost.Node(GameUI.deathSummary.gameObject, "Moments", typeof(Image));
+			PlayerHost.Node(moments, "MomentsViewer1", typeof(RawImage));
+			PlayerHost.Node(moments, "MomentsViewer2", typeof(RawImage));
+			moments.AddComponent<MomentsManager>();
+
+			// GameController.LoadCoreDependencies: the loading screen.
+			var loading = new GameObject("LoadingScreen");
+			loading.AddComponent<Canvas>();
+			PlayerHost.Node(loading, "Background", typeof(Image));
+			PlayerHost.Node(loading, "PromptText", typeof(Text));
+			PlayerHost.Node(loading, "ProgressText", typeof(Text));
+			GameController.loadingScreen = loading.AddComponent<LoadingScreen>();
+
+			// The scene's camera rig (GameController.Start takes its CameraController).
+			GameObject cam = Camera.main.gameObject;
+			PlayerHost.Node(cam, "CameraHurtEffect", typeof(CameraHurtEffect));
+			PlayerHost.Node(cam, "CameraWorldPosition");
+			cam.AddComponent<UnityStandardAssets.ImageEffects.Blur>();
+			cam.AddComponent<UnityStandardAssets.ImageEffects.ColorCorrectionCurves>();
+			cam.AddComponent<Movement>();
+			GameController.cameraController = cam.AddComponent<CameraController>();
+			return dir;
+		}
+
+		/// <summary>
+		/// An enemy prefab of the given class at Assets/Prefabs/Enemies/{name}.prefab: a body on the
+		/// Enemy layer with a rigidbody, animator, health, movement and fall, its sprite, shadow, hurt
+		/// box, floor contact and attack collider.
+		/// </summary>
+		public static GameObject EnemyPrefab(string name, Type enemyType, float maxHealth = EnemyMaxHealth, string folder = "Enemies", string spriteName = "EnemySprite", params string[] parts)
+		{
+			GameObject root = AssetBundle.CreatePrefab(name);
+			root.layer = LayerMask.NameToLayer("Enemy");
+			var material = new Material();
+			material.SetFloat("_PaletteCount", 8f);
+			material.SetColor("_OutlineColor", Color.clear);
+			var sprite = PlayerHost.Node(root, spriteName, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+			sprite.sharedMaterial = material;
+			sprite.sprite = new Sprite { rect = new Rect(0f, 0f, 32f, 32f), pivot = new Vector2(16f, 0f), pixelsPerUnit = 16f };
+			PlayerHost.Node(root, "ShadowSprite", typeof(SpriteRenderer));
+			GameObject hurtBox = PlayerHost.Node(root, Globals.enemyHBStr, typeof(CircleCollider2D));
+			hurtBox.layer = LayerMask.NameToLayer("EnemyHurtBox");
+			hurtBox.GetComponent<CircleCollider2D>().isTrigger = true;
+			hurtBox.transform.localPosition = new Vector3(0f, 0.75f, 0f);
+			GameObject floor = PlayerHost.Node(root, Globals.enemyFCStr, typeof(CircleCollider2D));
+			floor.layer = LayerMask.NameToLayer("EnemyFloorContact");
+			floor.GetComponent<CircleCollider2D>().radius = 0.25f;
+			GameObject attack = PlayerHost.Node(root, "EnemyAttack", typeof(CircleCollider2D), typeof(Attack));
+			attack.layer = LayerMask.NameToLayer("EnemyAttack");
+			attack.GetComponent<CircleCollider2D>().isTrigger = true;
+			attack.GetComponent<CircleCollider2D>().enabled = false;
+			// The parts the enemy's class looks up ("Name" or "Name:Component").
+			foreach (string part in parts)
+			{
+				string[] pathAndType = part.Split(':');
+				PlayerHost.Node(root, pathAndType[0], pathAndType.Length > 1 ? new[] { Type.GetType("UnityEngine." + pathAndType[1] + ", UnityEngine") } : new Type[0]);
+			}
+
+			root.AddComponent<Rigidbody2D>().gravityScale = 0f;
+			root.AddComponent<Animator>();
+			Health health = root.AddComponent<Health>();
+			health.healthStat = new NumVarStat(maxHealth);
+			health.armorStat = new SyncedNumVarStat(0f);
+			health.defenseStat = new SyncedNumVarStat(0f);
+			health.evadeStat = new SyncedNumVarStat(0f);
+			root.AddComponent<Movement>();
+			root.AddComponent<Fall>().ignoreFall = new BoolVarStat(false);
+			root.AddComponent(enemyType);
+			AssetBundle.RegisterAsset("Assets/Prefabs/" + folder + "/" + name + ".prefab", root);
+			return root;
+		}
+
+		private static bool prefabsRegistered;
+
+		/// <summary>The prefabs the world's singletons and pools are made from.</summary>
+		public static void RegisterPrefabs()
+		{
+			if (prefabsRegistered)
+			{
+				return;
+			}
+			prefabsRegistered = true;
+
+			GameObject card = Host.Prefab("Assets/Prefabs/Items/Arcana.prefab", typeof(Animator));
+			PlayerHost.Node(card, "BGSprite/AuraEmitter", typeof(ParticleSystem));
+			PlayerHost.Node(card, "BGSprite", typeof(SpriteRenderer));
+			PlayerHost.Node(card, "IconSprite", typeof(SpriteRenderer));
+			PlayerHost.Node(card, "ShadowSprite", typeof(SpriteRenderer));
+			PlayerHost.Node(card, "Light", typeof(Light));
+			card.AddComponent<Arcana>();
+
+
+			Effect("Assets/Prefabs/Effects/ConfettiEffect.prefab", typeof(ConfettiEffect));
+			Effect("Assets/Prefabs/Effects/PowerUpEffect.prefab", typeof(PowerUpEffect));
+			Effect("Assets/Prefabs/Effects/IceFloorBurst.prefab", typeof(ParticleEffect));
+			Effect("Assets/Prefabs/Effects/WaterExplosion.prefab", typeof(ParticleEffect));
+			Effect("Assets/Prefabs/Effects/ArmorDissipateEffect.prefab", typeof(ParticleEffect));
+			Effect("Assets/Prefabs/Effects/SparkleAura.prefab", typeof(ParticleEffect));
+			Effect("Assets/Prefabs/Effects/WaterDropEmitter.prefab", typeof(WaterDropEmitter));
+			Host.Prefab("Assets/Prefabs/Effects/IcicleFormEffect.prefab", typeof(ParticleSystem), typeof(IcicleFormEffect));
+			GameObject stun = Host.Prefab("Assets/Prefabs/Effects/StunEffect.prefab");
+			for (int i = 0; i < 5; i++)
+			{
+				PlayerHost.Node(stun, "Star" + i, typeof(Animator));
+			}
+			stun.AddComponent<StunEffect>();
+
+			GameObject title = Host.Prefab("Assets/Prefabs/UI/StageTitleUI.prefab", typeof(Canvas), typeof(Animator));
+			PlayerHost.Node(title, "StageTitle", typeof(Text), typeof(Outline));
+			PlayerHost.Node(title, "Underline", typeof(RectTransform), typeof(Image), typeof(Outline));
+			PlayerHost.Node(title, "Number", typeof(Text));
+			StageTitleUI titleUI = title.AddComponent<StageTitleUI>();
+			titleUI.anim = title.GetComponent<Animator>();
+			titleUI.canvas = title.GetComponent<Canvas>();
+			titleUI.numberText = title.transform.Find("Number").GetComponent<Text>();
+			titleUI.stageTitleOutline = title.transform.Find("StageTitle").GetComponent<Outline>();
+			titleUI.underlineOutline = title.transform.Find("Underline").GetComponent<Outline>();
+
+			GameObject bar = Host.Prefab("Assets/Prefabs/UI/EnemyHealthBar.prefab");
+			PlayerHost.Node(bar, "EnemyName", typeof(Text));
+			PlayerHost.Node(bar, "HealthBarHurtFill", typeof(Image));
+			PlayerHost.Node(bar, "HealthBarFill", typeof(Image));
+			PlayerHost.Node(bar, "ShieldBarFill", typeof(Image));
+			bar.AddComponent<EnemyHealthBar>().hurtFillSpeed = 100f;
+
+			GameObject circle = Host.Prefab("Assets/Prefabs/Effects/CastingCircle.prefab", typeof(Animator));
+			PlayerHost.Node(circle, "CastingCircleCanvas/Circle", typeof(Image));
+			circle.AddComponent<CastingCircle>();
+			Host.Prefab("Assets/Prefabs/Effects/CastingCirclePool.prefab", typeof(CastingCirclePool));
+
+			// The ice boss's skill objects: its water bombs and ice lances.
+			GameObject bomb = Host.Prefab("Assets/Prefabs/ThrownItems/WaterBomb.prefab", typeof(Rigidbody2D), typeof(Animator), typeof(Movement));
+			bomb.GetComponent<Rigidbody2D>().gravityScale = 0f;
+			PlayerHost.Node(bomb, "Sprite", typeof(SpriteRenderer));
+			PlayerHost.Node(bomb, "FloorContact", typeof(CircleCollider2D));
+			PlayerHost.AttackBox(bomb, typeof(CircleCollider2D));
+			bomb.AddComponent<WaterBomb>();
+			Projectile("Assets/Prefabs/Projectiles/IceLance.prefab").AddComponent<IceLance>();
+			Projectile("Assets/Prefabs/Projectiles/WaterBarrage.prefab", typeof(Movement)).AddComponent<WaterBarrage>();
+			Projectile("Assets/Prefabs/Projectiles/IceArrow.prefab").AddComponent<IceShard>();
+
+			// A portal between rooms (its return portal is made from the prefab).
+			GameObject portal = Host.Prefab("Assets/Prefabs/Environment/Portal.prefab");
+			PortalParts(portal);
+			portal.AddComponent<global::Portal>();
+
+			// The boss's chest and the exit portal with its level loader.
+			GameObject chest = Host.Prefab("Assets/Prefabs/Environment/Destructibles/TreasureChest.prefab", typeof(Animator), typeof(BoxCollider2D));
+			chest.AddComponent<TreasureChest>();
+			GameObject exit = Host.Prefab("Assets/Prefabs/Environment/ExitPortal.prefab", typeof(Animator));
+			PlayerHost.Node(exit, "NextLevelLoader", typeof(BoxCollider2D), typeof(NextLevelLoader));
+			exit.AddComponent<ExitPortal>();
+		}
+
+		/// <summary>
+		/// The player's basic attack (skill 0, the left mouse button) aimed with the mouse at the
+		/// target, and the frames of its swing.
+		/// </summary>
+		public static void Strike(global::Player player, Entity target)
+		{
+			Input.SetMousePosition(Camera.main.WorldToScreenPoint(target.hurtBoxTransform.position));
+			Input.SetKey(KeyCode.Mouse0, true);
+			EngineLoop.Step(2);
+			Input.SetKey(KeyCode.Mouse0, false);
+			EngineLoop.Step(20);
+		}
+
+		/// <summary>
+		/// A pool of the item spawner's (Assets/Prefabs/Items/{name}.prefab: a pickup's body, its
+		/// particles, hit box and floor collider), where it holds none of that kind yet.
+		/// </summary>
+		private static void AddPool(ItemSpawner.PoolType type, string name, Type pickupType, int count)
+		{
+			if (GameController.itemSpawner.itemPrefabs.Exists(entry => entry.poolType == type))
+			{
+				return;
+			}
+			string path = "Assets/Prefabs/Items/" + name + ".prefab";
+			GameObject prefab = ChaosBundle.Get(path);
+			if (prefab.GetComponent(pickupType) == null)
+			{
+				prefab = Host.Prefab(path, typeof(Rigidbody2D), typeof(Animator), typeof(SpriteRenderer), typeof(Movement));
+				prefab.GetComponent<Rigidbody2D>().gravityScale = 0f;
+				PlayerHost.Node(prefab, "Particle System", typeof(ParticleSystem));
+				GameObject hitBox = PlayerHost.Node(prefab, "ItemHitBox", typeof(CircleCollider2D));
+				hitBox.GetComponent<CircleCollider2D>().isTrigger = true;
+				PlayerHost.Node(prefab, "ItemFloorCollider", typeof(CircleCollider2D)).GetComponent<CircleCollider2D>().radius = 0.25f;
+				((PickupItem)prefab.AddComponent(pickupType)).players = new List<global::Player>();
+			}
+			GameController.itemSpawner.itemPrefabs.Add(new ItemSpawner.ItemPoolEntry { itemPrefab = prefab, itemPoolCount = count, poolType = type });
+		}
+
+		/// <summary>The children a Portal looks up, and its trigger.</summary>
+		public static void PortalParts(GameObject portal)
+		{
+			PlayerHost.Node(portal, "PortalLight", typeof(Light));
+			PlayerHost.Node(portal, "PortalSprite", typeof(SpriteRenderer));
+			PlayerHost.Node(portal, "CircleEmitter", typeof(ParticleSystem));
+			PlayerHost.Node(portal, "EdgeEmitter", typeof(ParticleSystem));
+			if (portal.GetComponent<CircleCollider2D>() == null)
+			{
+				portal.AddComponent<CircleCollider2D>().isTrigger = true;
+			}
+		}
+
+		/// <summary>A projectile prefab: its body, sprite and attack box, for its projectile class.</summary>
+		public static GameObject Projectile(string path, params Type[] components)
+		{
+			GameObject projectile = Host.Prefab(path, typeof(Rigidbody2D), typeof(Animator));
+			projectile.GetComponent<Rigidbody2D>().gravityScale = 0f;
+			foreach (Type t in components)
+			{
+				projectile.AddComponent(t);
+			}
+			PlayerHost.Node(projectile, "ProjectileSprite", typeof(SpriteRenderer));
+			PlayerHost.Node(projectile, "WallCollider", typeof(CircleCollider2D)).GetComponent<CircleCollider2D>().radius = 0.125f;
+			PlayerHost.AttackBox(projectile, typeof(CircleCollider2D));
+			return projectile;
+		}
+
+		/// <summary>A particle effect prefab: its emitter child and its effect component.</summary>
+		public static GameObject Effect(string path, params Type[] components)
+		{
+			GameObject effect = Host.Prefab(path);
+			PlayerHost.Node(effect, "Emitter", typeof(ParticleSystem));
+			foreach (Type t in components)
+			{
+				effect.AddComponent(t);
+			}
+			return effect;
+		}
+	}
+}
