@@ -1571,6 +1571,10 @@ public class GameController : MonoBehaviour {
     return count == 0 ? Vector3.zero : result / count;
   }
 
+  void OnApplicationFocus(bool hasFocus) {
+    HandleLostFocus(hasFocus);
+  }
+
   void HandleLostFocus(bool hasFocus) {
     // Do not pause if not in a level
     if (activePlayers.Length == 0) {

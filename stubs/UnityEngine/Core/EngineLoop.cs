@@ -64,6 +64,12 @@ namespace UnityEngine
 			Step(frames);
 		}
 
+		/// <summary>Host side: the program's window gains or loses the focus (OnApplicationFocus to the active behaviours).</summary>
+		public static void SetFocus(bool focused)
+		{
+			BroadcastToAll("OnApplicationFocus", focused);
+		}
+
 		/// <summary>Steps frames until the condition holds or the frame budget runs out; answers whether it held.</summary>
 		public static bool RunUntil(Func<bool> condition, int maxFrames = 6000)
 		{

@@ -110,8 +110,9 @@ namespace Game.Tests
 		/// <summary>
 		/// The statics the boot and the scene loads read, back to what a program start has: the
 		/// references GameController keeps to its singletons (InstantiateIfNotPresent keeps a set
-		/// one), its load flags and entity lists, SoundManager's dictionaries built once per program,
-		/// and the flags the boot sets.
+		/// one), its load flags, run counters and entity lists, the enemies' global health scaling
+		/// (set by each game scene's load), PoolManager's pools and SoundManager's dictionaries (built
+		/// once per program), and the flags the boot sets.
 		/// </summary>
 		public static void ResetGameStatics()
 		{
@@ -151,6 +152,13 @@ namespace Game.Tests
 			SoundManager.muteAudio = false;
 			SoundManager.isPaused = false;
 
+			// PoolManager's pools keep the prefab they were made from, across tests.
+			((System.Collections.IDictionary)typeof(PoolManager).GetField("namedPools", AnyStatic).GetValue(null)).Clear();
+			((System.Collections.IDictionary)typeof(PoolManager).GetField("typePools", AnyStatic).GetValue(null)).Clear();
+			SetStatic(typeof(PoolManager), "poolRoot", null);
+
+			Enemy.GlobalHealthAddMod.modValue = 0;
+			Enemy.GlobalHealthMultiMod.modValue = 0;
 			LoadingScreen.loading = false;
 			CharacterSelectUI.P1CharacterSelectUI = null;
 			CharacterSelectUI.P2CharacterSelectUI = null;
@@ -162,9 +170,13 @@ namespace Game.Tests
 			(Dictionary<string, UnityEngine.Object>)typeof(AssetBundle).GetField("registered", AnyStatic).GetValue(null);
 		private static Dictionary<string, UnityEngine.Object> setAside;
 
-		/// <summary>Puts back the prefabs registered before RegisterPrefabs (other hosts' own copies).</summary>
+		/// <summary>
+		/// After a test: the statics back to a program start's, and the prefabs registered before
+		/// RegisterPrefabs (other hosts' own copies) put back.
+		/// </summary>
 		public static void End()
 		{
+			ResetGameStatics();
 			if (setAside == null)
 			{
 				return;

@@ -5,9 +5,9 @@ using UnityEngine.UI;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The host's part for the hub, the museum and the player room: GameUI's dialog box, NPCs on
-	/// their triggers, and the player room's screens (PlayerRoomUI.prefab with the spell book,
-	/// wardrobe and relic chest prefabs) with the children their Awake finds.
+	/// The host's part for the hub, the museum and the player room, on PlayerHost's: NPCs on their
+	/// triggers, the outfit stand, and the player room's screens (PlayerRoomUI.prefab with the spell
+	/// book, wardrobe and relic chest prefabs) with the children their Awake finds.
 	/// </summary>
 	public static class HubHost
 	{
@@ -18,9 +18,10 @@ namespace Game.Tests
 		public const int OutfitCost = 20;
 
 		/// <summary>
-		/// PlayerHost's start in the given scene, plus what GameController's scene holds for a talk:
-		/// the dialog box, a loading screen, and the prompt, emote and effect pools. Answers the
-		/// joined player (keyboard, player 0); save sets up the progress the player loads.
+		/// PlayerHost's start in the given scene (its GameUI holds the dialog box), plus what
+		/// GameController's scene holds for a talk or a trade: a loading screen, the prompt, emote and
+		/// effect pools, and the player room's screens. Answers the joined player (keyboard, player
+		/// 0); save sets up the progress the player loads.
 		/// </summary>
 		public static global::Player Begin(string sceneName, Action<GameData> save = null)
 		{
@@ -31,17 +32,15 @@ namespace Game.Tests
 			}
 			// A program start builds the outfit list on first use, from the save just loaded.
 			Outfit.UpdateOutfitDictData();
-			// GameController.LoadCoreDependencies: the texts; GameController.Start: no level queued.
-			TextManager.SetLanguage(GameDataManager.gameSettings.chaosLang);
-			GameController.queuedLevelName = string.Empty;
+			// GameController.InitEntityLists' list of the last level's players; GameController.Start: no level queued.
 			typeof(GameController).GetField("previousPlayers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
 				.SetValue(null, new System.Collections.Generic.List<global::Player>());
+			GameController.queuedLevelName = string.Empty;
 			GameController.resetHubVars = true;
-			DialogBox();
 			GameController.loadingScreen = Host.Make<LoadingScreen>();
 
 			RegisterPrefabs();
-			// GameController.LoadEffectsPools: the pools a talk or a trade takes from.
+			// GameController.LoadEffectsPools: the pools a talk, a trade or a stand takes from.
 			PoolManager.CreatePool<OverheadPrompt>(OverheadPrompt.prefabPath, 4);
 			PoolManager.CreatePool<EmoteEmitter>(EmoteEmitterPath, 2);
 			PoolManager.CreatePool<ParticleEffect>("Assets/Prefabs/Effects/SparkleAura.prefab", 2);
@@ -52,7 +51,6 @@ namespace Game.Tests
 				// so each of its items (handed out in turn) gets its emitters here.
 				Emotes(PoolManager.GetPoolItem<EmoteEmitter>().gameObject);
 			}
-			GameController.unlockNotifier = Host.Make<UnlockNotifier>();
 
 			return PlayerHost.Spawn();
 		}
@@ -63,25 +61,6 @@ namespace Game.Tests
 			get { return GameUI.dialogManager.transform.Find("DialogArea/Message").GetComponent<Text>(); }
 		}
 
-		/// <summary>GameUI's "DialogBox": DialogManager on an Image, with its portraits, texts and options.</summary>
-		public static DialogManager DialogBox()
-		{
-			var box = new GameObject("DialogBox");
-			box.AddComponent<Image>();
-			foreach (string part in new[] { "LeftPortraitFill", "RightPortraitFill", "LeftBackground", "RightBackground", "LeftPortrait",
-				"RightPortrait", "LeftPlayerPortrait", "RightPlayerPortrait", "LeftPortraitBorder", "RightPortraitBorder",
-				"DialogArea/ContinuePrompt", "DialogArea/Options/ConfirmButton", "DialogArea/Options/CancelButton" })
-			{
-				PlayerHost.Node(box, part, typeof(Image));
-			}
-			foreach (string part in new[] { "DialogArea/Name", "DialogArea/Message", "DialogArea/Options/ConfirmText", "DialogArea/Options/CancelText" })
-			{
-				PlayerHost.Node(box, part, typeof(Text));
-			}
-			GameUI.dialogManager = box.AddComponent<DialogManager>();
-			return GameUI.dialogManager;
-		}
-
 		/// <summary>An NPC as the scene holds it: its component on a trigger, speaking the given dialog, with the named children.</summary>
 		public static T Npc<T>(string dialogID, Vector2 position, params string[] children) where T : Npc
 		{
@@ -90,7 +69,7 @@ namespace Game.Tests
 			go.transform.position = position;
 			foreach (string child in children)
 			{
-				// The merchant's stands stand above it, away from its trigger.
+				// Five above the NPC: the outfit merchant's row of stands, clear of its trigger.
 				new GameObject(child).transform.SetParent(go.transform, false);
 				go.transform.Find(child).localPosition = new Vector3(0f, 5f, 0f);
 			}
@@ -139,7 +118,7 @@ namespace Game.Tests
 		/// emote, the sparkle and teleport effects, the outfit stand with its price marker, the attack
 		/// circle and the wardrobe, and the player room's screens.
 		/// </summary>
-		public static void RegisterPrefabs()
+		private static void RegisterPrefabs()
 		{
 			Emotes(Host.Prefab(EmoteEmitterPath));
 			Host.Prefab("Assets/Prefabs/Effects/SparkleAura.prefab", typeof(ParticleSystem), typeof(ParticleEffect));

@@ -26,6 +26,13 @@ namespace Game.Tests
 			Assert.Equal(global::Player.ShootFireball.staticID, player.assignedSkills[3].skillID);
 			Assert.True(player.assignedSkills[3].isSignature);
 
+			// The course's dummy takes the new basic attack and resets itself after the hit.
+			TrainingDummy dummy = PlayerHost.TrainingDummy(player.transform.position + Vector3.right * 1.5f);
+			PlayerHost.AimAt(dummy.transform.position);
+			HubHost.Press(KeyCode.Mouse0);
+			Assert.True(EngineLoop.RunUntil(() => dummy.health.healthStat.CurrentValue < 99999f, 30));
+			Assert.True(EngineLoop.RunUntil(() => dummy.health.healthStat.CurrentValue == 99999f, 300));
+
 			// The last worker starts the adventure: cleared and saved, the players leave, the tutorial's player room loads.
 			MuseumNpc last = HubHost.Npc<MuseumNpc>("MuseumFinalEventNpc", new Vector2(16f, 0f));
 			HubHost.Talk(last);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityStandardAssets.ImageEffects;
 
 namespace Game.Tests
 {
@@ -36,6 +37,24 @@ namespace Game.Tests
 			Effect<EmoteEmitter>("Assets/Prefabs/Effects/UI/EmoteEmitter.prefab", 20);
 			StunEffectPool();
 			Host.Prefab("Assets/Prefabs/Effects/BurnEffect.prefab", typeof(ParticleSystem), typeof(BurnEffect));
+
+			// The scene's camera rig, and the moments camera (MomentsManager) the death summary
+			// shows: a store purchase takes a snapshot.
+			GameObject cam = Camera.main.gameObject;
+			cam.AddComponent<Blur>();
+			cam.AddComponent<ColorCorrectionCurves>();
+			cam.AddComponent<Movement>();
+			PlayerHost.Node(cam, "CameraHurtEffect", typeof(CameraHurtEffect));
+			PlayerHost.Node(cam, "CameraWorldPosition");
+			GameController.cameraController = cam.AddComponent<CameraController>();
+			GameObject moments = new GameObject("Moments");
+			moments.AddComponent<Image>();
+			PlayerHost.Node(moments, "MomentsViewer1", typeof(RawImage));
+			PlayerHost.Node(moments, "MomentsViewer2", typeof(RawImage));
+			moments.AddComponent<MomentsManager>();
+
+			// The project's physics settings: pickups don't touch one another.
+			Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Item"), LayerMask.NameToLayer("Item"));
 
 			// GameController.LoadSecondaryDependencies: the item spawner, given the pickups' pools
 			// (they fill at its Start).
@@ -124,6 +143,108 @@ namespace Game.Tests
 		}
 
 		/// <summary>
+		/// A shop stand (ItemStoreItem/SkillStoreItem/HealStoreItem.prefab: icon, card sprite,
+		/// light, name canvas, shadow and interact trigger under a kinematic body) at the position,
+		/// given its serialized cost, stepped through Start.
+		/// </summary>
+		public static T Stand<T>(Vector3 position, float cost = 0f) where T : StoreItem
+		{
+			T made = UnityEngine.Object.Instantiate(StandPrefab<T>(cost), position, Quaternion.identity).GetComponent<T>();
+			EngineLoop.Step(1);
+			return made;
+		}
+
+		private static GameObject StandPrefab<T>(float cost = 0f) where T : StoreItem
+		{
+			PriceMarkerPrefab();
+			GameObject root = AssetBundle.CreatePrefab(typeof(T).Name);
+			PlayerHost.Node(root, "ItemIcon", typeof(SpriteRenderer));
+			PlayerHost.Node(root, "ItemSprite", typeof(SpriteRenderer));
+			PlayerHost.Node(root, "ItemShadow", typeof(SpriteRenderer), typeof(SortSpriteLayer));
+			PlayerHost.Node(root, "ItemLight", typeof(Light));
+			PlayerHost.Node(root, "Canvas/ItemName", typeof(Text));
+			PlayerHost.Node(root, "Canvas/TopText", typeof(Text));
+			GameObject trigger = PlayerHost.Node(root, "ItemInteractTrigger", typeof(CircleCollider2D));
+			trigger.GetComponent<CircleCollider2D>().isTrigger = true;
+			trigger.GetComponent<CircleCollider2D>().radius = 1f;
+			root.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+			root.AddComponent<Animator>();
+			root.AddComponent<SortSpriteLayer>();
+			T stand = root.AddComponent<T>();
+			stand.costStat = new SyncedNumVarStat(cost);
+			SkillStoreItem card = stand as SkillStoreItem;
+			if (card != null)
+			{
+				card.rollRadius = 5f;
+				card.standardSR = PlayerHost.Node(root, "StandardCard", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+				card.empoweredSR = PlayerHost.Node(root, "EmpoweredCard", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+				card.sigSR = PlayerHost.Node(root, "SignatureCard", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+			}
+			return root;
+		}
+
+		/// <summary>
+		/// A talking NPC of a special room (SlotsNpc/ShufflerNpc.prefab: animator, talk trigger,
+		/// the slot reels or the cards' holder) with its dialog, at the position, stepped through
+		/// Start. The shuffler's cards are SkillStoreItem.prefab.
+		/// </summary>
+		public static T Npc<T>(string dialogID, Vector3 position) where T : global::Npc
+		{
+			AssetBundle.RegisterAsset("Assets/Prefabs/Items/SkillStoreItem.prefab", StandPrefab<SkillStoreItem>());
+			GameObject explosion = Host.Prefab("Assets/Prefabs/Effects/Explosion.prefab", typeof(Animator));
+			PlayerHost.Node(explosion, "ExplosionLight", typeof(Light));
+			explosion.AddComponent<Explosion>();
+
+			GameObject root = AssetBundle.CreatePrefab(typeof(T).Name);
+			for (int i = 0; i < 3; i++)
+			{
+				PlayerHost.Node(root, "RollSprite" + i, typeof(SpriteRenderer));
+			}
+			PlayerHost.Node(root, "SkillItems");
+			root.AddComponent<Animator>();
+			CircleCollider2D trigger = root.AddComponent<CircleCollider2D>();
+			trigger.isTrigger = true;
+			trigger.radius = 1.5f;
+			root.AddComponent<T>().myDialogID = dialogID;
+			T npc = UnityEngine.Object.Instantiate(root, position, Quaternion.identity).GetComponent<T>();
+			EngineLoop.Step(1);
+			return npc;
+		}
+
+		/// <summary>The player presses Interact, and reads until the message is written out.</summary>
+		public static void Talk()
+		{
+			PlayerHost.Press(KeyCode.F);
+			EngineLoop.RunFor(3f);
+		}
+
+		/// <summary>
+		/// The relic well of its room (RelicWell.prefab: a trigger that pulls dropped relics in) at
+		/// the position.
+		/// </summary>
+		public static RelicWell Well(Vector3 position)
+		{
+			GameObject root = AssetBundle.CreatePrefab("RelicWell");
+			CircleCollider2D trigger = root.AddComponent<CircleCollider2D>();
+			trigger.isTrigger = true;
+			trigger.radius = 3f;
+			root.AddComponent<RelicWell>();
+			AssetBundle.RegisterAsset("Assets/Prefabs/AreaEffects/RelicWell.prefab", root);
+			RelicWell well = UnityEngine.Object.Instantiate(root, position, Quaternion.identity).GetComponent<RelicWell>();
+			EngineLoop.Step(1);
+			return well;
+		}
+
+		/// <summary>The player walks up to the stand and presses Interact.</summary>
+		public static void Buy(global::Player player, StoreItem stand)
+		{
+			player.transform.position = stand.transform.position;
+			EngineLoop.Step(5);
+			PlayerHost.Press(KeyCode.F);
+			EngineLoop.Step(1);
+		}
+
+		/// <summary>
 		/// Lets the pickups in reach fly to the player, then walks the player over each one that
 		/// landed farther, and back to where it stood.
 		/// </summary>
@@ -135,7 +256,7 @@ namespace Game.Tests
 			foreach (PickupItem pickup in Active<PickupItem>())
 			{
 				// Those taken already stay by the player (their pickup animation would end them).
-				if (Vector2.Distance(pickup.transform.position, start) > 1f)
+				if (Vector2.Distance(pickup.transform.position, start) > 0.5f)
 				{
 					player.transform.position = pickup.transform.position;
 					EngineLoop.Step(5);
@@ -149,7 +270,7 @@ namespace Game.Tests
 		{
 			foreach (PickupItem pickup in Active<PickupItem>())
 			{
-				if ((pickup is Gold || pickup is Platinum) && Vector2.Distance(pickup.transform.position, position) > 1f)
+				if ((pickup is Gold || pickup is Platinum) && Vector2.Distance(pickup.transform.position, position) > 0.5f)
 				{
 					return false;
 				}
@@ -187,6 +308,17 @@ namespace Game.Tests
 			PoolManager.CreatePool<StunEffect>(path, 20);
 		}
 
+		/// <summary>PriceMarker.prefab: the marker and its shadow, the price canvas, and the gold and platinum sprites.</summary>
+		private static void PriceMarkerPrefab()
+		{
+			GameObject marker = Host.Prefab("Assets/Prefabs/Environment/Store/PriceMarker.prefab", typeof(SortSpriteLayer));
+			PlayerHost.Node(marker, "PriceMarkerSprite", typeof(SpriteRenderer));
+			PlayerHost.Node(marker, "PriceMarkerShadow", typeof(SpriteRenderer), typeof(SortSpriteLayer));
+			PlayerHost.Node(marker, "Canvas/Price", typeof(Text));
+			PlayerHost.Node(marker, "Canvas", typeof(Canvas), typeof(RectTransform));
+			marker.AddComponent<PriceMarker>().spriteVars = new[] { new Sprite(), new Sprite() };
+		}
+
 		/// <summary>A pool of the spawner's for a kind of pickup it holds none of yet.</summary>
 		private static void AddPool(ItemSpawner.PoolType type, Func<GameObject> prefab, int count)
 		{
@@ -213,9 +345,12 @@ namespace Game.Tests
 			PlayerHost.Node(root, "ItemLight", typeof(Light));
 			PlayerHost.Node(root, "Canvas/TopText", typeof(Text));
 			GameObject hitBox = PlayerHost.Node(root, "ItemHitBox", typeof(CircleCollider2D));
+			hitBox.layer = root.layer;
 			hitBox.GetComponent<CircleCollider2D>().isTrigger = true;
 			hitBox.GetComponent<CircleCollider2D>().radius = 0.5f;
-			PlayerHost.Node(root, "ItemFloorCollider", typeof(CircleCollider2D)).GetComponent<CircleCollider2D>().radius = 0.25f;
+			GameObject floor = PlayerHost.Node(root, "ItemFloorCollider", typeof(CircleCollider2D));
+			floor.layer = root.layer;
+			floor.GetComponent<CircleCollider2D>().radius = 0.25f;
 			root.AddComponent<Rigidbody2D>().gravityScale = 0f;
 			root.AddComponent<Animator>();
 			root.AddComponent<SpriteRenderer>();

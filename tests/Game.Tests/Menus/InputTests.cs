@@ -1,11 +1,17 @@
+using System;
 using InControl;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-	public class InputTests
+	public class InputTests : IDisposable
 	{
+		public void Dispose()
+		{
+			MenuHost.End();
+		}
+
 		[Fact]
 		public void J06_DevicesAreClaimedPerPlayerAndAnUnpluggedPadQueuesAPause()
 		{
@@ -34,13 +40,16 @@ namespace Game.Tests
 			Assert.True(p2.inputDevice.GetButtonDown("Confirm"));
 			Assert.True(p2.inputDevice.GetButton("Skill1"));
 			Assert.False(p1.inputDevice.GetButton("Confirm"));
-			Assert.Equal(new Vector2(0.7071f, 0.7071f), p1.inputDevice.GetMoveVector(), new Vector2Comparer());
+			Vector2 move = p1.inputDevice.GetMoveVector();
+			Assert.Equal(0.7071f, move.x, 3);
+			Assert.Equal(0.7071f, move.y, 3);
 			Assert.Equal(Vector2.zero, p2.inputDevice.GetMoveVector());
 			EngineLoop.Step(1);
 			Assert.False(p2.inputDevice.GetButtonDown("Confirm"));
 			Input.SetKey(KeyCode.JoystickButton0, false);
 			Input.SetKey(KeyCode.W, false);
 			Input.SetKey(KeyCode.D, false);
+			EngineLoop.Step(1);
 
 			// Unplugging player 2's pad drops its claim and queues a pause; plugging it back hands it over again.
 			InputManager.DetachDevice(pad);
@@ -49,13 +58,15 @@ namespace Game.Tests
 			Assert.True(GameController.pauseQueued);
 			InputManager.AttachDevice(pad);
 			Assert.Same(pad, p2.inputDevice.inputDev);
-			Assert.Same(p1.inputDevice.inputDev, PlayerHost.Keyboard);
-		}
+			Assert.Same(PlayerHost.Keyboard, p1.inputDevice.inputDev);
 
-		private class Vector2Comparer : System.Collections.Generic.IEqualityComparer<Vector2>
-		{
-			public bool Equals(Vector2 a, Vector2 b) { return (a - b).magnitude < 0.001f; }
-			public int GetHashCode(Vector2 v) { return 0; }
+			// Alone, a player's device follows the one last used: a pad button makes player 1 a pad player.
+			GameController.coopOn = false;
+			Input.SetKey(KeyCode.JoystickButton0, true);
+			EngineLoop.Step(1);
+			Assert.Same(pad, p1.inputDevice.inputDev);
+			Assert.Equal(ChaosInputDevice.InputScheme.Gamepad, p1.inputDevice.inputScheme);
+			Input.SetKey(KeyCode.JoystickButton0, false);
 		}
 	}
 }

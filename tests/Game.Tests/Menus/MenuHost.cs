@@ -59,10 +59,13 @@ namespace Game.Tests
 			return dir;
 		}
 
-		/// <summary>Puts back the prefabs other hosts registered, and the keyboard's default keys.</summary>
+		/// <summary>
+		/// After a test: the game's statics as a program start finds them (the default keys, no
+		/// loading, no queued pause...), and the prefabs other hosts registered put back.
+		/// </summary>
 		public static void End()
 		{
-			DefaultKeyboard();
+			FreshProgram();
 			if (setAside == null)
 			{
 				return;

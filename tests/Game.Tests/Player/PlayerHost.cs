@@ -59,7 +59,8 @@ namespace Game.Tests
 		{
 			string dir = Host.Begin(sceneName);
 
-			// GameController.InitEntityLists, as at a program start (the game's statics outlive a test).
+			// GameController.InitEntityLists and the join flags, as at a program start (the game's statics
+			// outlive a test).
 			GameController.playerScripts = new global::Player[GameController.maxPlayerCount];
 			GameController.activePlayers = new global::Player[0];
 			GameController.players = new System.Collections.Generic.List<GameObject>();
@@ -70,6 +71,7 @@ namespace Game.Tests
 			GameController.coopOn = false;
 			GameController.p1Joined = false;
 			GameController.p2Joined = false;
+			LoadingScreen.loading = false;
 
 			// GameController.Awake's data steps (a first run: no save yet).
 			ChaosBundle.LoadBundle();
@@ -91,8 +93,8 @@ namespace Game.Tests
 			{
 				typeof(PoolManager).GetMethod("CreatePool").MakeGenericMethod(type).Invoke(null, new object[] { path, 2 });
 			}
-			UnityEngine.Object.Instantiate(ChaosBundle.Get("Assets/Prefabs/Effects/DashAirBurstPool.prefab")).name = "DashAirBurstPool";
-			UnityEngine.Object.Instantiate(ChaosBundle.Get("Assets/Prefabs/Effects/OverheadNumberPool.prefab")).name = "OverheadNumberPool";
+			Make("DashAirBurstPool", "Assets/Prefabs/Effects/DashAirBurstPool.prefab");
+			Make("OverheadNumberPool", "Assets/Prefabs/Effects/OverheadNumberPool.prefab");
 
 			// The scene's singletons: InputController.prefab (InControlManager + InputController), SoundManager,
 			// TimeScaleController, a main camera.
@@ -101,10 +103,11 @@ namespace Game.Tests
 			input.AddComponent<InputController>();
 			ChaosDeviceProfiles.InitializeChaosDeviceProfiles();
 
-			UnityEngine.Object.Instantiate(ChaosBundle.Get("Assets/Prefabs/SoundManager.prefab"));
+			Make("SoundManager", "Assets/Prefabs/SoundManager.prefab");
 			TextManager.SetLanguage(GameDataManager.gameSettings.chaosLang);
 			new GameObject("TimeScaleController").AddComponent<TimeScaleController>();
-			new GameObject("GameClock").AddComponent<GameClock>();
+			// Kept across scene loads, as the GameController whose share it runs.
+			UnityEngine.Object.DontDestroyOnLoad(new GameObject("GameClock").AddComponent<GameClock>().gameObject);
 
 			var cam = new GameObject("Main Camera");
 			cam.tag = "MainCamera";
@@ -112,18 +115,29 @@ namespace Game.Tests
 			cam.transform.position = new Vector3(0f, 0f, -10f);
 
 			// GameController.LoadCoreDependencies: GameUI (lower HUDs, pause menu, dialog box...).
-			UnityEngine.Object.Instantiate(ChaosBundle.Get("Assets/Prefabs/UI/GameUI.prefab"));
+			Make("GameUI", "Assets/Prefabs/UI/GameUI.prefab");
 
 			// GameController.LoadSecondaryDependencies: the item spawner (its pools fill at its Start),
 			// the unlock notifier and the two status bars.
-			GameController.itemSpawner = UnityEngine.Object.Instantiate(ChaosBundle.Get("Assets/Prefabs/Items/ItemSpawner.prefab")).GetComponent<ItemSpawner>();
-			GameController.unlockNotifier = UnityEngine.Object.Instantiate(ChaosBundle.Get("Assets/Prefabs/UI/UnlockNotifier.prefab")).GetComponent<UnlockNotifier>();
+			GameController.itemSpawner = Make("ItemSpawner", "Assets/Prefabs/Items/ItemSpawner.prefab").GetComponent<ItemSpawner>();
+			GameController.unlockNotifier = Make("UnlockNotifier", "Assets/Prefabs/UI/UnlockNotifier.prefab").GetComponent<UnlockNotifier>();
 			GameController.playerStatusBars = new PlayerStatusBar[2];
 			for (int i = 0; i < 2; i++)
 			{
-				GameController.playerStatusBars[i] = UnityEngine.Object.Instantiate(ChaosBundle.Get("Assets/Prefabs/UI/PlayerStatusBar.prefab")).GetComponent<PlayerStatusBar>();
+				GameController.playerStatusBars[i] = Make("PlayerStatusBar" + (i + 1), "Assets/Prefabs/UI/PlayerStatusBar.prefab").GetComponent<PlayerStatusBar>();
 			}
 			return dir;
+		}
+
+		/// <summary>
+		/// A scene object from the prefab at the path, named as GameController's
+		/// InstantiateIfNotPresent names it (so a GameController booted later finds it).
+		/// </summary>
+		private static GameObject Make(string name, string path)
+		{
+			GameObject go = UnityEngine.Object.Instantiate(ChaosBundle.Get(path));
+			go.name = name;
+			return go;
 		}
 
 		/// <summary>The keyboard device (ChaosKeyboardProfile) as InControl holds it.</summary>
@@ -347,8 +361,15 @@ namespace Game.Tests
 			skillDrop.empoweredSR = Node(drop, "EmpoweredSign", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
 			skillDrop.sigSR = Node(drop, "SignatureSign", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
 
+			// The compass trigger, with a minimap icon for every kind of point.
 			GameObject trigger = Prefab("Assets/Prefabs/UI/CompassIndicatorTrigger.prefab", typeof(SpriteRenderer), typeof(BoxCollider2D));
-			trigger.AddComponent<CompassIndicatorTrigger>().minimapIcons = new MinimapIcon[0];
+			trigger.GetComponent<BoxCollider2D>().isTrigger = true;
+			var icons = new System.Collections.Generic.List<MinimapIcon>();
+			foreach (Compass.CompassIndicatorType type in Enum.GetValues(typeof(Compass.CompassIndicatorType)))
+			{
+				icons.Add(new MinimapIcon { indicatorType = type, minimapSprite = ChaosBundle.Get<Sprite>("Assets/Sprites/UI/Minimap" + type + ".png") });
+			}
+			trigger.AddComponent<CompassIndicatorTrigger>().minimapIcons = icons.ToArray();
 
 			GameObject spawner = Prefab("Assets/Prefabs/Items/ItemSpawner.prefab");
 			spawner.AddComponent<ItemSpawner>().itemPrefabs = new System.Collections.Generic.List<ItemSpawner.ItemPoolEntry>

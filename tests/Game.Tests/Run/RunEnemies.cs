@@ -37,18 +37,9 @@ namespace Game.Tests
 			{ "SuperMovingStatue", typeof(MovingStatue) },
 		};
 
-		private static bool registered;
-
-		public static void Register()
+		/// <summary>Builds the prefabs (RunHost keeps and registers them).</summary>
+		public static void BuildPrefabs()
 		{
-			// The game caches the prefabs on first use; a test before may have cached blanks.
-			Enemy._enemyPrefabObjects = null;
-			if (registered)
-			{
-				return;
-			}
-			registered = true;
-
 			foreach (KeyValuePair<string, string> pair in Enemy.enemyPrefabPaths)
 			{
 				Type type;
@@ -56,27 +47,27 @@ namespace Game.Tests
 				{
 					type = typeof(Enemy).Assembly.GetType(pair.Key);
 				}
-				AssetBundle.RegisterAsset(pair.Value, EnemyPrefab(pair.Key, type));
+				RunHost.Keep(pair.Value, EnemyPrefab(pair.Key, type));
 			}
 
 			// The cards an enemy is summoned through (Enemy.Spawn): an arcana from its pool, or a
 			// multi-card of single cards for the big ones.
-			GameObject arcana = Host.Prefab("Assets/Prefabs/Items/Arcana.prefab", typeof(Animator));
+			GameObject arcana = RunHost.Prefab("Assets/Prefabs/Items/Arcana.prefab", typeof(Animator));
 			PlayerHost.Node(arcana, "BGSprite", typeof(SpriteRenderer));
 			PlayerHost.Node(arcana, "BGSprite/AuraEmitter", typeof(ParticleSystem));
 			PlayerHost.Node(arcana, "IconSprite", typeof(SpriteRenderer));
 			PlayerHost.Node(arcana, "ShadowSprite", typeof(SpriteRenderer));
 			PlayerHost.Node(arcana, "Light", typeof(Light));
 			arcana.AddComponent<Arcana>();
-			Host.Prefab("Assets/Prefabs/Effects/Cards/MultiCard.prefab", typeof(MultiCard));
-			GameObject card = Host.Prefab("Assets/Prefabs/Effects/Cards/Card.prefab", typeof(Animator));
+			RunHost.Prefab("Assets/Prefabs/Effects/Cards/MultiCard.prefab", typeof(MultiCard));
+			GameObject card = RunHost.Prefab("Assets/Prefabs/Effects/Cards/Card.prefab", typeof(Animator));
 			PlayerHost.Node(card, "EntitySprite", typeof(SpriteRenderer));
 			PlayerHost.Node(card, "ShadowSprite", typeof(SpriteRenderer));
 			card.AddComponent<Card>();
 
 			// The survival rooms (a floor's and the exit wave) and their factories.
-			Host.Prefab("Assets/Prefabs/Environment/SurvivalRoom.prefab", typeof(BoxCollider2D), typeof(SurvivalRoom)).GetComponent<BoxCollider2D>().isTrigger = true;
-			Host.Prefab("Assets/Prefabs/Enemies/EnemyFactory.prefab", typeof(EnemyFactory));
+			RunHost.Prefab("Assets/Prefabs/Environment/SurvivalRoom.prefab", typeof(BoxCollider2D), typeof(SurvivalRoom)).GetComponent<BoxCollider2D>().isTrigger = true;
+			RunHost.Prefab("Assets/Prefabs/Enemies/EnemyFactory.prefab", typeof(EnemyFactory));
 		}
 
 		private static GameObject EnemyPrefab(string name, Type type)

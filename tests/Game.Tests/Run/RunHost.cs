@@ -24,7 +24,8 @@ namespace Game.Tests
 		public const string RoomTmxFolder = "Assets/Data/Rooms/TMX/";
 		public const string ExitPortalPath = "Assets/Prefabs/Environment/ExitPortal.prefab";
 
-		private static bool prefabsRegistered;
+		/// <summary>The prefabs built here (and in RunEnemies), registered again on each Begin.</summary>
+		private static readonly Dictionary<string, UnityEngine.Object> prefabs = new Dictionary<string, UnityEngine.Object>();
 
 		/// <summary>
 		/// A fresh engine in the given scene with a player's setup (PlayerHost.Begin), the game's
@@ -32,10 +33,12 @@ namespace Game.Tests
 		/// </summary>
 		public static GameController Begin(string sceneName = "TitleScreen")
 		{
+			ResetPools();
 			PlayerHost.Begin(sceneName);
 			ResetStatics();
+			// The program's own prefabs (the effects GameController's loaders pool), then the run's.
+			BootHost.RegisterPrefabs();
 			RegisterPrefabs();
-			RunEnemies.Register();
 
 			// Main Camera (the scene's): CameraController with the parts its Awake reads.
 			GameObject cam = Camera.main.gameObject;
@@ -54,7 +57,6 @@ namespace Game.Tests
 			GameController.minimapFullscreen = Spawn<MinimapFullscreen>("Assets/Prefabs/Environment/MinimapFullscreenCamera.prefab", "MinimapFullscreenCamera");
 			GameController.mouseCursor = Spawn<ChaosMouseCursor>("Assets/Prefabs/UI/ChaosMouseCursor.prefab", "MouseCursor");
 			GameController.coreDependenciesLoaded = true;
-			HubHost.DialogBox();
 			// GameUI's death summary keeps the run's moments, which a run's start resets.
 			GameObject moments = new GameObject("Moments", typeof(Image));
 			Child(moments, "MomentsViewer1").AddComponent<RawImage>();
@@ -65,6 +67,19 @@ namespace Game.Tests
 			GameController controller = Host.Make<GameController>("GameController");
 			EngineLoop.Step(2);
 			return controller;
+		}
+
+		/// <summary>
+		/// PoolManager's pools: a program start has none (a test before may have made them of blank
+		/// prefabs, which a pool keeps).
+		/// </summary>
+		private static void ResetPools()
+		{
+			foreach (string pools in new[] { "namedPools", "typePools" })
+			{
+				System.Reflection.FieldInfo field = typeof(PoolManager).GetField(pools, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+				field.SetValue(null, Activator.CreateInstance(field.FieldType));
+			}
 		}
 
 		/// <summary>The statics of a program start that a test before may have changed.</summary>
@@ -98,12 +113,6 @@ namespace Game.Tests
 			MinimapSection.MinimapSections.Clear();
 			CompassIndicatorTrigger.Triggers.Clear();
 			LoadingScreen.loading = false;
-			// PoolManager's pools (a program start has none; a test before may have made them of blanks).
-			foreach (string pools in new[] { "namedPools", "typePools" })
-			{
-				System.Reflection.FieldInfo field = typeof(PoolManager).GetField(pools, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-				field.SetValue(null, Activator.CreateInstance(field.FieldType));
-			}
 			Level.resetUsedRooms = true;
 			Level.LoadedRoomDict.Clear();
 			Level.element = ElementType.Neutral;
@@ -111,27 +120,63 @@ namespace Game.Tests
 			Enemy.GlobalHealthAddMod.modValue = 0;
 			CharacterSelectUI.P1CharacterSelectUI = null;
 			CharacterSelectUI.P2CharacterSelectUI = null;
+
+			// The prefabs the game loads once and keeps (another test may have had others registered).
+			Enemy._enemyPrefabObjects = null;
+			CompassIndicatorTrigger._compassIndicatorTriggerPrefab = null;
+			foreach ((Type type, string field) in new[] { (typeof(SurvivalRoom), "prefab"), (typeof(SurvivalRoom), "horGatePrefab"),
+				(typeof(SurvivalRoom), "vertGatePrefab"), (typeof(EnemyFactory), "prefab"), (typeof(TreasureChest), "prefab"),
+				(typeof(Card), "prefab"), (typeof(MultiCard), "_prefab"), (typeof(Arcana), "_prefab"), (typeof(GameProgressBoard), "_gamePiecePrefab") })
+			{
+				type.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).SetValue(null, null);
+			}
 		}
 
 		// ---- Prefabs --------------------------------------------------------------------------
 
+		/// <summary>
+		/// Registers the prefabs (again, should another test have registered others at their paths),
+		/// building them the first time.
+		/// </summary>
 		private static void RegisterPrefabs()
 		{
-			if (prefabsRegistered)
+			if (prefabs.Count == 0)
 			{
-				return;
+				BuildPrefabs();
+				RunEnemies.BuildPrefabs();
 			}
-			prefabsRegistered = true;
+			foreach (KeyValuePair<string, UnityEngine.Object> pair in prefabs)
+			{
+				AssetBundle.RegisterAsset(pair.Key, pair.Value);
+			}
+		}
 
+		/// <summary>A prefab holding the given components, kept at that path.</summary>
+		internal static GameObject Prefab(string assetPath, params Type[] components)
+		{
+			GameObject prefab = Host.Prefab(assetPath, components);
+			prefabs[assetPath] = prefab;
+			return prefab;
+		}
+
+		/// <summary>A prefab built otherwise, kept at that path.</summary>
+		internal static void Keep(string assetPath, UnityEngine.Object prefab)
+		{
+			AssetBundle.RegisterAsset(assetPath, prefab);
+			prefabs[assetPath] = prefab;
+		}
+
+		private static void BuildPrefabs()
+		{
 			// LoadingScreen.prefab: the screen, its texts and the game progress board.
-			GameObject loading = Host.Prefab("Assets/Prefabs/UI/LoadingScreen.prefab", typeof(Canvas));
+			GameObject loading = Prefab("Assets/Prefabs/UI/LoadingScreen.prefab", typeof(Canvas));
 			PlayerHost.Node(loading, "Background", typeof(Image));
 			PlayerHost.Node(loading, "PromptText", typeof(Text));
 			PlayerHost.Node(loading, "ProgressText", typeof(Text));
 			ProgressBoard(PlayerHost.Node(loading, "GameProgressBoard"));
 			loading.AddComponent<LoadingScreen>();
 
-			GameObject piece = Host.Prefab("Assets/Prefabs/UI/PlayerGamePiece.prefab", typeof(RectTransform), typeof(Animator));
+			GameObject piece = Prefab("Assets/Prefabs/UI/PlayerGamePiece.prefab", typeof(RectTransform), typeof(Animator));
 			PlayerHost.Node(piece, "PlayerPieceBase/PlayerImage", typeof(Image));
 			PlayerHost.Node(piece, "PlayerPieceBase/CrownImage", typeof(Image));
 
@@ -139,23 +184,23 @@ namespace Game.Tests
 			MinimapCamera<Minimap>("Assets/Prefabs/Environment/MinimapCamera.prefab");
 			MinimapCamera<MinimapFullscreen>("Assets/Prefabs/Environment/MinimapFullscreenCamera.prefab");
 
-			GameObject cursor = Host.Prefab("Assets/Prefabs/UI/ChaosMouseCursor.prefab");
+			GameObject cursor = Prefab("Assets/Prefabs/UI/ChaosMouseCursor.prefab");
 			PlayerHost.Node(cursor, "Cursor", typeof(Image));
 			cursor.AddComponent<ChaosMouseCursor>();
 
 			// LoadSecondaryDependencies' UI: character select, stage title, compass.
-			Host.Prefab("Assets/Prefabs/UI/CharacterSelectUI.prefab", typeof(Canvas), typeof(CharacterSelectUI));
-			GameObject title = Host.Prefab("Assets/Prefabs/UI/StageTitleUI.prefab", typeof(Canvas), typeof(Animator));
+			Prefab("Assets/Prefabs/UI/CharacterSelectUI.prefab", typeof(Canvas), typeof(CharacterSelectUI));
+			GameObject title = Prefab("Assets/Prefabs/UI/StageTitleUI.prefab", typeof(Canvas), typeof(Animator));
 			StageTitleUI titleUI = title.AddComponent<StageTitleUI>();
 			titleUI.stageTitleOutline = PlayerHost.Node(title, "StageTitle", typeof(Text), typeof(Outline)).GetComponent<Outline>();
 			titleUI.underlineOutline = PlayerHost.Node(title, "Underline", typeof(Image), typeof(Outline)).GetComponent<Outline>();
 			titleUI.numberText = PlayerHost.Node(title, "NumberText", typeof(Text)).GetComponent<Text>();
 			titleUI.anim = title.GetComponent<Animator>();
 			titleUI.canvas = title.GetComponent<Canvas>();
-			Host.Prefab("Assets/Prefabs/UI/Compass.prefab", typeof(RectTransform), typeof(Compass));
+			Prefab("Assets/Prefabs/UI/Compass.prefab", typeof(RectTransform), typeof(Compass));
 
 			// The minimap's marker for points of interest.
-			GameObject trigger = Host.Prefab("Assets/Prefabs/UI/CompassIndicatorTrigger.prefab", typeof(SpriteRenderer), typeof(BoxCollider2D));
+			GameObject trigger = Prefab("Assets/Prefabs/UI/CompassIndicatorTrigger.prefab", typeof(SpriteRenderer), typeof(BoxCollider2D));
 			trigger.GetComponent<BoxCollider2D>().isTrigger = true;
 			CompassIndicatorTrigger indicator = trigger.AddComponent<CompassIndicatorTrigger>();
 			var icons = new List<MinimapIcon>();
@@ -166,7 +211,7 @@ namespace Game.Tests
 			indicator.minimapIcons = icons.ToArray();
 
 			// The exit portal (ExitRoomEventHandler's, BossRoomEventHandler's): its loader on a trigger.
-			GameObject portal = Host.Prefab(ExitPortalPath, typeof(Animator), typeof(ExitPortal));
+			GameObject portal = Prefab(ExitPortalPath, typeof(Animator), typeof(ExitPortal));
 			GameObject portalLoader = PlayerHost.Node(portal, "NextLevelLoader", typeof(BoxCollider2D));
 			portalLoader.GetComponent<BoxCollider2D>().isTrigger = true;
 			portalLoader.GetComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
@@ -176,29 +221,29 @@ namespace Game.Tests
 			// the teleport effect and the chest.
 			foreach (string gate in new[] { "HorGateUnit", "VertGateUnit" })
 			{
-				GameObject unit = Host.Prefab("Assets/Prefabs/Environment/" + gate + ".prefab");
+				GameObject unit = Prefab("Assets/Prefabs/Environment/" + gate + ".prefab");
 				foreach (string side in new[] { "North", "South", "East", "West" })
 				{
 					PlayerHost.Node(unit, side + "Collider", typeof(BoxCollider2D)).SetActive(false);
 				}
 			}
-			Host.Prefab("Assets/Prefabs/Effects/CastingCirclePool.prefab", typeof(CastingCirclePool));
-			GameObject castingCircle = Host.Prefab("Assets/Prefabs/Effects/CastingCircle.prefab", typeof(Animator));
+			Prefab("Assets/Prefabs/Effects/CastingCirclePool.prefab", typeof(CastingCirclePool));
+			GameObject castingCircle = Prefab("Assets/Prefabs/Effects/CastingCircle.prefab", typeof(Animator));
 			PlayerHost.Node(castingCircle, "CastingCircleCanvas/Circle", typeof(Image));
 			castingCircle.AddComponent<CastingCircle>();
-			GameObject teleport = Host.Prefab("Assets/Prefabs/Effects/TeleportEffect.prefab", typeof(Animator));
+			GameObject teleport = Prefab("Assets/Prefabs/Effects/TeleportEffect.prefab", typeof(Animator));
 			PlayerHost.Node(teleport, "Sprite", typeof(SpriteRenderer));
 			teleport.AddComponent<AnimEffect>();
-			Host.Prefab("Assets/Prefabs/Environment/Destructibles/TreasureChest.prefab", typeof(Animator), typeof(BoxCollider2D), typeof(TreasureChest));
+			Prefab("Assets/Prefabs/Environment/Destructibles/TreasureChest.prefab", typeof(Animator), typeof(BoxCollider2D), typeof(TreasureChest));
 			// The glow of an enemy's skill.
-			Host.Prefab("Assets/Prefabs/Effects/PowerUpEffect.prefab", typeof(ParticleSystem), typeof(PowerUpEffect));
+			Prefab("Assets/Prefabs/Effects/PowerUpEffect.prefab", typeof(ParticleSystem), typeof(PowerUpEffect));
 
 			RegisterRooms();
 		}
 
 		private static void MinimapCamera<T>(string path) where T : Component
 		{
-			GameObject map = Host.Prefab(path, typeof(Camera));
+			GameObject map = Prefab(path, typeof(Camera));
 			PlayerHost.Node(map, "TransparentBGCanvas/RevealPercentage", typeof(Text));
 			PlayerHost.Node(map, "TransparentBGCanvas/FloorIndicator", typeof(Text));
 			PlayerHost.Node(map, "TransparentBGCanvas/EnemyIndicator", typeof(Text));
@@ -266,7 +311,7 @@ namespace Game.Tests
 				room.element = stub.element;
 				room.tmxPath = RoomTmxFolder + stub.name;
 				room.LoadTMXFile(room.tmxPath);
-				AssetBundle.RegisterAsset(Room.prefabPath + stub.name + ".prefab", root);
+				Keep(Room.prefabPath + stub.name + ".prefab", root);
 			}
 		}
 

@@ -32,6 +32,15 @@ namespace Game.Tests
 			Level.enemiesDefeatedCount = 0;
 			GameController.tierCount = 0;
 			GameController.baseDifficulty = 0;
+			GameController.stageCount = 0;
+			GameController.totalTime = 0f;
+			GameController.queuedLevelName = string.Empty;
+			GameController.curSkipLevelLoadFrame = 0;
+			GameController.pvp = false;
+			GameController.resetCameraOnLoadLevel = true;
+			// GameController.InitEntityLists: the one list PlayerHost leaves.
+			typeof(GameController).GetField("previousPlayers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+				.SetValue(null, new List<global::Player>());
 
 			// GameController.LoadEffectsPools: the spawn card of enemies.
 			PoolManager.CreatePool<Arcana>("Assets/Prefabs/Items/Arcana.prefab", 4);
@@ -43,6 +52,9 @@ namespace Game.Tests
 			PoolManager.CreatePool<ParticleEffect>("Assets/Prefabs/Effects/WaterExplosion.prefab", 4);
 			PoolManager.CreatePool<ParticleEffect>("Assets/Prefabs/Effects/ArmorDissipateEffect.prefab", 2);
 			PoolManager.CreatePool<ParticleEffect>("Assets/Prefabs/Effects/SparkleAura.prefab", 5);
+			PoolManager.CreatePool<ParticleEffect>("Assets/Prefabs/Effects/CursedAuraBurstEffect.prefab", 2);
+			PoolManager.CreatePool<ParticleEffect>("Assets/Prefabs/Effects/GenericSparkEmitter.prefab", 2);
+			PoolManager.CreatePool<EmoteEmitter>("Assets/Prefabs/Effects/UI/EmoteEmitter.prefab", 2);
 			PoolManager.CreatePool<WaterDropEmitter>("Assets/Prefabs/Effects/WaterDropEmitter.prefab", 4);
 			PoolManager.CreatePool<IcicleFormEffect>("Assets/Prefabs/Effects/IcicleFormEffect.prefab", 4);
 
@@ -154,6 +166,29 @@ namespace Game.Tests
 			Effect("Assets/Prefabs/Effects/WaterExplosion.prefab", typeof(ParticleEffect));
 			Effect("Assets/Prefabs/Effects/ArmorDissipateEffect.prefab", typeof(ParticleEffect));
 			Effect("Assets/Prefabs/Effects/SparkleAura.prefab", typeof(ParticleEffect));
+			Effect("Assets/Prefabs/Effects/CursedAuraBurstEffect.prefab", typeof(ParticleEffect));
+			Effect("Assets/Prefabs/Effects/GenericSparkEmitter.prefab", typeof(ParticleEffect));
+
+			// The emotes over heads: a particle effect for each.
+			GameObject emotes = Host.Prefab("Assets/Prefabs/Effects/UI/EmoteEmitter.prefab");
+			EmoteEmitter emitter = emotes.AddComponent<EmoteEmitter>();
+			foreach (System.Reflection.FieldInfo field in typeof(EmoteEmitter).GetFields())
+			{
+				if (field.FieldType == typeof(ParticleEffect))
+				{
+					field.SetValue(emitter, PlayerHost.Node(emotes, field.Name, typeof(ParticleSystem), typeof(ParticleEffect)).GetComponent<ParticleEffect>());
+				}
+			}
+
+			// The co-op ghost a dead player leaves: a body, and its tagged collider that souls touch.
+			GameObject ghost = Host.Prefab("Assets/Prefabs/Player/Ghost.prefab", typeof(Rigidbody2D));
+			ghost.GetComponent<Rigidbody2D>().gravityScale = 0f;
+			PlayerHost.Node(ghost, "Sprite", typeof(SpriteRenderer));
+			PlayerHost.Node(ghost, "EmoteTrans");
+			GameObject ghostBody = PlayerHost.Node(ghost, "GhostHurtBox", typeof(CircleCollider2D));
+			ghostBody.tag = "Ghost";
+			ghostBody.GetComponent<CircleCollider2D>().isTrigger = true;
+			ghost.AddComponent<Ghost>();
 			Effect("Assets/Prefabs/Effects/WaterDropEmitter.prefab", typeof(WaterDropEmitter));
 			Host.Prefab("Assets/Prefabs/Effects/IcicleFormEffect.prefab", typeof(ParticleSystem), typeof(IcicleFormEffect));
 			GameObject stun = Host.Prefab("Assets/Prefabs/Effects/StunEffect.prefab");
@@ -197,6 +232,12 @@ namespace Game.Tests
 			Projectile("Assets/Prefabs/Projectiles/WaterBarrage.prefab", typeof(Movement)).AddComponent<WaterBarrage>();
 			Projectile("Assets/Prefabs/Projectiles/IceArrow.prefab").AddComponent<IceShard>();
 
+			GameObject fallMove = Host.Prefab(Constants.Effects + "FallMoveEffect.prefab");
+			PlayerHost.Node(fallMove, "Sprite", typeof(SpriteRenderer));
+			PlayerHost.Node(fallMove, "Light", typeof(Light));
+			PlayerHost.Node(fallMove, "Trail", typeof(TrailRenderer));
+			fallMove.AddComponent<FallMoveEffect>();
+
 			// A portal between rooms (its return portal is made from the prefab).
 			GameObject portal = Host.Prefab("Assets/Prefabs/Environment/Portal.prefab");
 			PortalParts(portal);
@@ -208,6 +249,153 @@ namespace Game.Tests
 			GameObject exit = Host.Prefab("Assets/Prefabs/Environment/ExitPortal.prefab", typeof(Animator));
 			PlayerHost.Node(exit, "NextLevelLoader", typeof(BoxCollider2D), typeof(NextLevelLoader));
 			exit.AddComponent<ExitPortal>();
+		}
+
+		/// <summary>The ice boss's prefab (Assets/Prefabs/Bosses/IceBoss.prefab), with its wheel and arms.</summary>
+		public static GameObject IceBossPrefab(float maxHealth)
+		{
+			GameObject prefab = EnemyPrefab("IceBoss", typeof(IceBoss), maxHealth, "Bosses", "IceBossSprite",
+				"IceWheel:Animator", "IceWheel/Center:SpriteRenderer", "PointArm", "AttackOrigin", "RightArm", "LeftArm");
+			prefab.transform.Find(Globals.enemyHBStr).GetComponent<CircleCollider2D>().radius = 1.5f;
+			return prefab;
+		}
+
+		/// <summary>
+		/// A boss room at the origin, as a boss level holds it: its floor trigger (4 by 2), the wall
+		/// that seals it, the boss's spot (0, 2) and the exit's (0, 6), and the duel's two spots.
+		/// </summary>
+		public static BossRoomEventHandler BossRoom(string bossID)
+		{
+			var roomObj = new GameObject("BossRoom");
+			PlayerHost.Node(roomObj, "TriggerWall", typeof(BoxCollider2D));
+			PlayerHost.Node(roomObj, "ExitPosition").transform.localPosition = new Vector3(0f, 6f, 0f);
+			PlayerHost.Node(roomObj, "BossSpawnPosition").transform.localPosition = new Vector3(0f, 2f, 0f);
+			var trigger = roomObj.AddComponent<BoxCollider2D>();
+			trigger.isTrigger = true;
+			trigger.size = new Vector2(4f, 2f);
+			var room = roomObj.AddComponent<BossRoomEventHandler>();
+			room.bossID = bossID;
+			room.bossIntroDialogID = bossID + "-Intro";
+			room.bossVictoryDialogID = bossID + "-Victory";
+			room.playerPvpStartLoc = new[] { new Vector3(-3f, 0f, 0f), new Vector3(3f, 0f, 0f) };
+			return room;
+		}
+
+		/// <summary>Cancel pressed and released (by the keyboard player) until the condition holds.</summary>
+		public static bool SkipDialog(Func<bool> until)
+		{
+			for (int i = 0; i < 1200 && !until(); i++)
+			{
+				Input.SetKey(KeyCode.Escape, i % 2 == 0);
+				EngineLoop.Step(1);
+			}
+			Input.SetKey(KeyCode.Escape, false);
+			return until();
+		}
+
+		/// <summary>
+		/// The GameController as its Start leaves it, kept across scene loads. Its Awake is the
+		/// program's whole boot (J01), not run here: the object stays inactive and a driver calls its
+		/// Update each frame (which finishes GameController.LoadLevel's queued loads).
+		/// </summary>
+		public static GameController Controller()
+		{
+			var go = new GameObject("GameController");
+			go.SetActive(false);
+			GameController controller = go.AddComponent<GameController>();
+			UnityEngine.Object.DontDestroyOnLoad(go);
+			var driver = new GameObject("GameControllerFrames").AddComponent<ControllerFrames>();
+			driver.controller = controller;
+			UnityEngine.Object.DontDestroyOnLoad(driver.gameObject);
+			return controller;
+		}
+
+		private class ControllerFrames : MonoBehaviour
+		{
+			private static readonly System.Reflection.MethodInfo update = typeof(GameController).GetMethod("Update", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+			public GameController controller;
+
+			private void Update()
+			{
+				update.Invoke(controller, null);
+			}
+		}
+
+		/// <summary>
+		/// Player 2 joined with a gamepad (attached now), as CharacterSelectUI.Join does it, stepped
+		/// through its Start.
+		/// </summary>
+		public static global::Player SpawnSecondPlayer(bool attachPad = true)
+		{
+			InControl.InputDevice pad = attachPad ? AttachPad() : InControl.InputManager.Devices[InControl.InputManager.Devices.Count - 1];
+			ChaosInputDevice dev = InputController.ClaimInputDevice(new ChaosInputDevice(pad));
+			global::Player player = global::Player.Spawn(dev);
+			player.AssignPlayerID(1);
+			global::Player.UpdateActivePlayers();
+			EngineLoop.Step(1);
+			return player;
+		}
+
+		/// <summary>A second controller plugged in (an Xbox 360 pad).</summary>
+		public static InControl.InputDevice AttachPad()
+		{
+			var pad = new InControl.UnityInputDevice(new CoopPadProfile());
+			InControl.InputManager.AttachDevice(pad);
+			return pad;
+		}
+
+		/// <summary>
+		/// What the title screen reads beside it (GameController.LoadCoreDependencies and
+		/// LoadSecondaryDependencies): the mouse cursor, and the character select panels.
+		/// </summary>
+		public static void TitleUIs()
+		{
+			GameObject cursor = Host.Prefab("Assets/Prefabs/UI/ChaosMouseCursor.prefab", typeof(Canvas));
+			PlayerHost.Node(cursor, "Cursor", typeof(Image));
+			cursor.AddComponent<ChaosMouseCursor>();
+			GameController.mouseCursor = UnityEngine.Object.Instantiate(cursor).GetComponent<ChaosMouseCursor>();
+			GameObject select = Host.Prefab("Assets/Prefabs/UI/CharacterSelectUI.prefab", typeof(Canvas));
+			PlayerHost.Node(select, "PlayerText", typeof(Text));
+			PlayerHost.Node(select, "PromptText", typeof(Text));
+			select.AddComponent<CharacterSelectUI>();
+			GameController.characterSelectUI = UnityEngine.Object.Instantiate(select).GetComponent<CharacterSelectUI>();
+		}
+
+		/// <summary>A gamepad as InControl describes one (an Xbox 360 pad), read from joystick buttons.</summary>
+		private class CoopPadProfile : InControl.UnityInputDeviceProfile
+		{
+			public CoopPadProfile()
+			{
+				Name = "Xbox 360 Controller";
+				Meta = "Xbox 360 Controller";
+				ButtonMappings = new[]
+				{
+					new InControl.InputControlMapping { Handle = "A", Target = InControl.InputControlType.Action1, Source = KeyCodeButton(KeyCode.JoystickButton0) },
+					new InControl.InputControlMapping { Handle = "B", Target = InControl.InputControlType.Action2, Source = KeyCodeButton(KeyCode.JoystickButton1) },
+					new InControl.InputControlMapping { Handle = "Start", Target = InControl.InputControlType.Start, Source = KeyCodeButton(KeyCode.JoystickButton7) }
+				};
+			}
+		}
+
+		/// <summary>An enemy's blow of the given damage to the player.</summary>
+		public static void Wound(global::Player player, int damage)
+		{
+			var blow = new AttackInfo();
+			blow.skillID = "NeutralKnightAttack";
+			blow.skillCategory = Enemy.globalEnemySkillCategory;
+			blow.damage = damage;
+			player.health.TakeDamage(blow, null);
+		}
+
+		/// <summary>A player's blow of the given damage to an enemy.</summary>
+		public static void Wound(Entity target, global::Player attacker, int damage)
+		{
+			var blow = new AttackInfo();
+			blow.skillID = "WindSlashBasic";
+			blow.skillCategory = attacker.skillCategory;
+			blow.entity = attacker;
+			blow.damage = damage;
+			target.health.TakeDamage(blow, attacker);
 		}
 
 		/// <summary>
@@ -243,7 +431,16 @@ namespace Game.Tests
 				GameObject hitBox = PlayerHost.Node(prefab, "ItemHitBox", typeof(CircleCollider2D));
 				hitBox.GetComponent<CircleCollider2D>().isTrigger = true;
 				PlayerHost.Node(prefab, "ItemFloorCollider", typeof(CircleCollider2D)).GetComponent<CircleCollider2D>().radius = 0.25f;
-				((PickupItem)prefab.AddComponent(pickupType)).players = new List<global::Player>();
+				PickupItem pickup = (PickupItem)prefab.AddComponent(pickupType);
+				pickup.players = new List<global::Player>();
+				if (pickup is SoulPowerup soul)
+				{
+					// Only a ghost takes a soul: it does not fly to the living.
+					soul.autoPickup = false;
+					soul.itemLight = PlayerHost.Node(prefab, "ItemLight", typeof(Light)).GetComponent<Light>();
+					soul.auraEmitter = PlayerHost.Node(prefab, "AuraEmitter", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+					soul.sparkEmitter = PlayerHost.Node(prefab, "SparkEmitter", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+				}
 			}
 			GameController.itemSpawner.itemPrefabs.Add(new ItemSpawner.ItemPoolEntry { itemPrefab = prefab, itemPoolCount = count, poolType = type });
 		}
