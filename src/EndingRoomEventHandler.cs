@@ -168,7 +168,7 @@ public class EndingRoomEventHandler : MonoBehaviour
 		StartCoroutine(SpawnEarthBoss());
 		yield return new WaitForSeconds(1.25f);
 		// Each HandleDialog loop waits frame by frame until that dialog reports it is done.
-		while(GameUI.dialogManager.HandleDialog("FinalBoss-Ending0"))
+		while(!GameUI.dialogManager.HandleDialog("FinalBoss-Ending0"))
 		{
 			yield return null;
 		}
@@ -193,7 +193,7 @@ public class EndingRoomEventHandler : MonoBehaviour
 		}
 		
 		yield return Globals.waitForOne;
-		while(GameUI.dialogManager.HandleDialog("FinalBoss-Ending1"))
+		while(!GameUI.dialogManager.HandleDialog("FinalBoss-Ending1"))
 		{
 			yield return null;
 		}
@@ -214,7 +214,7 @@ public class EndingRoomEventHandler : MonoBehaviour
 		// skill always goes to player 0.
 		if(arcanaID != string.Empty)
 		{
-			while(GameUI.dialogManager.HandleDialog("FinalBoss-Ending2"))
+			while(!GameUI.dialogManager.HandleDialog("FinalBoss-Ending2"))
 			{
 				yield return null;
 			}
@@ -222,7 +222,7 @@ public class EndingRoomEventHandler : MonoBehaviour
 			AchievementManager.UnlockAchievement(Achievement.UnlockThreeChaos);
 			yield return new WaitForSeconds(1.5f);
 		}
-		while(GameUI.dialogManager.HandleDialog("FinalBoss-Ending3"))
+		while(!GameUI.dialogManager.HandleDialog("FinalBoss-Ending3"))
 		{
 			yield return null;
 		}

@@ -445,6 +445,8 @@ public class GameController : MonoBehaviour {
     // Ending (if you beat the game!)
     if (givenLevelName == "Ending") {
       RunData.EndRun();
+      // The credits after a won run lead to its summary and the epilogue, not the title screen.
+      Credits.transitionToTitle = false;
 
       // 60 * 25 seconds is 1500, the speed-run limit of 25 minutes of totalTime.
       if (totalTime < (60.0f * 25)) { // 25 Minutes

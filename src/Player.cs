@@ -494,6 +494,8 @@ public partial class Player : Entity
 
         playerObjTrans = Instantiate(PlayerObjectsPrefab).transform;
         playerObjTrans.name = "Player" + playerID + "Objects";
+        // Not a child of the player, so kept across scene loads on its own, as the player is.
+        DontDestroyOnLoad(playerObjTrans.gameObject);
 
         playerMarker = Globals.ChaosInst<PlayerMarker>(PlayerMarker.PlayerMarkerPrefab, playerObjTrans);
         throwScript = GetComponent<ThrownItem>();

@@ -122,7 +122,10 @@ namespace UnityEngine
 			};
 		}
 
-		/// <summary>Sent to the collider's object and, where the body sits on a parent, to the body's object.</summary>
+		/// <summary>
+		/// Sent to the collider's object and, where the body sits on a parent, to the body's object; disabled
+		/// scripts get them too, as the engine sends them.
+		/// </summary>
 		private static void SendTo(Collider2D self, string message, object arg)
 		{
 			if (!self) return;
@@ -131,7 +134,7 @@ namespace UnityEngine
 			if (rb != null && rb.gameObject != self.gameObject) targets.Add(rb.gameObject);
 			foreach (GameObject go in targets)
 				foreach (Component c in go.ComponentList.ToArray())
-					if (c is MonoBehaviour mb && mb.isActiveAndEnabled) EngineLoop.Send(mb, message, arg);
+					if (c is MonoBehaviour mb && mb.gameObject.activeInHierarchy) EngineLoop.Send(mb, message, arg);
 		}
 
 		// ---- Geometry ----------------------------------------------------------------------

@@ -34,9 +34,6 @@ namespace Game.Tests
 			// player's (PlayerHost's).
 			Effect<ConfettiEffect>("Assets/Prefabs/Effects/ConfettiEffect.prefab", 3);
 			Effect<ParticleEffect>("Assets/Prefabs/Effects/SparkleAura.prefab", 5);
-			Effect<EmoteEmitter>("Assets/Prefabs/Effects/UI/EmoteEmitter.prefab", 20);
-			StunEffectPool();
-			Host.Prefab("Assets/Prefabs/Effects/BurnEffect.prefab", typeof(ParticleSystem), typeof(BurnEffect));
 
 			// The scene's camera rig, and the moments camera (MomentsManager) the death summary
 			// shows: a store purchase takes a snapshot.
@@ -68,7 +65,6 @@ namespace Game.Tests
 			AddPool(ItemSpawner.PoolType.HealthPowerup, () => Pickup<HealthPowerup>("HealthPowerup"), 10);
 			AddPool(ItemSpawner.PoolType.ItemDrop, () => Pickup<ItemDrop>("ItemDrop"), 5);
 			AddPool(ItemSpawner.PoolType.SkillDrop, () => Pickup<SkillDrop>("SkillDrop"), 5);
-			AddPool(ItemSpawner.PoolType.SoulPowerup, () => Pickup<SoulPowerup>("SoulPowerup"), 5);
 
 			global::Player player = PlayerHost.Spawn();
 			EngineLoop.Step(1);
@@ -291,21 +287,6 @@ namespace Game.Tests
 		{
 			Host.Prefab(path, typeof(ParticleSystem), typeof(T));
 			PoolManager.CreatePool<T>(path, count);
-		}
-
-		/// <summary>StunEffect.prefab: five stars with animators, following its target.</summary>
-		private static void StunEffectPool()
-		{
-			const string path = "Assets/Prefabs/Effects/StunEffect.prefab";
-			GameObject stun = AssetBundle.CreatePrefab("StunEffect");
-			for (int i = 0; i < 5; i++)
-			{
-				PlayerHost.Node(stun, "Star" + i, typeof(Animator));
-			}
-			stun.AddComponent<FollowTransform>();
-			stun.AddComponent<StunEffect>();
-			AssetBundle.RegisterAsset(path, stun);
-			PoolManager.CreatePool<StunEffect>(path, 20);
 		}
 
 		/// <summary>PriceMarker.prefab: the marker and its shadow, the price canvas, and the gold and platinum sprites.</summary>

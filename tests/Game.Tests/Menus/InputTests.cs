@@ -15,6 +15,7 @@ namespace Game.Tests
 		[Fact]
 		public void J06_DevicesAreClaimedPerPlayerAndAnUnpluggedPadQueuesAPause()
 		{
+			// A co-op game: player 1 on the keyboard, player 2 joined with a pad (as CharacterSelectUI.Join does).
 			PlayerHost.Begin();
 			GameController.coopOn = true;
 			GameController.pauseQueued = false;

@@ -154,5 +154,23 @@ namespace Game.Tests
 			Assert.Equal(1f, Time.timeScale);
 			Assert.False(GameController.cameraController.blur.enabled);
 		}
+
+		[Fact]
+		public void J37_LosingTheFocusPausesAPlayersGame()
+		{
+			RunHost.Begin("Hub");
+			global::Player player = PlayerHost.Spawn();
+			Assert.True(EngineLoop.RunUntil(() => !LoadingScreen.loading, 100));
+
+			EngineLoop.SetFocus(false);
+			Assert.True(GameUI.pauseMenu.paused);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.False(player.enabled);
+
+			// Coming back does not resume: the player does.
+			EngineLoop.SetFocus(true);
+			EngineLoop.Step(1);
+			Assert.True(GameUI.pauseMenu.paused);
+		}
 	}
 }

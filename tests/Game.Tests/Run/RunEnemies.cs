@@ -50,15 +50,8 @@ namespace Game.Tests
 				RunHost.Keep(pair.Value, EnemyPrefab(pair.Key, type));
 			}
 
-			// The cards an enemy is summoned through (Enemy.Spawn): an arcana from its pool, or a
-			// multi-card of single cards for the big ones.
-			GameObject arcana = RunHost.Prefab("Assets/Prefabs/Items/Arcana.prefab", typeof(Animator));
-			PlayerHost.Node(arcana, "BGSprite", typeof(SpriteRenderer));
-			PlayerHost.Node(arcana, "BGSprite/AuraEmitter", typeof(ParticleSystem));
-			PlayerHost.Node(arcana, "IconSprite", typeof(SpriteRenderer));
-			PlayerHost.Node(arcana, "ShadowSprite", typeof(SpriteRenderer));
-			PlayerHost.Node(arcana, "Light", typeof(Light));
-			arcana.AddComponent<Arcana>();
+			// The multi-card the big ones are summoned through (the others come through an arcana card
+			// from its pool).
 			RunHost.Prefab("Assets/Prefabs/Effects/Cards/MultiCard.prefab", typeof(MultiCard));
 			GameObject card = RunHost.Prefab("Assets/Prefabs/Effects/Cards/Card.prefab", typeof(Animator));
 			PlayerHost.Node(card, "EntitySprite", typeof(SpriteRenderer));

@@ -17,6 +17,8 @@ namespace Game.Tests
 	/// its "Enemies" and "Interactables" children (the exit handler in the exit room, the portal's
 	/// spawn and exit points in the store and misc rooms).
 	///
+	/// The program's other prefabs (the pooled effects) are BootHost's, the enemies RunEnemies'.
+	///
 	/// Use: RunHost.Begin(scene) in place of Host.Begin(), then PlayerHost.Spawn() for a player.
 	/// </summary>
 	public static class RunHost
@@ -217,8 +219,8 @@ namespace Game.Tests
 			portalLoader.GetComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
 			portalLoader.AddComponent<NextLevelLoader>().nextLevelName = string.Empty;
 
-			// What the exit room's wave and rewards use: the survival room's gates, the casting circles,
-			// the teleport effect and the chest.
+			// What the exit room's wave and rewards use besides the program's effects: the survival
+			// room's gates and the chest.
 			foreach (string gate in new[] { "HorGateUnit", "VertGateUnit" })
 			{
 				GameObject unit = Prefab("Assets/Prefabs/Environment/" + gate + ".prefab");
@@ -227,16 +229,7 @@ namespace Game.Tests
 					PlayerHost.Node(unit, side + "Collider", typeof(BoxCollider2D)).SetActive(false);
 				}
 			}
-			Prefab("Assets/Prefabs/Effects/CastingCirclePool.prefab", typeof(CastingCirclePool));
-			GameObject castingCircle = Prefab("Assets/Prefabs/Effects/CastingCircle.prefab", typeof(Animator));
-			PlayerHost.Node(castingCircle, "CastingCircleCanvas/Circle", typeof(Image));
-			castingCircle.AddComponent<CastingCircle>();
-			GameObject teleport = Prefab("Assets/Prefabs/Effects/TeleportEffect.prefab", typeof(Animator));
-			PlayerHost.Node(teleport, "Sprite", typeof(SpriteRenderer));
-			teleport.AddComponent<AnimEffect>();
 			Prefab("Assets/Prefabs/Environment/Destructibles/TreasureChest.prefab", typeof(Animator), typeof(BoxCollider2D), typeof(TreasureChest));
-			// The glow of an enemy's skill.
-			Prefab("Assets/Prefabs/Effects/PowerUpEffect.prefab", typeof(ParticleSystem), typeof(PowerUpEffect));
 
 			RegisterRooms();
 		}

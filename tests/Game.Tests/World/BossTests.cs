@@ -32,6 +32,11 @@ namespace Game.Tests
 			player.transform.position = new Vector3(0f, 0.5f, 0f);
 			WorldHost.Strike(player, boss);
 			Assert.Equal(0.5f, boss.health.HealthPercentage);
+			// Its named bar at the top of the screen shows it.
+			EngineLoop.Step(1);
+			Assert.True(boss.healthBar.gameObject.activeSelf);
+			Assert.Equal(TextManager.GetUIText("enemyName-bossIce"), boss.healthBar.transform.Find("EnemyName").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.Equal(0.5f, boss.healthBar.transform.Find("HealthBarFill").GetComponent<UnityEngine.UI.Image>().fillAmount);
 			Assert.True(EngineLoop.RunUntil(() => boss.fsm.currentStateName == "IceBossWaterBarrage", 600));
 			Assert.Equal(0, boss.attackPatternIndex);
 			Assert.Equal(2, boss.attackIndex);

@@ -88,7 +88,6 @@ namespace Game.Tests
 			string skill = p1.assignedSkills[0].skillID;
 			Assert.True(EngineLoop.RunUntil(() => StatManager.data["Skills"][p1.skillCategory][skill].GetValue<System.Collections.Generic.List<string>>("targetNames", 0).Contains("AllyHurtBox"), 1200));
 			Assert.True(GameController.pvpOn);
-			System.Console.WriteLine("=== duel " + p1.transform.position + " " + p2.transform.position);
 
 			// Player 2 wins it; the loser gets up, both keep their health from before, and the exit opens.
 			WorldHost.Wound(p1, 10000);

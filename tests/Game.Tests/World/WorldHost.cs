@@ -55,6 +55,9 @@ namespace Game.Tests
 			PoolManager.CreatePool<ParticleEffect>("Assets/Prefabs/Effects/CursedAuraBurstEffect.prefab", 2);
 			PoolManager.CreatePool<ParticleEffect>("Assets/Prefabs/Effects/GenericSparkEmitter.prefab", 2);
 			PoolManager.CreatePool<EmoteEmitter>("Assets/Prefabs/Effects/UI/EmoteEmitter.prefab", 2);
+			PoolManager.CreatePool<ParticleEffect>("Assets/Prefabs/Effects/SparkleEffect.prefab", 2);
+			PoolManager.CreatePool<ParticleEffect>("Assets/Prefabs/Effects/FloorFlameBurstEffect.prefab", 2);
+			PoolManager.CreatePool<FloorCrackEffect>("Assets/Prefabs/Effects/FloorCrackEffect.prefab", 10);
 			PoolManager.CreatePool<WaterDropEmitter>("Assets/Prefabs/Effects/WaterDropEmitter.prefab", 4);
 			PoolManager.CreatePool<IcicleFormEffect>("Assets/Prefabs/Effects/IcicleFormEffect.prefab", 4);
 
@@ -80,6 +83,13 @@ namespace Game.Tests
 			PlayerHost.Node(loading, "PromptText", typeof(Text));
 			PlayerHost.Node(loading, "ProgressText", typeof(Text));
 			GameController.loadingScreen = loading.AddComponent<LoadingScreen>();
+
+			// GameController.LoadSecondaryDependencies: the screen's fades.
+			var overlay = new GameObject("OverlayEffects");
+			overlay.AddComponent<Canvas>();
+			PlayerHost.Node(overlay, "Image", typeof(RectTransform), typeof(Image));
+			overlay.AddComponent<Animator>();
+			GameController.overlayEffects = overlay.AddComponent<OverlayEffects>();
 
 			// The scene's camera rig (GameController.Start takes its CameraController).
 			GameObject cam = Camera.main.gameObject;
@@ -168,6 +178,13 @@ namespace Game.Tests
 			Effect("Assets/Prefabs/Effects/SparkleAura.prefab", typeof(ParticleEffect));
 			Effect("Assets/Prefabs/Effects/CursedAuraBurstEffect.prefab", typeof(ParticleEffect));
 			Effect("Assets/Prefabs/Effects/GenericSparkEmitter.prefab", typeof(ParticleEffect));
+			Effect("Assets/Prefabs/Effects/SparkleEffect.prefab", typeof(ParticleEffect));
+			Effect("Assets/Prefabs/Effects/FloorFlameBurstEffect.prefab", typeof(ParticleEffect));
+			Host.Prefab("Assets/Prefabs/Effects/FloorCrackEffect.prefab", typeof(Animator), typeof(SpriteRenderer), typeof(FloorCrackEffect));
+			GameObject pillar = Host.Prefab("Assets/Prefabs/AreaEffects/EarthPillar.prefab", typeof(Animator));
+			PlayerHost.Node(pillar, "Sprite", typeof(SpriteRenderer));
+			PlayerHost.AttackBox(pillar, typeof(CircleCollider2D));
+			pillar.AddComponent<EarthPillar>();
 
 			// The emotes over heads: a particle effect for each.
 			GameObject emotes = Host.Prefab("Assets/Prefabs/Effects/UI/EmoteEmitter.prefab");
@@ -294,36 +311,34 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The GameController as its Start leaves it, kept across scene loads. Its Awake is the
-		/// program's whole boot (J01), not run here: the object stays inactive and a driver calls its
-		/// Update each frame (which finishes GameController.LoadLevel's queued loads).
+		/// The GameController, kept across scene loads and running its frames (it finishes
+		/// LoadLevel's queued loads, fades the loading screen out once a scene is loaded, runs the
+		/// game's clock). Its Awake is the program's whole boot (J01): the host has done its part
+		/// here, so the object wakes as already awoken and goes on from its Start.
 		/// </summary>
 		public static GameController Controller()
 		{
+			const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
 			var go = new GameObject("GameController");
 			go.SetActive(false);
 			GameController controller = go.AddComponent<GameController>();
+			typeof(MonoBehaviour).GetField("awoken", Any).SetValue(controller, true);
+			typeof(GameController).GetField("instance", Any).SetValue(null, controller);
 			UnityEngine.Object.DontDestroyOnLoad(go);
-			var driver = new GameObject("GameControllerFrames").AddComponent<ControllerFrames>();
-			driver.controller = controller;
-			UnityEngine.Object.DontDestroyOnLoad(driver.gameObject);
+			GameController.coreDependenciesLoaded = true;
+			GameController.secondaryDependenciesLoaded = true;
+			GameController.effectsPoolsLoaded = true;
+			// Its FixedUpdate runs the game's clock from now on.
+			UnityEngine.Object.Destroy(GameObject.Find("GameClock"));
+			go.SetActive(true);
+			// Its Start, as at the boot.
+			EngineLoop.Step(1);
 			return controller;
 		}
 
-		private class ControllerFrames : MonoBehaviour
-		{
-			private static readonly System.Reflection.MethodInfo update = typeof(GameController).GetMethod("Update", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-			public GameController controller;
-
-			private void Update()
-			{
-				update.Invoke(controller, null);
-			}
-		}
-
 		/// <summary>
-		/// Player 2 joined with a gamepad (attached now), as CharacterSelectUI.Join does it, stepped
-		/// through its Start.
+		/// Player 2 joined with a gamepad (attached now, or the one attached last), as
+		/// CharacterSelectUI.Join does it, stepped through its Start.
 		/// </summary>
 		public static global::Player SpawnSecondPlayer(bool attachPad = true)
 		{
