@@ -122,6 +122,7 @@ namespace UnityEngine
 					if (r != null && GetComponent(r) == null) AddComponentQuiet(r);
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.Attach(this);
+			FillSerializedDefaults(c);
 			components.Add(c);
 			return c;
 		}

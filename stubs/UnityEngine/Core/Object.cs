@@ -165,6 +165,15 @@ namespace UnityEngine
 			return t.IsClass && !t.IsArray && !t.IsGenericType && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !IsSerializableClass(t);
 		}
 
+		/// <summary>A script added at run time holds no null serialized string, array or list either.</summary>
+		internal static void FillSerializedDefaults(Component c)
+		{
+			if (!(c is MonoBehaviour)) return;
+			foreach (FieldInfo f in AllFields(c.GetType()))
+				if (!bookkeeping.Contains(f.DeclaringType) && IsSerializedField(f) && f.GetValue(c) == null)
+					f.SetValue(c, EmptyValue(f.FieldType));
+		}
+
 		private static object EmptyValue(Type t)
 		{
 			if (t == typeof(string)) return string.Empty;

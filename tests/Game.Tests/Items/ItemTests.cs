@@ -300,7 +300,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>A player's skill hitbox (no status chances unless set) that hits what is at the position, then goes.</summary>
-		private static Attack Hit(global::Player player, string skillID, Vector3 at, System.Action<Attack> set = null)
+		private static void Hit(global::Player player, string skillID, Vector3 at, System.Action<Attack> set = null)
 		{
 			Attack attack = ItemsHost.Hitbox(player.skillCategory, skillID, at);
 			attack.atkInfo.slowChance = 0f;
@@ -313,7 +313,6 @@ namespace Game.Tests
 			EngineLoop.Step(2);
 			Object.Destroy(attack.gameObject);
 			EngineLoop.Step(1);
-			return attack;
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -58,7 +59,6 @@ namespace Game.Tests
 			Assert.True(ghost == null);
 			Assert.Empty(GameController.ghosts);
 		}
-	
 
 		[Fact]
 		public void PostBossDuelOfCoopPlayersThenTheExit()
@@ -76,9 +76,10 @@ namespace Game.Tests
 			EngineLoop.Step(1);
 
 			// Player 1 walks in: player 2 is brought along, the boss comes and is beaten at once.
-			p1.transform.position = Vector3.zero;
+			p1.transform.position = new Vector3(0.5f, 0f, 0f);
 			Assert.True(EngineLoop.RunUntil(() => GameController.bosses.Count == 1, 300));
 			IceBoss boss = GameController.bosses[0].GetComponent<IceBoss>();
+			Assert.True(Vector2.Distance(p1.transform.position, p2.transform.position) < 3f);
 			Assert.True(WorldHost.SkipDialog(() => !boss.health.invulnerable));
 			float p2Health = p2.health.healthStat.CurrentValue;
 			WorldHost.Wound(boss, p1, 10);
@@ -86,7 +87,7 @@ namespace Game.Tests
 
 			// Both alive: a duel, where spells hit players too.
 			string skill = p1.assignedSkills[0].skillID;
-			Assert.True(EngineLoop.RunUntil(() => StatManager.data["Skills"][p1.skillCategory][skill].GetValue<System.Collections.Generic.List<string>>("targetNames", 0).Contains("AllyHurtBox"), 1200));
+			Assert.True(EngineLoop.RunUntil(() => StatManager.data["Skills"][p1.skillCategory][skill].GetValue<List<string>>("targetNames", 0).Contains("AllyHurtBox"), 1200));
 			Assert.True(GameController.pvpOn);
 
 			// Player 2 wins it; the loser gets up, both keep their health from before, and the exit opens.
@@ -96,7 +97,7 @@ namespace Game.Tests
 			Assert.Equal(1, RunData.GetWinnerData().playerID);
 			Assert.Equal("Idle", p1.fsm.currentStateName);
 			Assert.Equal(p2Health, p2.health.healthStat.CurrentValue);
-			Assert.DoesNotContain("AllyHurtBox", StatManager.data["Skills"][p1.skillCategory][skill].GetValue<System.Collections.Generic.List<string>>("targetNames", 0));
+			Assert.DoesNotContain("AllyHurtBox", StatManager.data["Skills"][p1.skillCategory][skill].GetValue<List<string>>("targetNames", 0));
 		}
 	}
 }

@@ -48,6 +48,7 @@ namespace Game.Tests
 			EngineLoop.Step(2);
 			Assert.Equal("Paused", player.fsm.currentStateName);
 			Assert.True(WorldHost.SkipDialog(() => player.fsm.currentStateName == "Idle"));
+			Assert.False(GameUI.dialogManager.gameObject.activeSelf);
 			Assert.True(bosses.Find("FireBoss").gameObject.activeSelf);
 			Assert.True(bosses.Find("IceBoss").gameObject.activeSelf);
 			Assert.True(bosses.Find("EarthBoss").gameObject.activeSelf);

@@ -6,16 +6,20 @@ using UnityEngine.UI;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The host's part for the world around the players: the enemy skill categories and pools that
-	/// GameController.Awake and its LoadEffectsPools make, the item spawner, and the enemy prefabs
-	/// (Assets/Prefabs/Enemies/*.prefab) with the children Entity, Enemy, Health and Fall look up.
-	/// Builds on PlayerHost.Begin.
+	/// The host's part for the world around the players, on top of PlayerHost.Begin: what
+	/// GameController's Awake and its loading coroutines make for it (the enemy skill variants, the
+	/// effect pools, the item spawner's pickups, the loading screen, the stage banner, the fades, the
+	/// camera rig), the prefabs the game loads by path (enemies and bosses with the children Entity,
+	/// Enemy, Health and Fall look up, their skill objects, chests, portals, the ghost), and a running
+	/// GameController for scene loads.
+	///
+	/// Use: WorldHost.Begin() in place of PlayerHost.Begin(), then PlayerHost.Spawn().
 	/// </summary>
 	public static class WorldHost
 	{
 		public const float EnemyMaxHealth = 100f;
 
-		/// <summary>PlayerHost.Begin, plus the world's data and pools.</summary>
+		/// <summary>PlayerHost.Begin in the given scene, plus the world's data, pools and singletons.</summary>
 		public static string Begin(string sceneName = "PlayerRoom")
 		{
 			string dir = PlayerHost.Begin(sceneName);
@@ -42,9 +46,9 @@ namespace Game.Tests
 			typeof(GameController).GetField("previousPlayers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
 				.SetValue(null, new List<global::Player>());
 
-			// GameController.LoadEffectsPools: the spawn card of enemies.
+			// GameController.LoadEffectsPools: the enemies' spawn cards and the effects the world's
+			// paths take from.
 			PoolManager.CreatePool<Arcana>("Assets/Prefabs/Items/Arcana.prefab", 4);
-
 			PoolManager.CreatePool<ConfettiEffect>("Assets/Prefabs/Effects/ConfettiEffect.prefab", 3);
 			PoolManager.CreatePool<StunEffect>("Assets/Prefabs/Effects/StunEffect.prefab", 4);
 			PoolManager.CreatePool<PowerUpEffect>("Assets/Prefabs/Effects/PowerUpEffect.prefab", 4);
@@ -169,7 +173,6 @@ namespace Game.Tests
 			PlayerHost.Node(card, "Light", typeof(Light));
 			card.AddComponent<Arcana>();
 
-
 			Effect("Assets/Prefabs/Effects/ConfettiEffect.prefab", typeof(ConfettiEffect));
 			Effect("Assets/Prefabs/Effects/PowerUpEffect.prefab", typeof(PowerUpEffect));
 			Effect("Assets/Prefabs/Effects/IceFloorBurst.prefab", typeof(ParticleEffect));
@@ -206,6 +209,7 @@ namespace Game.Tests
 			ghostBody.tag = "Ghost";
 			ghostBody.GetComponent<CircleCollider2D>().isTrigger = true;
 			ghost.AddComponent<Ghost>();
+
 			Effect("Assets/Prefabs/Effects/WaterDropEmitter.prefab", typeof(WaterDropEmitter));
 			Host.Prefab("Assets/Prefabs/Effects/IcicleFormEffect.prefab", typeof(ParticleSystem), typeof(IcicleFormEffect));
 			GameObject stun = Host.Prefab("Assets/Prefabs/Effects/StunEffect.prefab");
