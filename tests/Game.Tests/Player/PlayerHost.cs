@@ -423,8 +423,8 @@ namespace Game.Tests
 			Node(ui, "PauseMenu/Title", typeof(Text));
 			Node(ui, "PauseMenu", typeof(PauseMenuUI));
 			Node(ui, "NoticeBox/Text", typeof(Text));
-			LowerHud(ui, "P1LowerHUD");
-			LowerHud(ui, "P2LowerHUD");
+			Start.FirstScene.LowerHud(ui, "P1LowerHUD");
+			Start.FirstScene.LowerHud(ui, "P2LowerHUD");
 
 			foreach (string part in new[] { "LeftPortraitFill", "RightPortraitFill", "LeftBackground", "RightBackground", "LeftPortrait",
 				"RightPortrait", "LeftPlayerPortrait", "RightPlayerPortrait", "LeftPortraitBorder", "RightPortraitBorder",
@@ -548,78 +548,10 @@ namespace Game.Tests
 			return box;
 		}
 
-		/// <summary>GameUI's "P1LowerHUD"/"P2LowerHUD": the children LowerHUD and its menus look up.</summary>
-		private static void LowerHud(GameObject ui, string name)
-		{
-			GameObject hud = Node(ui, name);
-			for (int i = 0; i < CooldownUI.skillSlotCount; i++)
-			{
-				string entry = "CooldownUI/SkillEntry" + i + "/";
-				Node(hud, entry + "SkillBG", typeof(Image));
-				Node(hud, entry + "SkillButton", typeof(Image));
-				Node(hud, entry + "SkillIcon", typeof(Image));
-				Node(hud, entry + "SkillBGInactive");
-				Node(hud, entry + "SkillBGOverlay", typeof(Image));
-				Node(hud, entry + "SkillCooldown", typeof(Text));
-			}
-			// Its slot backgrounds (0 standard, 2 empowered, 4 signature), art from the bundle.
-			CooldownUI cooldownUI = Node(hud, "CooldownUI", typeof(CooldownUI)).GetComponent<CooldownUI>();
-			cooldownUI.skillBGSprites = new Sprite[6];
-			for (int i = 0; i < cooldownUI.skillBGSprites.Length; i++)
-			{
-				cooldownUI.skillBGSprites[i] = ChaosBundle.Get<Sprite>("Assets/Sprites/UI/SkillBG" + i + ".png");
-			}
-			Node(hud, "EquipMenu/TitleBar/Text", typeof(Text));
-			Node(hud, "EquipMenu/SwapText", typeof(Text));
-			Node(hud, "EquipMenu/SwapPrompt/Text", typeof(Text));
-			Node(hud, "EquipMenu/DropPrompt/Text", typeof(Text));
-			Node(hud, "EquipMenu", typeof(EquipMenu));
-			Node(hud, "StockSkill/SkillEntry/SkillIcon", typeof(Image));
-			Node(hud, "StockSkill/SkillEntry/SkillBG", typeof(Image));
-			Node(hud, "StockSkill/SkillEntry/SkillBGOverlay", typeof(Image));
-			Node(hud, "StockSkill/SkillButton", typeof(Image));
-			Node(hud, "StockSkill/EquipPrompt", typeof(Text));
-			Node(hud, "StockSkill/MapEntry/MapBG", typeof(Image));
-			Node(hud, "StockSkill/MapEntry/MapBGOverlay", typeof(Image));
-			Node(hud, "StockSkill/MapButton", typeof(Image));
-			Node(hud, "StockSkill/MapPrompt", typeof(Text));
-			Node(hud, "StockSkill", typeof(StockSkillUI));
-			Node(hud, "InventoryMenu/ItemArea");
-			Node(hud, "InventoryMenu/SelectionBorder", typeof(RectTransform), typeof(Image));
-			Node(hud, "InventoryMenu/TitleBar/Text", typeof(Text));
-			Node(hud, "InventoryMenu", typeof(InventoryMenu));
-			Node(hud, "Info/TitleBar/Text", typeof(Text));
-			Node(hud, "Info/InfoText", typeof(Text));
-		}
-
-		/// <summary>
-		/// The object at the path under root ("A/B"), made where missing, given the components. Under
-		/// a prefab the new objects are prefab objects too (never run); under a scene object, scene
-		/// objects (whose components wake as they are added: add the parent's last).
-		/// </summary>
+		/// <summary>The object at the path under root, made where missing (as the start makes it).</summary>
 		public static GameObject Node(GameObject root, string path, params Type[] components)
 		{
-			bool inScene = Array.IndexOf(UnityEngine.Object.FindObjectsOfType<GameObject>(true), root.transform.root.gameObject) >= 0;
-			Transform t = root.transform;
-			foreach (string part in path.Split('/'))
-			{
-				Transform child = t.Find(part);
-				if (child == null)
-				{
-					GameObject go = inScene ? new GameObject(part) : AssetBundle.CreatePrefab(part);
-					go.transform.SetParent(t, false);
-					child = go.transform;
-				}
-				t = child;
-			}
-			foreach (Type type in components)
-			{
-				if (t.gameObject.GetComponent(type) == null)
-				{
-					t.gameObject.AddComponent(type);
-				}
-			}
-			return t.gameObject;
+			return Start.FirstScene.Node(root, path, components);
 		}
 	}
 }
