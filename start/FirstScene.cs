@@ -353,6 +353,20 @@ namespace Start
 		{
 			GameObject ui = AssetBundle.CreatePrefab("GameUI");
 			ui.AddComponent<Canvas>();
+			GameUIParts(ui);
+			// The run's moments, shown in the death summary: a border and two viewers that cross-fade.
+			Node(ui, "DeathSummary/Moments/MomentsViewer1", typeof(RawImage));
+			Node(ui, "DeathSummary/Moments/MomentsViewer2", typeof(RawImage));
+			Node(ui, "DeathSummary/Moments", typeof(Image), typeof(MomentsManager));
+			OptionsMenu(ui);
+
+			ui.AddComponent<GameUI>();
+			return ui;
+		}
+
+		/// <summary>GameUI's money count, pause menu, lower HUDs, dialog box and death summary.</summary>
+		public static void GameUIParts(GameObject ui)
+		{
 			Node(ui, "MoneyCount/GoldText", typeof(Text));
 			Node(ui, "MoneyCount/GoldIcon", typeof(Image));
 			Node(ui, "MoneyCount/PlatinumText", typeof(Text));
@@ -391,16 +405,7 @@ namespace Start
 				Node(ui, "DeathSummary/ButtonPrompts/" + prompt + "/Image", typeof(Image));
 				Node(ui, "DeathSummary/ButtonPrompts/" + prompt + "/Text", typeof(Text));
 			}
-			// The run's moments, shown in the death summary: a border and two viewers that cross-fade.
-			Node(ui, "DeathSummary/Moments/MomentsViewer1", typeof(RawImage));
-			Node(ui, "DeathSummary/Moments/MomentsViewer2", typeof(RawImage));
-			Node(ui, "DeathSummary/Moments", typeof(Image), typeof(MomentsManager));
 			Node(ui, "DeathSummary", typeof(DeathSummaryUI));
-
-			OptionsMenu(ui);
-
-			ui.AddComponent<GameUI>();
-			return ui;
 		}
 
 		/// <summary>GameUI's "OptionsMenu": its rows (label, value, slider or toggle) and the key config menu.</summary>

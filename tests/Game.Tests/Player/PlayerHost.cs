@@ -413,46 +413,7 @@ namespace Game.Tests
 		private static GameObject GameUIPrefab()
 		{
 			GameObject ui = AssetBundle.CreatePrefab("GameUI");
-			Node(ui, "MoneyCount/GoldText", typeof(Text));
-			Node(ui, "MoneyCount/GoldIcon", typeof(Image));
-			Node(ui, "MoneyCount/PlatinumText", typeof(Text));
-			foreach (string option in new[] { "Resume", "TitleScreen", "Options", "Quit" })
-			{
-				Node(ui, "PauseMenu/" + option + "/Text", typeof(Text));
-			}
-			Node(ui, "PauseMenu/Title", typeof(Text));
-			Node(ui, "PauseMenu", typeof(PauseMenuUI));
-			Node(ui, "NoticeBox/Text", typeof(Text));
-			Start.FirstScene.LowerHud(ui, "P1LowerHUD");
-			Start.FirstScene.LowerHud(ui, "P2LowerHUD");
-
-			foreach (string part in new[] { "LeftPortraitFill", "RightPortraitFill", "LeftBackground", "RightBackground", "LeftPortrait",
-				"RightPortrait", "LeftPlayerPortrait", "RightPlayerPortrait", "LeftPortraitBorder", "RightPortraitBorder",
-				"DialogArea/ContinuePrompt", "DialogArea/Options/ConfirmButton", "DialogArea/Options/CancelButton" })
-			{
-				Node(ui, "DialogBox/" + part, typeof(Image));
-			}
-			foreach (string part in new[] { "DialogArea/Name", "DialogArea/Message", "DialogArea/Options/ConfirmText", "DialogArea/Options/CancelText" })
-			{
-				Node(ui, "DialogBox/" + part, typeof(Text));
-			}
-			Node(ui, "DialogBox", typeof(Image), typeof(DialogManager));
-
-			Node(ui, "DeathSummary/BackgroundImage", typeof(Image));
-			Node(ui, "DeathSummary/RunStats/Title/DividerTop", typeof(Image));
-			Node(ui, "DeathSummary/RunStats/Title/DividerBot", typeof(Image));
-			foreach (string stat in new[] { "Title", "Stage", "Time", "Gold", "Plat", "Enemy" })
-			{
-				Node(ui, "DeathSummary/RunStats/" + stat + "/Title", typeof(Text));
-				Node(ui, "DeathSummary/RunStats/" + stat + "/Value", typeof(Text));
-			}
-			foreach (string prompt in new[] { "Confirm", "Cancel" })
-			{
-				Node(ui, "DeathSummary/ButtonPrompts/" + prompt + "/Image", typeof(Image));
-				Node(ui, "DeathSummary/ButtonPrompts/" + prompt + "/Text", typeof(Text));
-			}
-			Node(ui, "DeathSummary", typeof(DeathSummaryUI));
-
+			Start.FirstScene.GameUIParts(ui);
 			ui.AddComponent<GameUI>();
 			return ui;
 		}
