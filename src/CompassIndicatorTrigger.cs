@@ -67,6 +67,13 @@ public class CompassIndicatorTrigger : MonoBehaviour {
             revealCol.enabled = false;
         }
 
+        // The player finding the exit, or a special room's marker, lets the exit open that room's
+        // portal.
+        if (!revealedByStageMap) {
+            Level.exitFound |= indicatorType == Compass.CompassIndicatorType.Exit;
+            Level.miscRoomFound |= indicatorType == Compass.CompassIndicatorType.SlotsRoom || indicatorType == Compass.CompassIndicatorType.TailorRoom || indicatorType == Compass.CompassIndicatorType.MiscRoom;
+        }
+
         if (!compassIgnoreArray.Contains(indicatorType)) GameController.compass.Activate(indicatorType, transform.position, null, revealedByStageMapVal);
     }
 

@@ -136,7 +136,8 @@ public class EnemyFactory : MonoBehaviour
     }
 
     /// <summary>
-    /// Removes any enemy still alive and starts the cycles over; `spawning` is left to the caller.
+    /// Removes any enemy still alive and starts the cycles over; nothing spawns until `spawning` is
+    /// set again.
     /// </summary>
     public void ResetFactory()
     {
@@ -155,5 +156,6 @@ public class EnemyFactory : MonoBehaviour
         ChaosStopwatch.Stop(spawnStopwatchID);
         spawnCycleCount = 0;
         cycleQueued = false;
+        spawning = false;
     }
 }

@@ -249,7 +249,8 @@ public class LevelGenerator
 
 	public static void SetExitAndStorePositions()
 	{
-		// The found flags are reset here but not set in this method.
+		// A new floor's exit and special rooms are not found yet; their markers and stands set the
+		// flags once the player reaches them.
 		Level.exitFound = false;
 		Level.itemStoreFound = false;
 		Level.skillStoreFound = false;

@@ -71,6 +71,7 @@ public class Pinata : Enemy
                 PoolManager.GetPoolItem<ConfettiEffect>().EmitSingle(75, parent.hurtBoxTransform.position);
                 SoundManager.PlayAudioWithDistance("CeramicBreak", parent.transform.position);
                 CameraController.ShakeCamera(0.5f);
+                RunData.miscPinataRoomFound = true;
             }
         }
     }

@@ -131,6 +131,7 @@ public class RelicWell : MonoBehaviour
 
         SoundManager.PlayAudio("MenuBuy");
         givenID.Disable();
+        RunData.miscCollectorRoomFound = true;
 
         // Handlers receive the full price, not the gold actually dropped.
         if(null != collectRelicEventHandler)

@@ -464,7 +464,17 @@ public class StoreItem : MonoBehaviour
 			}
 
 			if(!shoppers.Contains(triggeringPlayer))
+			{
 				shoppers.Add(triggeringPlayer);
+				// A shopper at a stand has found its room, whose portal the exit then opens.
+				Room room = GetComponentInParent<Room>();
+				if(room != null)
+				{
+					Level.itemStoreFound |= room.type == RoomType.ItemStore;
+					Level.skillStoreFound |= room.type == RoomType.SkillStore;
+					Level.miscRoomFound |= room.type == RoomType.Misc;
+				}
+			}
 
 			CurrentOverheadPrompt.Initialize(transform, triggeringPlayer.inputDevice.inputScheme, overheadPromptHeight, 0f);
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -290,6 +291,31 @@ namespace Game.Tests
 			ItemsHost.Collect(player);
 			Assert.Equal(30, global::Player.goldWallet.balance);
 			Assert.False(player.inventory.ContainsItem(ArmorUp.staticID));
+		}
+
+		[Fact]
+		public void SpecialRoomsUsedShowInTheEpilogue()
+		{
+			global::Player player = ItemsHost.Begin();
+			RunData.Reset();
+			RunData.InitRun();
+
+			// A relic dropped into the collector's well, and the party room's piñata broken.
+			RelicWell well = ItemsHost.Well(new Vector3(20f, 0f, 0f));
+			player.transform.position = well.transform.position + Vector3.down * 0.5f;
+			EngineLoop.Step(2);
+			Assert.True(player.inventory.AddItem(ArmorUp.staticID));
+			Assert.True(player.inventory.DropItem(ArmorUp.staticID));
+			EngineLoop.RunFor(3f);
+			Enemy pinata = ItemsHost.Enemy(new Vector3(-10f, 0f, 0f), enemyType: typeof(Pinata));
+			WorldHost.Wound(pinata, player, 9999);
+			EngineLoop.Step(2);
+
+			// The epilogue's museum paints them, in its order, and covers the rest.
+			Epilogue museum = EndingTests.EpilogueScene();
+			EngineLoop.Step(1);
+			Assert.Equal(new[] { IconManager.GetPainting("CollectorPainting"), IconManager.GetPainting("PinataPainting"), null },
+				museum.npcPaintingSprites.Take(3).Select(s => s.sprite));
 		}
 
 		/// <summary>The base price StorePrices.json gives an item or skill.</summary>

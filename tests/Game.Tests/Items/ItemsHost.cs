@@ -73,10 +73,11 @@ namespace Game.Tests
 
 		// ---- Enemies and attacks ---------------------------------------------------------------
 
-		/// <summary>An enemy (a Ghoul, as its prefab holds it) at the position, stepped through Start.</summary>
-		public static Enemy Enemy(Vector3 position, ElementType element = ElementType.Neutral)
+		/// <summary>An enemy (a Ghoul unless another type is given, as its prefab holds it) at the position, stepped through Start.</summary>
+		public static Enemy Enemy(Vector3 position, ElementType element = ElementType.Neutral, Type enemyType = null)
 		{
-			GameObject root = AssetBundle.CreatePrefab("Ghoul");
+			enemyType = enemyType ?? typeof(Ghoul);
+			GameObject root = AssetBundle.CreatePrefab(enemyType.Name);
 			root.tag = "Enemy";
 			root.layer = LayerMask.NameToLayer("Enemy");
 			PlayerHost.Node(root, "EnemySprite", typeof(SpriteRenderer));
@@ -99,7 +100,7 @@ namespace Game.Tests
 			health.evadeStat = new SyncedNumVarStat(0f);
 			root.AddComponent<Movement>();
 			root.AddComponent<Fall>().ignoreFall = new BoolVarStat(false);
-			root.AddComponent<Ghoul>().element = element;
+			((Enemy)root.AddComponent(enemyType)).element = element;
 
 			Enemy enemy = UnityEngine.Object.Instantiate(root, position, Quaternion.identity).GetComponent<Enemy>();
 			EngineLoop.Step(1);
@@ -150,7 +151,7 @@ namespace Game.Tests
 			return made;
 		}
 
-		private static GameObject StandPrefab<T>(float cost = 0f) where T : StoreItem
+		internal static GameObject StandPrefab<T>(float cost = 0f) where T : StoreItem
 		{
 			PriceMarkerPrefab();
 			GameObject root = AssetBundle.CreatePrefab(typeof(T).Name);

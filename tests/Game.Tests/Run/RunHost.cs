@@ -15,7 +15,7 @@ namespace Game.Tests
 	/// (Assets/Data/Rooms/Prefabs/&lt;name&gt;.prefab) that Room.Load instantiates: a Room whose type and
 	/// element come from RoomDB.json, its tile grid loaded from Assets/Data/Rooms/TMX/&lt;name&gt;, and
 	/// its "Enemies" and "Interactables" children (the exit handler in the exit room, the portal's
-	/// spawn and exit points in the store and misc rooms).
+	/// spawn and exit points in the store and misc rooms, the item store's merchant).
 	///
 	/// The program's other prefabs (the pooled effects) are BootHost's, the enemies RunEnemies'.
 	///
@@ -128,7 +128,7 @@ namespace Game.Tests
 			CompassIndicatorTrigger._compassIndicatorTriggerPrefab = null;
 			foreach ((Type type, string field) in new[] { (typeof(SurvivalRoom), "prefab"), (typeof(SurvivalRoom), "horGatePrefab"),
 				(typeof(SurvivalRoom), "vertGatePrefab"), (typeof(EnemyFactory), "prefab"), (typeof(TreasureChest), "prefab"),
-				(typeof(Card), "prefab"), (typeof(MultiCard), "_prefab"), (typeof(Arcana), "_prefab"), (typeof(GameProgressBoard), "_gamePiecePrefab") })
+				(typeof(Card), "prefab"), (typeof(global::Portal), "prefab"), (typeof(MultiCard), "_prefab"), (typeof(Arcana), "_prefab"), (typeof(GameProgressBoard), "_gamePiecePrefab") })
 			{
 				type.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).SetValue(null, null);
 			}
@@ -230,6 +230,12 @@ namespace Game.Tests
 				}
 			}
 			Prefab("Assets/Prefabs/Environment/Destructibles/TreasureChest.prefab", typeof(Animator), typeof(BoxCollider2D), typeof(TreasureChest));
+			// The portals it opens to the shops, and the item store merchant's stands.
+			GameObject shopPortal = Prefab("Assets/Prefabs/Environment/Portal.prefab");
+			WorldHost.PortalParts(shopPortal);
+			shopPortal.AddComponent<global::Portal>();
+			Keep("Assets/Prefabs/Items/ItemStoreItem.prefab", ItemsHost.StandPrefab<ItemStoreItem>());
+			Keep("Assets/Prefabs/Items/HealStoreItem.prefab", ItemsHost.StandPrefab<HealStoreItem>());
 
 			RegisterRooms();
 		}
@@ -297,6 +303,13 @@ namespace Game.Tests
 						PlayerHost.Node(root, "Interactables/Portal/Spawn").transform.localPosition = new Vector3(8f, -10f, 0f);
 						PlayerHost.Node(root, "Interactables/Portal/Exit").transform.localPosition = new Vector3(8f, -12f, 0f);
 						break;
+				}
+				if (stub.type == RoomType.ItemStore)
+				{
+					GameObject merchant = PlayerHost.Node(root, "Interactables/ItemMerchant");
+					merchant.transform.localPosition = new Vector3(8f, -6f, 0f);
+					PlayerHost.Node(merchant, "Merchant", typeof(Animator), typeof(global::Npc));
+					merchant.AddComponent<ItemMerchant>();
 				}
 				Room room = root.AddComponent<Room>();
 				room.name = stub.name;

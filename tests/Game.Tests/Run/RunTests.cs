@@ -201,11 +201,17 @@ namespace Game.Tests
 		{
 			RunHost.Begin("Hub");
 			global::Player player = PlayerHost.Spawn();
+			RunHost.AddMinimapRevealer(player);
 			RunHost.LoadFloor("Ice");
 			int cleared = 0;
 			ExitRoomEventHandler.floorClearedHandlers += () => cleared++;
 
-			// The player steps onto the exit room's altar circle and presses Interact.
+			// The player looks into the item store, at its merchant's stands, and not the others.
+			Room itemStore = Level.GridRoomTupleList.Select(t => t.Second).Single(r => r.type == RoomType.ItemStore);
+			player.transform.position = itemStore.GetComponentInChildren<ItemStoreItem>().transform.position;
+			EngineLoop.Step(3);
+
+			// Then steps onto the exit room's altar circle, which finds the exit, and presses Interact.
 			Room exitRoom = Level.GridRoomTupleList.Select(t => t.Second).Single(r => r.type == RoomType.Exit);
 			Transform circle = exitRoom.transform.Find("Interactables/MiniBossActivationCircle");
 			player.transform.position = circle.position;
@@ -240,6 +246,42 @@ namespace Game.Tests
 			ExitPortal portal = Object.FindObjectOfType<ExitPortal>();
 			Assert.Equal(exitRoom.transform.Find("Enemies/ExitRoomEventHandler").position, portal.transform.position);
 			Assert.Equal(1, cleared);
+
+			// Beside it, a portal to the item store alone (with its way back in the store); taking it
+			// lands the player at the store's spawn point.
+			global::Portal[] portals = Object.FindObjectsOfType<global::Portal>();
+			Assert.Equal(2, portals.Length);
+			global::Portal toStore = portals.Single(p => (Vector2)p.targetLocation == Level.itemStorePortalOutPosition);
+			player.transform.position = toStore.transform.position;
+			Assert.True(EngineLoop.RunUntil(() => (Vector2)player.transform.position == Level.itemStorePortalInPosition, 120));
+			Assert.Equal(itemStore.name, Level.tileGrid[(int)-player.transform.position.y, (int)player.transform.position.x].roomStub.name);
+		}
+
+		[Fact]
+		public void AnExitWaveResetByDeathSpawnsNothingUntilStartedAgain()
+		{
+			RunHost.Begin("Hub");
+			global::Player player = PlayerHost.Spawn();
+			RunHost.LoadFloor("Ice");
+			Assert.True(player.inventory.AddItem(ResurrectRing.staticID));
+			Room exitRoom = Level.GridRoomTupleList.Select(t => t.Second).Single(r => r.type == RoomType.Exit);
+			player.transform.position = exitRoom.transform.Find("Interactables/MiniBossActivationCircle").position;
+			EngineLoop.Step(3);
+			HubHost.Press(KeyCode.F);
+			EnemyFactory[] factories = exitRoom.GetComponentInChildren<SurvivalRoom>().GetComponentsInChildren<EnemyFactory>();
+			Assert.True(EngineLoop.RunUntil(() => factories.All(f => f.spawnedEnemies.Count == 1), 600));
+
+			// The player falls: the wave is reset, its enemies gone, and none comes back while the
+			// player lies there.
+			WorldHost.Wound(player, 10000);
+			Assert.True(EngineLoop.RunUntil(() => factories.All(f => f.spawnedEnemies.Count == 0), 300));
+			EngineLoop.RunFor(4f);
+			Assert.All(factories, f => Assert.Empty(f.spawnedEnemies));
+
+			// Up again with the relic, in the room: the wave starts over.
+			Assert.True(EngineLoop.RunUntil(() => player.overheadPrompt.gameObject.activeSelf, 600));
+			HubHost.Press(KeyCode.Space);
+			Assert.True(EngineLoop.RunUntil(() => factories.All(f => f.spawnedEnemies.Count == 1), 600));
 		}
 	}
 }

@@ -150,7 +150,7 @@ namespace Game.Tests
 		/// The epilogue scene: the museum of the run (its start outfit, relic and spells, the shop
 		/// paintings, the spell and relic rooms, the partner's corner, the run's clock) and its worker.
 		/// </summary>
-		private static Epilogue EpilogueScene()
+		internal static Epilogue EpilogueScene()
 		{
 			var root = new GameObject("Epilogue");
 			Transform Sprite(string path)
