@@ -33,7 +33,6 @@ public partial class Player : Entity
     public OnSurvivalRoomEnterEventHandler onSurvivalRoomEnterHandlers;
 
     // Outfit equip
-    public delegate void OutfitEquipEventHandler(Player player, string previousOutfitID);
     public static OutfitEquipEventHandler outfitEquipEventHandlers;
 
     public int playerID;
