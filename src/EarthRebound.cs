@@ -41,7 +41,7 @@ public class EarthRebound : MonoBehaviour {
     private void Start () {
         lifeStopwatch.IsRunning = true;
 
-        SoundManager.PlayAudioWithDistance ("EarthDust", transform.position, overridePitch: 0.125f);
+        SoundManager.PlayAudioWithDistance ("EarthDust", transform.position, overridePitch: UnityEngine.Random.Range (0.875f, 1.125f));
     }
 
     private void LateUpdate () {

@@ -85,7 +85,7 @@ public class FireBounce : Projectile
         attackBox.transform.SetParent(transform);
 
         attackBox.gameObject.SetActive(false);
-        PoolManager.GetPoolItem<ParticleEffect>("SmokeEmitter").Emit(particleCount: 3, position: transform.position + Vector3.up, overrides: SmokeEmitter.SmokeSmallOverride, delayTime: 0.15f);
+        PoolManager.GetPoolItem<ParticleEffect>("SmokeEmitter").Emit(particleCount: 3, position: transform.position + Vector3.up, overrides: SmokeEmitter.SmokeSmallOverride);
 
         base.ResetProjectile();
       
@@ -120,7 +120,7 @@ public class FireBounce : Projectile
                 return;
             }
             CreateBurnEffect();
-            PoolManager.GetPoolItem<ParticleEffect>("SmokeEmitter").Emit(particleCount: 4, position: transform.position, overrides: SmokeEmitter.SmokeSmallOverride, delayTime: 0.15f);
+            PoolManager.GetPoolItem<ParticleEffect>("SmokeEmitter").Emit(particleCount: 4, position: transform.position, overrides: SmokeEmitter.SmokeSmallOverride);
             bouncePartSys.Play();
             bounceCount--;
             if (bounceCount <= 0)

@@ -181,7 +181,7 @@ public class FlameBuster : Projectile
         if (isPrimary)
 		{
             PoolManager.GetPoolItem<ParticleEffect>("SmokeEmitter")
-                       .Emit(10, transform.position, SmokeEmitter.SmokeSecondaryOverride, delayTime: 0.15f);
+                       .Emit(10, transform.position, SmokeEmitter.SmokeSecondaryOverride);
             CameraController.ShakeCamera(0.6f);
             SoundManager.PlayAudioWithDistance("VacuumExplosion", transform.position);
 

@@ -940,7 +940,7 @@ public partial class Player : Entity
             // A partnerID of -1 means the first active player other than this one.
             if ((partnerID == -1 && player.playerID != playerID) || partnerID == player.playerID)
             {
-                return TeleportToArea(player.transform.position, showSpawnPortal, excludeOrigin, false);
+                return TeleportToArea(player.transform.position, showSpawnPortal, false, excludeOrigin);
             }
         }
 

@@ -29,7 +29,7 @@ public partial class Player : Entity {
             // create main lightning stream
             mainLS = CreateLightningStream(atkPosition, streamHitCount);
 
-            LightningBurst.CreateBurst(atkPosition, parent.skillCategory, skillID);
+            LightningBurst.CreateBurst(atkPosition);
             PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect").Emit(10, atkPosition, LightningAuraEffect.SmallMedAuraOverride);
 
             PoolManager.GetPoolItem<SectionedTrailEmitter>("LightningSectionedTrail").Emit(atkPosition, mainLS.targetLocation, delayTime:0);

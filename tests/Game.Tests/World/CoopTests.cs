@@ -61,6 +61,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TeleportToPartnerExcludingItsSpotNeverLandsThere()
+		{
+			WorldHost.Begin("Earth");
+			GameController.coopOn = true;
+			global::Player p1 = PlayerHost.Spawn(0);
+			global::Player p2 = WorldHost.SpawnSecondPlayer();
+			p1.transform.position = new Vector3(2f, 1f, 0f);
+			for (int i = 0; i < 40; i++)
+			{
+				p2.transform.position = new Vector3(-4f, 0f, 0f);
+				Assert.True(p2.TeleportToPartner(0, false, true));
+				Assert.NotEqual(new Vector2(2f, 1f), (Vector2)p2.transform.position);
+			}
+		}
+
+		[Fact]
 		public void PostBossDuelOfCoopPlayersThenTheExit()
 		{
 			WorldHost.Begin("IceBossLevel");
