@@ -85,6 +85,7 @@ namespace Start
 			cursor.AddComponent<ChaosMouseCursor>();
 			ConfirmHandlerPrefab();
 			AssetBundle.RegisterAsset("Assets/Prefabs/UI/GameUI.prefab", GameUIPrefab());
+			InventoryEntryPrefab();
 			LoadingScreenPrefab();
 			MinimapPrefab("Assets/Prefabs/Environment/MinimapCamera.prefab", typeof(Minimap));
 			MinimapPrefab("Assets/Prefabs/Environment/MinimapFullscreenCamera.prefab", typeof(MinimapFullscreen));
@@ -120,8 +121,7 @@ namespace Start
 			overlay.AddComponent<OverlayEffects>();
 			Prefab("Assets/Prefabs/UI/Compass.prefab", typeof(RectTransform), typeof(Compass));
 			StatusBarPrefab();
-			GameObject debug = Prefab("Assets/Prefabs/UI/DebugMenu.prefab", typeof(Canvas));
-			debug.AddComponent<DebugMenu>();
+			DebugMenuPrefab();
 
 			EffectPrefabs();
 		}
@@ -332,17 +332,43 @@ namespace Start
 			screen.AddComponent<LoadingScreen>();
 		}
 
-		private static void StatusBarPrefab()
+		/// <summary>
+		/// PlayerStatusBar.prefab: its health bar and item bar, laid out by RectTransforms (player 2's
+		/// are moved right on its claim).
+		/// </summary>
+		public static GameObject StatusBarPrefab()
 		{
 			GameObject statusBar = Prefab("Assets/Prefabs/UI/PlayerStatusBar.prefab", typeof(Canvas));
+			Node(statusBar, "HealthBar", typeof(RectTransform));
 			Node(statusBar, "HealthBar/StatusBarBG", typeof(Image));
 			Node(statusBar, "HealthBar/HPText", typeof(Text));
 			Node(statusBar, "HealthBar/HPBarHurtFill/HPBarFill", typeof(Image));
 			Node(statusBar, "HealthBar/HPBarHurtFill", typeof(Image));
 			Node(statusBar, "HealthBar/PlayerPortrait", typeof(Image));
 			Node(statusBar, "HealthBar/OverdriveBarFill", typeof(Image));
-			Node(statusBar, "ItemBar", typeof(ItemStatusBar));
+			Node(statusBar, "ItemBar", typeof(RectTransform), typeof(ItemStatusBar));
 			statusBar.AddComponent<PlayerStatusBar>();
+			return statusBar;
+		}
+
+		/// <summary>DebugMenu.prefab: a Text per option, named as DebugMenu.ConfirmOption matches them, in its order.</summary>
+		public static GameObject DebugMenuPrefab()
+		{
+			GameObject debug = Prefab("Assets/Prefabs/UI/DebugMenu.prefab", typeof(Canvas));
+			foreach (string option in new[] { "ReloadScene", "SkipStage", "GodMode", "MaxDiff", "NoClip", "Money", "HideUI", "ForceCoop",
+				"SpawnSkillMerchant", "SpawnAlly", "WrathOfTheDeveloper", "UnlockEverything", "PrintGameData", "ClearSettings",
+				"ClearGameData", "ToggleCameraLock", "DevHub", "GotoSpellStore", "GotoItemStore", "SpawnWardrobe" })
+			{
+				Node(debug, option, typeof(Text));
+			}
+			debug.AddComponent<DebugMenu>();
+			return debug;
+		}
+
+		/// <summary>InventoryUIItemEntry.prefab: the relic entry InventoryMenu lays out in its item area.</summary>
+		public static GameObject InventoryEntryPrefab()
+		{
+			return Prefab("Assets/Prefabs/UI/InventoryUIItemEntry.prefab", typeof(RectTransform), typeof(Image), typeof(InventoryMenuItemEntry));
 		}
 
 		/// <summary>
@@ -487,6 +513,18 @@ namespace Start
 			Node(hud, "EquipMenu/SwapText", typeof(Text));
 			Node(hud, "EquipMenu/SwapPrompt/Text", typeof(Text));
 			Node(hud, "EquipMenu/DropPrompt/Text", typeof(Text));
+			Node(hud, "EquipMenu/SwapPrompt/ButtonIcon", typeof(Image));
+			Node(hud, "EquipMenu/DropPrompt/ButtonIcon", typeof(Image));
+			// The equip bar: per slot a button icon and a border with the skill's icon; the cursor; the stock slot.
+			for (int i = 1; i <= 6; i++)
+			{
+				Node(hud, "EquipMenu/EquipBar/ButtonIcons/Button" + i, typeof(Image));
+				Node(hud, "EquipMenu/EquipBar/Skills/Skill" + i + "/SkillIcon", typeof(Image));
+				Node(hud, "EquipMenu/EquipBar/Skills/Skill" + i, typeof(Image));
+			}
+			Node(hud, "EquipMenu/EquipBar/SkillSelectedBorder", typeof(Image));
+			Node(hud, "EquipMenu/StockSkillBar/StockSkill/SkillIcon", typeof(Image));
+			Node(hud, "EquipMenu/StockSkillBar/StockSkill", typeof(Image));
 			Node(hud, "EquipMenu", typeof(EquipMenu));
 			Node(hud, "StockSkill/SkillEntry/SkillIcon", typeof(Image));
 			Node(hud, "StockSkill/SkillEntry/SkillBG", typeof(Image));

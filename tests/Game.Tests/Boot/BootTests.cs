@@ -104,9 +104,14 @@ namespace Game.Tests
 			Assert.Equal(GameController.cameraController.spawnPos, GameController.cameraController.transform.position);
 			Assert.True(EngineLoop.RunUntil(() => !LoadingScreen.loading, 120));
 
-			// A player joins; a boss level is a stage of the run: enemy health is scaled from the
-			// difficulty, the camera is held to vertical moves and the stage is announced.
+			// Two players join, the second on a pad, each with a status bar; a boss level is a stage
+			// of the run: enemy health is scaled from the difficulty, the camera is held to vertical
+			// moves and the stage is announced.
 			global::Player player = PlayerHost.Spawn();
+			GameController.coopOn = true;
+			global::Player partner = WorldHost.SpawnSecondPlayer();
+			Assert.Same(GameController.playerStatusBars[0], player.statusBar);
+			Assert.Same(GameController.playerStatusBars[1], partner.statusBar);
 			global::Player.goldWallet.balance = 40;
 			GameController.tierCount = 1;
 			GameController.LoadLevel("IceBossLevel");
@@ -119,13 +124,14 @@ namespace Game.Tests
 			string stage = TextManager.GetUIText("gameController-stageTitle") + " 2-1";
 			Assert.True(EngineLoop.RunUntil(() => StageTitleUI.stageTitle == stage, 10));
 			Assert.Equal("Idle", player.fsm.currentStateName);
+			Assert.Equal("Idle", partner.fsm.currentStateName);
 			Assert.Equal(40, global::Player.goldWallet.balance);
 
 			// The pause menu's "Title screen" ends the run: the players go, and so do its gold and
 			// progress.
 			GameController.LoadLevel("TitleScreen");
 			Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "TitleScreen", 10));
-			Assert.True(player == null);
+			Assert.True(player == null && partner == null);
 			Assert.False(GameController.p1Joined);
 			Assert.Equal(0, global::Player.goldWallet.balance);
 			Assert.Equal(0, GameController.stageCount);

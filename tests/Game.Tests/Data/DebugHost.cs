@@ -1,40 +1,26 @@
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.UI;
-using UnityStandardAssets.ImageEffects;
 
 namespace Game.Tests
 {
 	/// <summary>
 	/// The host's part for the debug menu: what GameController's boot leaves in the scene for it (the
-	/// sound manager, the main camera's CameraController, the DebugMenu instantiated from its prefab
-	/// with one Text child per option) and a GameController whose Update the frame loop runs.
+	/// sound manager, the main camera's CameraController, the DebugMenu instantiated from the start's
+	/// prefab) and a GameController whose Update the frame loop runs.
 	/// </summary>
 	public static class DebugHost
 	{
-		public static GameController Begin(params string[] options)
+		public static GameController Begin()
 		{
 			PlayerHost.Begin("Hub");
 			DataHost.PointSaves();
 			Object.Instantiate(ChaosBundle.Get("Assets/Prefabs/SoundManager.prefab")).name = "SoundManager";
 
-			// The scene's main camera, as CameraController.Awake reads it.
-			GameObject cam = GameObject.FindWithTag("MainCamera");
-			cam.AddComponent<Blur>();
-			cam.AddComponent<Movement>();
-			new GameObject("CameraHurtEffect").AddComponent<CameraHurtEffect>().transform.SetParent(cam.transform);
-			new GameObject("CameraWorldPosition").transform.SetParent(cam.transform);
-			GameController.cameraController = cam.AddComponent<CameraController>();
+			// The scene's main camera, as CameraController.Awake reads it (the start's).
+			GameController.cameraController = Start.FirstScene.AddCameraController(GameObject.FindWithTag("MainCamera"));
 
 			// GameController.LoadSecondaryDependencies: InstantiateIfNotPresent(ref debugMenu, "DebugMenu", ...).
-			GameObject prefab = Host.Prefab("Assets/Prefabs/UI/DebugMenu.prefab");
-			foreach (string option in options)
-			{
-				var text = new GameObject(option);
-				text.transform.SetParent(prefab.transform);
-				text.AddComponent<Text>();
-			}
-			prefab.AddComponent<DebugMenu>();
+			Start.FirstScene.DebugMenuPrefab();
 			GameObject menu = Object.Instantiate(ChaosBundle.Get("Assets/Prefabs/UI/DebugMenu.prefab"));
 			menu.name = "DebugMenu";
 			GameController.debugMenu = menu.GetComponent<DebugMenu>();

@@ -9,7 +9,7 @@ namespace Game.Tests
 		[Fact]
 		public void J43_BackspaceOpensTheDebugMenuAndConfirmRunsTheChosenOption()
 		{
-			DebugHost.Begin("Money", "ClearGameData", "PrintGameData");
+			DebugHost.Begin();
 			DebugMenu menu = GameController.debugMenu;
 			GameDataManager.gameData.tutorialCleared = true;
 			EngineLoop.Step(1);
@@ -21,8 +21,12 @@ namespace Game.Tests
 			Assert.Equal(0f, Time.timeScale);
 			Assert.True(GameController.cameraController.blur.enabled);
 
-			// Down moves to the second option; Confirm runs it and closes the menu.
-			Press(KeyCode.S);
+			// Up from the first option wraps to the last; with Shift held it goes five back, to
+			// "ClearGameData". Confirm runs it and closes the menu.
+			Press(KeyCode.W);
+			Input.SetKey(KeyCode.LeftShift, true);
+			Press(KeyCode.W);
+			Input.SetKey(KeyCode.LeftShift, false);
 			Press(KeyCode.Space);
 
 			Assert.False(menu.paused);

@@ -227,6 +227,8 @@ namespace Game.Tests
 			Prefab("Assets/Prefabs/SoundManager.prefab", typeof(SoundManager)).GetComponent<SoundManager>().masterMixer = new UnityEngine.Audio.AudioMixer();
 
 			prefabs["Assets/Prefabs/UI/GameUI.prefab"] = GameUIPrefab();
+			// The relic entry the lower HUD's inventory lays out (the start's).
+			prefabs["Assets/Prefabs/UI/InventoryUIItemEntry.prefab"] = Start.FirstScene.InventoryEntryPrefab();
 			prefabs[PlayerPrefabPath] = PlayerPrefab();
 			Prefab("Assets/Prefabs/Player/PlayerObjects.prefab");
 
@@ -277,17 +279,8 @@ namespace Game.Tests
 			MeleeAttackPrefab("Assets/Prefabs/PlayerSkills/WindSlashBasic.prefab");
 			ArcanaPrefabs();
 
-			// The status bar: UI parts laid out by RectTransforms (player 2's is moved right on its claim).
-			GameObject statusBar = Prefab("Assets/Prefabs/UI/PlayerStatusBar.prefab", typeof(Canvas), typeof(PlayerStatusBar));
-			Node(statusBar, "HealthBar", typeof(RectTransform));
-			Node(statusBar, "ItemBar", typeof(RectTransform));
-			Node(statusBar, "HealthBar/StatusBarBG", typeof(Image));
-			Node(statusBar, "HealthBar/HPText", typeof(Text));
-			Node(statusBar, "HealthBar/HPBarHurtFill/HPBarFill", typeof(Image));
-			Node(statusBar, "HealthBar/HPBarHurtFill", typeof(Image));
-			Node(statusBar, "HealthBar/PlayerPortrait", typeof(Image));
-			Node(statusBar, "HealthBar/OverdriveBarFill", typeof(Image));
-			Node(statusBar, "ItemBar", typeof(ItemStatusBar));
+			// The status bar, as the start builds it.
+			prefabs["Assets/Prefabs/UI/PlayerStatusBar.prefab"] = Start.FirstScene.StatusBarPrefab();
 		}
 
 		/// <summary>

@@ -181,6 +181,14 @@ namespace Game.Tests
 			PickUpDrop(player, global::Player.UseIonSpike.staticID);
 			Assert.Equal(global::Player.UseIonSpike.staticID, player.stockSkill.skillID);
 			Assert.Contains(Object.FindObjectsOfType<SkillDrop>(), d => d.skillID == tornado && d.isEmpowered);
+
+			// Tab opens the equip menu, the player paused, with the relics held in its inventory.
+			Assert.True(player.inventory.AddItem(ArmorUp.staticID));
+			PlayerHost.Press(KeyCode.Tab);
+			Transform hud = GameObject.Find("P1LowerHUD").transform;
+			Assert.True(hud.Find("EquipMenu").gameObject.activeSelf);
+			Assert.Equal("Paused", player.fsm.currentStateName);
+			Assert.NotNull(hud.Find("InventoryMenu/ItemArea/" + ArmorUp.staticID));
 		}
 
 		/// <summary>

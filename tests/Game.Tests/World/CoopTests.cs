@@ -15,6 +15,7 @@ namespace Game.Tests
 			global::Player p1 = PlayerHost.Spawn(0);
 			global::Player p2 = WorldHost.SpawnSecondPlayer();
 			Assert.Equal(2, GameController.activePlayers.Length);
+			Assert.Same(GameController.playerStatusBars[1], p2.statusBar);
 
 			// The camera follows the middle of the two.
 			p1.transform.position = new Vector3(-4f, 0f, 0f);
