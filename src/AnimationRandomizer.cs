@@ -39,7 +39,7 @@ public class AnimationRandomizer : MonoBehaviour
         {
             if (anim.AnimPlayed(animEndTime))
             {
-                anim.Play(animName);
+                anim.Play(animName, -1, 0f);
             }
         }
         else if (alternate)
