@@ -242,7 +242,7 @@ public class Attack : ComponentBase
 
                 if (globalCritEventHandlers != null)
                 {
-                    globalCritEventHandlers(col, onHitAtkInfo, null, onHitAtkInfo.entity);
+                    globalCritEventHandlers(col, onHitAtkInfo, onHitAtkInfo.entity, targetHealth.entityScript);
                 }
                 onHitAtkInfo.isCritical = true;
                 // Floored, e.g. a modifier of 1.5 on 7 damage gives 10.
