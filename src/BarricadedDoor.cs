@@ -46,7 +46,7 @@ public class BarricadedDoor : WoodDestructible
         
         public override void OnExit()
         {
-            base.OnEnter();
+            base.OnExit();
             // barricade1 goes at 75% health and barricade0 at 50%, each once. A hit that drops
             // health from above 75% to 50% or below removes both in the same exit.
             if (!barricade1Broken 
