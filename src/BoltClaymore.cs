@@ -163,7 +163,9 @@ public class BoltClaymore : Projectile {
 		if(Random.value < 0.5f) {
 			lightningStrike.transform.localScale = new Vector3(-1f, 1f, 1f);
 		}
-		strikeLight.intensity = 8f;
+		if(strikeLight != null) {
+			strikeLight.intensity = 8f;
+		}
 		CameraController.ShakeCamera(0.25f);
 		// The collider is live for one 0.1s window only, so each target is hit by this strike
 		// once.
@@ -184,7 +186,9 @@ public class BoltClaymore : Projectile {
 			lb.attack.atkInfo.shockLevel = Mathf.FloorToInt(Mathf.Lerp(1, isEmpowered ? 5 : 3, lerpValue));
 		}
 		yield return waitForStrikeDelay;
-		strikeLight.intensity = 0f;
+		if(strikeLight != null) {
+			strikeLight.intensity = 0f;
+		}
 		PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect").Emit(25, projectileSprite.transform.position);
 		projectileSpriteRenderer.enabled = false;
 		ResetProjectile();
