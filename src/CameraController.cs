@@ -54,6 +54,7 @@ public class CameraController : MonoBehaviour
 	private bool overrideCameraInProgress = false;
 	private bool overrideCameraFollowPlayer = true;
 	private static int currentOverrideAndMoveCount = 0;
+	private static int latestOverrideAndMoveTicket = 0;
 
 	private Vector2 moveLockVector = Vector2.zero;
 
@@ -331,10 +332,18 @@ public class CameraController : MonoBehaviour
 
 		// The shared counter serialises overrides: a newer call makes the running one stop on its
 		// next loop and wait until the count drops back to 1.
+		// A waiting call that is no longer the newest gives up so only the newest one runs next.
 		currentOverrideAndMoveCount++;
+		int overrideAndMoveTicket = ++latestOverrideAndMoveTicket;
 
 		while (currentOverrideAndMoveCount > 1)
 		{
+			if (overrideAndMoveTicket != latestOverrideAndMoveTicket)
+			{
+				currentOverrideAndMoveCount--;
+				yield break;
+			}
+
 			overrideCameraInProgress = false;
 			yield return null;
 		}
