@@ -109,6 +109,11 @@ public class CameraTest : MonoBehaviour
             }
         }
 
+        if (matchedAspectRatioResolutions.Count == 0)
+        {
+            matchedAspectRatioResolutions.Add(displayResolution);
+        }
+
         // The first matching resolution is applied; Screen.resolutions lists the lowest first.
         Screen.SetResolution(matchedAspectRatioResolutions[0].width, matchedAspectRatioResolutions[0].height, Screen.fullScreen);
         // Quad sized to the full orthographic view: height 2 × size, width scaled by the screen
