@@ -139,6 +139,7 @@ public class CastingCircle : MonoBehaviour
 
         public void Activate(string animName, Vector3 spawnPos, bool disableWithParentVal = true, GameObject parentObj = null, bool trackParentVal = true, bool useCastTimeVal = false, float castTimeVal = 0f, float unitSizeX = 0f, float unitSizeY = 0f, Color? color = null, float drawTimeVal = 0f)
         {
+            disableOnNextFrame = false;
             disableWithParent = disableWithParentVal;
             trackParent = trackParentVal;
             SetParent(parentObj);
