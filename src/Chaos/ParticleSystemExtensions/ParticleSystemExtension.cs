@@ -82,11 +82,11 @@ namespace Chaos.ParticleSystemExtensions
                 main.simulationSpace = (ParticleSystemSimulationSpace)pOverride.simulationSpace;
             if(pOverride.startLifetime != null)
             {
-                // The ratio is always the smaller lifetime over the larger one, so it never
-                // exceeds 1 and the minimum only shrinks or stays. For example, a max of 2
-                // overridden to 4 gives 0.5, and a max of 4 overridden to 2 also gives 0.5.
-                float lifeChangePerc = (main.startLifetime.constantMax < (float)pOverride.startLifetime) ?
-                    main.startLifetime.constantMax / (float)pOverride.startLifetime :
+                // The ratio is the new lifetime over the current maximum, so the minimum scales
+                // with the maximum. For example, a max of 2 overridden to 4 gives 2, and a max
+                // of 4 overridden to 2 gives 0.5.
+                float lifeChangePerc = (main.startLifetime.constantMax == 0f) ?
+                    0f :
                     (float)pOverride.startLifetime / main.startLifetime.constantMax;
 
                 // Two floats make a two-constant curve, which replaces whatever curve mode the
