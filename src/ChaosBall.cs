@@ -48,6 +48,7 @@ public class ChaosBall : Projectile
 		if(isMain)
 		{
 			disableOnHit = false;
+			targetHit = false;
 
 			transform.localScale *= mainScale;
 
