@@ -146,11 +146,11 @@ public class Coffin : Enemy
 				if(parent.UpdateTargetInfo() != null && parent.HasTargetInfoLOS())
 				{
 					targetLocation = (Vector2)parent.closestTargetInfo.position;
-					// Beyond 6.5 units the target is pushed a further 6.5 units past the player,
-					// not clamped. Example: player 8 units east gives a point 14.5 units east.
+					// Beyond 6.5 units the target is clamped to 6.5 units from the coffin toward the
+					// player. Example: player 8 units east gives a point 6.5 units east.
 					if(Vector2.Distance((Vector2)parent.closestTargetInfo.position, (Vector2)parent.transform.position) > jumpRange)
 					{
-						targetLocation += (Vector2)(parent.closestTargetInfo.position-parent.transform.position).normalized*jumpRange;
+						targetLocation = (Vector2)parent.transform.position + ((Vector2)(parent.closestTargetInfo.position-parent.transform.position)).normalized*jumpRange;
 					}
 					parent.FaceTarget((Vector3)targetLocation, parent.animFacingDirections, false);
 				}
