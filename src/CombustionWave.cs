@@ -42,7 +42,7 @@ public class CombustionWave : Wave
         finalStrike = wavesElapsed >= maxWaveCount;
         if (playAudio)
         {
-            SoundManager.PlayAudioWithDistance(finalStrike ? "CombustionWave" : "CombustionWaveEnd", activationPosition, null, 24, -1, SoundManager.StandardPitchRange, true);
+            SoundManager.PlayAudioWithDistance(finalStrike ? "CombustionWaveEnd" : "CombustionWave", activationPosition, null, 24, -1, SoundManager.StandardPitchRange, true);
         }
         if (wavePoolAttacks[waveCount] != null && wavePoolAttacks[waveCount].collider != null)
         {
