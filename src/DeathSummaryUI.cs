@@ -162,6 +162,7 @@ public class DeathSummaryUI : MonoBehaviour {
 		int optionSelected = 0;
 		while(optionSelected == 0) {
 			foreach(Player p in GameController.activePlayers) {
+				if(p == null) { continue; }
 				if(p.inputDevice.GetButtonDown("Confirm")) {
 					optionSelected = 1;
 					break;
