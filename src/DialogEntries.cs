@@ -19,8 +19,8 @@ public class DialogEntry {
 	public DialogEntry (int startingIndex = 0) {
 		// An out-of-range starting index leaves the cursor at -1, so GetMessage returns null until
 		// a valid index is set.
-		currentIndex = 0;
-		if (!IsValidIndex (startingIndex, true))
+		currentIndex = startingIndex;
+		if (messages != null && !IsValidIndex (startingIndex, true))
 			currentIndex = -1;
 	}
 	
