@@ -113,6 +113,10 @@ public class DragonBreath : MonoBehaviour
                 Blast();
             }
         }
+        else if (atkStarted && !atkStopwatch.IsRunning)
+        {
+            attackCol.enabled = false;
+        }
 
     }
 
