@@ -102,7 +102,10 @@ public class EarthDrill : MonoBehaviour
 	public void Deactivate()
 	{
 		anim.Play("Idle");
-		rockDebrisEffect.Stop();
+		if (rockDebrisEffect != null)
+		{
+			rockDebrisEffect.Stop();
+		}
 	}
 
 	public void StartInterval()
