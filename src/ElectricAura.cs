@@ -65,7 +65,7 @@ public class ElectricAura : MonoBehaviour {
         lightningEmitter.Play(playTime: 10f, position: transform.position, followTransform: transform);
 	}
 	void Update(){
-		if(!atkCompleted && ChaosStopwatch.Check(durationStopwatchID)){
+		if((!atkCompleted || parentEntity == null) && ChaosStopwatch.Check(durationStopwatchID)){
 			atkCompleted = true;
             lightningEmitter.Stop();
 			Destroy(gameObject);
