@@ -29,6 +29,12 @@ public class EnemyFireball : Projectile
         InitColor();
     }
 
+    protected override void OnEnable()
+    {
+        base.OnEnable();
+        exploded = false;
+    }
+
     public override void ResetProjectile()
     {
         if (!exploded)

@@ -293,7 +293,7 @@ public class Projectile : MonoBehaviour
 
 	#region Unity Internal Functions
 	// ==============================================
-	void OnEnable()
+	protected virtual void OnEnable()
 	{
 		// Ricochet targets are always drawn from the enemy list, taken again on each enable.
 		targetGroup = GameController.enemies;
