@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class EnemyHPBarActivator : MonoBehaviour {
 	private static GameObject _prefab;
-	private EnemyHPBarActivator instance;
+	private static EnemyHPBarActivator instance;
 	private bool enableOnNextFrame;
 
 	public Collider2D collider2D;
@@ -29,8 +29,8 @@ public class EnemyHPBarActivator : MonoBehaviour {
 	}
 
 	private void Awake() {
-		// A second copy destroys itself, but instance is per object, so this only compares the
-		// field of the same object.
+		// A second copy destroys itself; instance is shared by all objects, so later copies are
+		// compared against the first one.
 		if(instance != null && instance != this) {
 			Destroy(gameObject);
 		}
