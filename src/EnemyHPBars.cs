@@ -66,9 +66,11 @@ public class EnemyHPBars : Item {
 			return;
 		}
 
-		// This loop only returns and changes nothing.
+		// If another player still holds the item, the shared activator is turned back on for them.
 		foreach(Player player in GameController.activePlayers) {
 			if(player != null && player != parentPlayer && player.inventory.ContainsItem(staticID)) {
+				EHPBActivator.Toggle();
+				EHPBActivator.enabled = true;
 				return;
 			}
 		}
