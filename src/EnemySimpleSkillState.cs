@@ -511,7 +511,10 @@ public partial class Enemy
 	        parent.movement.dashSpeedStat.RemoveMod(dashSpeedMod);
 	        parent.movement.dashDurationStat.RemoveMod(dashDurationMod);
 	        parent.movement.EndMovement();
-            parent.attack.SetAttackInfo(parent.skillCategory, parent.attackSkillID, 1);
+            if (parent.attack != null)
+            {
+                parent.attack.SetAttackInfo(parent.skillCategory, parent.attackSkillID, 1);
+            }
 	        parent.TogglePreventFallCollider(true);
 	        parent.ToggleFloorContact(true);
 		}
@@ -622,8 +625,11 @@ public partial class Enemy
             {
             	parent.anim.Play(throwFollowAnimName);
             }
-            currentIL.anim.Play("Idle");
-            currentIL.moveVector = targetVector;
+            if (currentIL != null)
+            {
+                currentIL.anim.Play("Idle");
+                currentIL.moveVector = targetVector;
+            }
         	SoundManager.PlayAudioWithDistance("HeavySwing", parent.transform.position, null, 24f, -1f, SoundManager.StandardPitchRange, false);
         }
 	}
