@@ -248,7 +248,7 @@ public partial class Enemy
                 return;
             }
 			// Plays the dissipate burst only when armor outline was on and the enemy is not dying.
-			if (!skipBreakEffect && parent.spriteRenderer.material.GetColor("_OutlineColor") == Enemy.armorCastColor && !parent.currentStateName.Contains("Dead"))
+			if (!skipBreakEffect && parent.spriteRenderer != null && parent.spriteRenderer.material.GetColor("_OutlineColor") == Enemy.armorCastColor && !parent.currentStateName.Contains("Dead"))
 			{
 				PoolManager.GetPoolItem<ParticleEffect>("ArmorDissipateEffect").Emit(15, parent.transform.position);
 			}
