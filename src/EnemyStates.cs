@@ -480,7 +480,7 @@ public partial class Enemy
 	    int hurtAudioCount = -1;
 	    public virtual void PlayHurtAudio()
 	    {
-	        if (hurtAudioCount >= 0)
+	        if (hurtAudioCount > 0)
 	        {
 	            SoundManager.PlayAudioWithDistance(parent.hurtAudioIDs[Random.Range(0, hurtAudioCount)], parent.transform.position, null, 24f, -1f, Random.Range(parent.minPitch, parent.maxPitch), false);
 	        }
@@ -592,7 +592,7 @@ public partial class Enemy
 	    public virtual void PlayDeadAudio()
 	    {
 	        SoundManager.PlayAudioWithDistance("EnemyDead", parent.transform.position, null, 24f, -1f, 1f, false);
-	        if (deadAudioCount >= 0 )
+	        if (deadAudioCount > 0 )
 	        {
 	            SoundManager.PlayAudioWithDistance(parent.deadAudioIDs[Random.Range(0, deadAudioCount)], parent.transform.position, null, 24f, -1f, Random.Range(parent.minPitch, parent.maxPitch), false);
 	        }
