@@ -287,9 +287,9 @@ public class NumVarStat : VarStat<float>
   public override float BaseValue
   {
     get { return _baseValue; }
-    // Floored at minMaxVal. Unlike the base setter, this does not call Recalculate, so
-    // ModifiedValue is not updated.
-    set { _baseValue = value > minMaxVal ? value : minMaxVal; }
+    // Floored at minMaxVal. Like the base setter, this calls Recalculate, so ModifiedValue is
+    // updated.
+    set { _baseValue = value > minMaxVal ? value : minMaxVal; Recalculate(); }
   }
 
   public override float ModifiedValue
