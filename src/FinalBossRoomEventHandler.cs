@@ -225,6 +225,7 @@ public class FinalBossRoomEventHandler : BossRoomEventHandler {
                 if(timeElapsed >= maxTimeElapsed) {
                     moveDone = true;
                     yield return null;
+                    break;
                 }
                 for(int i = 0; i < GameController.activePlayers.Length; i++) {
 
