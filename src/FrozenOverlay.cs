@@ -23,7 +23,10 @@ public class FrozenOverlay : MonoBehaviour
     void Start()
     {
         startCalled = true;
-        LetItGo();
+        if(lifeStopwatchID == -1)
+        {
+            LetItGo();
+        }
     }
 
 	public void Freeze(Transform targetTransform)
