@@ -616,6 +616,9 @@ public class GameData
     {
         foreach( Player player in GameController.activePlayers )
         {
+            if (player == null)
+                continue;
+
             foreach (Player.SkillState skill in player.skillsDict.Values)
             {
                 if (skill != null)
@@ -636,6 +639,9 @@ public class GameData
     {
         foreach( Player player in GameController.activePlayers )
         {
+            if (player == null)
+                continue;
+
             foreach (KeyValuePair<string, StoredSkillData> skillDataPair in skillDataDictionary)
             {
                 if( player.skillsDict.ContainsKey(skillDataPair.Key) && player.skillsDict[skillDataPair.Key] != null )
