@@ -519,7 +519,7 @@ public class Health : ComponentBase
 		{
 			if (enemyEntity != null && attackEntity != null && attackEntity is Player)
 			{
-				(attackEntity as Player).stats.ModifyValue((!currentAtkInfo.skillID.Contains("Basic")) ? PlayerEndStats.Stat.Taken : PlayerEndStats.Stat.Inflicted, currentAtkInfo.damage);
+				(attackEntity as Player).stats.ModifyValue(PlayerEndStats.Stat.Inflicted, currentAtkInfo.damage);
 			}
 			else if (playerEntity != null && currentAtkInfo.skillCategory.Contains("Enemy"))
 			{
