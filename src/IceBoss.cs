@@ -391,10 +391,12 @@ public class IceBoss : Boss {
           }
           break;
         case StopwatchState.Ready:
-          // Each Ready tick releases the oldest orb in the list. The guards skip the tick instead
-          // of throwing if that orb was destroyed or no target is available, so an orb can stay
-          // unreleased.
-          if(wbList.Count > 0 && wbList[0] != null && parent.closestTargetInfo != null && parent.closestTargetInfo.hurtBoxTransform != null) {
+          // Each Ready tick releases the oldest orb still alive in the list. Destroyed orbs are
+          // dropped first, and the guard skips the tick instead of throwing if no target is
+          // available, so an orb can stay unreleased.
+          while(wbList.Count > 0 && wbList[0] == null)
+            wbList.RemoveAt(0);
+          if(wbList.Count > 0 && parent.closestTargetInfo != null && parent.closestTargetInfo.hurtBoxTransform != null) {
             wbList[0].Release(parent.closestTargetInfo.hurtBoxTransform.position);
             wbList.RemoveAt(0);
             SoundManager.PlayAudioWithDistance(isUltimate ? "IceSwordSwing" :"WaterArcBasic", parent.transform.position);
@@ -613,7 +615,8 @@ public class IceBoss : Boss {
         delayStarted = true;
         delayStopwatchID = ChaosStopwatch.Begin(delayTime);
         foreach(IceLance il in lanceList)
-          il.anim.Play("Flash");
+          if(il != null)
+            il.anim.Play("Flash");
         return;
       } else {
         if(!ChaosStopwatch.Check(delayStopwatchID))
@@ -621,6 +624,8 @@ public class IceBoss : Boss {
       }
 
       foreach(IceLance il in lanceList) {
+        if(il == null)
+          continue;
         il.moveSpeed = lanceSpeed;
         il.anim.Play("Idle");
         // Lances are moved off spawnTransform before launching. Update keeps moving spawnTransform
