@@ -40,11 +40,14 @@ public class IceBurst : ElementalBurst
     {
         base.Start();
 
+        float originalMinSpeed = partSysMain.startSpeed.constantMin;
+        float originalMaxSpeed = partSysMain.startSpeed.constantMax;
+
         // Overwritten by the next statement, which scales the original min and max speeds by
         // scaleValue.
         partSysMain.startSpeed = scaleValue * 10;
-        partSysMain.startSpeed = new ParticleSystem.MinMaxCurve(partSysMain.startSpeed.constantMin * scaleValue, 
-            partSysMain.startSpeed.constantMax * scaleValue);
+        partSysMain.startSpeed = new ParticleSystem.MinMaxCurve(originalMinSpeed * scaleValue, 
+            originalMaxSpeed * scaleValue);
         
         // Snapshot is taken after the speed change so the effect's initial settings include the
         // scaling.
