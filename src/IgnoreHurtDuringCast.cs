@@ -31,6 +31,8 @@ public class IgnoreHurtDuringCast : Item {
 		if (givenStatus) {
 			parentPlayer.skillEnterEventHandlers += OnSkillEnterEvent;
 			parentPlayer.skillExitEventHandlers += OnSkillExitEvent;
+		} else {
+			parentPlayer.health.ToggleIgnoreHurt(hurtMod, false);
 		}
 	}
 	
