@@ -32,6 +32,7 @@ public abstract class Item {
 	}
 
 	public Item (string ID, Entity newParentEntity) {
+		this.ID = ID;
 		parentEntity = newParentEntity;
 		SetParentSkillCategory();
 	}
