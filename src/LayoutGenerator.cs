@@ -368,7 +368,7 @@ public class LayoutGenerator
         // waiting for a spot.
         while (!AllRoomsCreated || priorityRoomGenList.Count > 0 || architectStub != null)
         {
-            if (forceQuitGenerate) break;
+            if (forceQuitGenerate || direction == MapDirections.None) break;
 
             // A priority room stays held across tries until it fits somewhere; only then is the
             // next one taken from the queue.
