@@ -184,7 +184,10 @@ public class LightningFist : MonoBehaviour
         this.attack.collider.enabled = false;
         this.spriteRenderer.enabled = false;
         this.followTrans = null;
-        this.lightPartSys.Stop();
+        if (this.lightPartSys != null)
+        {
+            this.lightPartSys.Stop();
+        }
 
         PoolManager.GetPoolItem<ParticleEffect>("LightningHitEffect")
             .Emit(10, this.transform.position, ParticleEffectOverrides.RadiusOne);
