@@ -1066,9 +1066,9 @@ public static class LootManager
                 newSkillID = skillID;
             else
             {
-                // The locked pool is only tried when the roll exceeds lockedSkillDropRate. A rate
-                // of 0 therefore almost always tries it first, and a rate of 1 never does.
-                if (UnityEngine.Random.value > lockedSkillDropRate)
+                // The locked pool is only tried when the roll falls below lockedSkillDropRate. A rate
+                // of 0 therefore never tries it first, and a rate of 1 almost always does.
+                if (lockedSkillDropRate > UnityEngine.Random.value)
                     newSkillID = GetSkillID(true, isSignature);
 
                 // This falls back step by step: locked or signature first, then any available
