@@ -46,6 +46,7 @@ public class Mage : Enemy
 
         int extraWaveCount = 1;
         int delayProjIncrease = 1;
+        float baseCastTime = -1f;
 
         public MageDelayShotState(string newName, FSM newFSM, Enemy newEnt, int newReq = 0, int newPriority = 0, float newMin = 0, float newMax = 0, float newCD = 0, bool newAuto = false) : base(newName,
             newFSM, newEnt, newReq, newPriority, newMin, newMax, newCD, newAuto)
@@ -55,9 +56,13 @@ public class Mage : Enemy
         {
             base.OnEnter();
             currentWaveCount = 0;
-            // This multiplies the stored field on every entry, so castTime keeps shrinking across
-            // repeated attacks once the base has set it.
-            castTime *= 0.75f;
+            // The first cast time set by the base is kept, and each entry scales that value, so
+            // castTime stays the same across repeated attacks.
+            if (baseCastTime < 0f)
+            {
+                baseCastTime = castTime;
+            }
+            castTime = baseCastTime * 0.75f;
         }
 
         public override void InitalizeAttack()
