@@ -379,7 +379,7 @@ public class MiniBoss : Enemy
             parent.AllowHurtState(true);
             base.OnEnter();
 
-            // The shield override is added after base OnEnter and removed only in ExitTransition.
+            // The shield override is added after base OnEnter and removed when the state exits.
             parent.health.shieldStat.AddMod(shieldMod);
             SoundManager.PlayAudioWithDistance("ChaosBarrier", parent.transform.position);
         }
@@ -388,6 +388,8 @@ public class MiniBoss : Enemy
         {
             base.OnExit();
             StartCooldown();
+            parent.health.shieldStat.RemoveMod(shieldMod);
+            parent.health.shieldStat.CurrentValue = 0;
         }
 
         public override void ExitTransition()
