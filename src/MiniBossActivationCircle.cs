@@ -75,7 +75,7 @@ public class MiniBossActivationCircle : MonoBehaviour
 
         for (int i = 0; i < EnemyCounterBar.maxSkulls; i++)
         {
-            if (enableAll || skullStates[i])
+            if (enableAll || (skullStates != null && skullStates[i]))
             {
                 skullRenderers[i].color = Color.black;
             }
