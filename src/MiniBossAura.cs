@@ -29,6 +29,7 @@ public class MiniBossAura : MonoBehaviour
 
     public void Play(float emissionRate, Vector3 position, Transform followTransform)
     {
+        if (!initialized) Start();
         Reset();
 
         transform.position = position;
