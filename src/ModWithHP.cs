@@ -39,11 +39,12 @@ public class ModWithHP : Item
         if (parentPlayer == null || parentPlayer.health == null)
             return;
 
-        // Because && binds tighter than ||, the !activated test only applies to the equality case;
-        // the other comparisons can call ActivatePowerup again while already active.
-        if (!activated && comparisonType == 0 && parentPlayer.health.HealthPercentage == HPThreshold || comparisonType == IntComparisonType.LessThan && parentPlayer.health.HealthPercentage < HPThreshold || comparisonType == IntComparisonType.GreaterThan && parentPlayer.health.HealthPercentage > HPThreshold || comparisonType == IntComparisonType.LessThanEquals && parentPlayer.health.HealthPercentage <= HPThreshold || comparisonType == IntComparisonType.GreaterThanEquals && parentPlayer.health.HealthPercentage >= HPThreshold || comparisonType == IntComparisonType.NotEquals && parentPlayer.health.HealthPercentage != HPThreshold)
+        // The powerup is switched on only when it is off and health is in range, and switched off
+        // only when it is on and health is out of range.
+        bool inRange = comparisonType == 0 && parentPlayer.health.HealthPercentage == HPThreshold || comparisonType == IntComparisonType.LessThan && parentPlayer.health.HealthPercentage < HPThreshold || comparisonType == IntComparisonType.GreaterThan && parentPlayer.health.HealthPercentage > HPThreshold || comparisonType == IntComparisonType.LessThanEquals && parentPlayer.health.HealthPercentage <= HPThreshold || comparisonType == IntComparisonType.GreaterThanEquals && parentPlayer.health.HealthPercentage >= HPThreshold || comparisonType == IntComparisonType.NotEquals && parentPlayer.health.HealthPercentage != HPThreshold;
+        if (!activated && inRange)
             ActivatePowerup();
-        else if (activated)
+        else if (activated && !inRange)
             DeactivatePowerup();
     }
 
