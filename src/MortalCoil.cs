@@ -180,13 +180,13 @@ public class MortalCoil : MonoBehaviour {
     }
 
     void CreateMortalCoilProj(Vector2 spawnPosition) {
-        // Requires parentTrans to be non-null, because it is read at line 374.
+        // parentTrans may be null when Initialize was called without a parent transform.
         mortalCoilProj = Globals.ChaosInst<MortalCoilProjectile>(MortalCoilProjectile.Prefab, parentTrans, spawnPosition, Quaternion.identity);
         mortalCoilProj.attackBox.SetAttackInfo(skillCategory, skillID, 2, skillIsUltimate);
         mortalCoilProj.UpdateCalculatedDamage(true);
 
         mortalCoilProj.resetEventHandler += ProjectileReturned;
-        mortalCoilProj.parentObject = parentTrans.gameObject;
+        mortalCoilProj.parentObject = parentTrans != null ? parentTrans.gameObject : null;
         // The projectile spawns at the far end and moves back toward the start point.
         mortalCoilProj.moveVector = -attackVec;
         mortalCoilProj.delayStopwatchTime = delayStopwatchTime;
