@@ -56,7 +56,7 @@ public class NumVarStatMod : VarStatMod<float>{
 	}
 
 	public void Remove(VarStat<float> varStatToMod){
-		base.Apply (varStatToMod);
+		base.Remove (varStatToMod);
 	}
 
 }
