@@ -649,11 +649,11 @@ public class OptionsMenu : MonoBehaviour
         CameraController.shakeIntensityMultiplier = cameraShakeIntensity.value * 2;
 
         // minimap size
-        if (minimapSize.value <= 0)
+        if (GameController.minimap != null && minimapSize.value <= 0)
         {
             GameController.minimap.Disable();
         }
-        else
+        else if (GameController.minimap != null)
         {
             GameController.minimap.Activate();
             GameController.minimap.SetSizePercentage(minimapSize.value);
