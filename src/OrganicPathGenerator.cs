@@ -112,7 +112,7 @@ public class OrganicPathGenerator
                     {
                         Tile sampleTile = tileGrid[row + squareNum, col + squareNumVertical];
 
-                        if (sampleTile.obstacle)
+                        if (sampleTile.obstacle || sampleTile.terrain != Tile.TerrainType.Floor || sampleTile.path != Tile.FloorType.None)
                         {
                             squareNotClear = true;
                             break;
