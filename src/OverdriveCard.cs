@@ -37,8 +37,13 @@ public class OverdriveCard : MonoBehaviour
         transform.Find("Sprite/FrameSprite").GetComponent<SpriteRenderer>().material.SetFloat("_PaletteIndex", 1.0f);
         iconSpriteRenderer = transform.Find("Sprite/IconSprite").GetComponent<SpriteRenderer>();
         iconBurstSpriteRenderer = transform.Find("Sprite/IconBurstSprite").GetComponent<SpriteRenderer>();
+    }
+
+    private void OnEnable()
+    {
         durationStarted = false;
         fadeAnimPlayed = false;
+        durationStopwatchID = -1;
     }
 
     private void Update()
