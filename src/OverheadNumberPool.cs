@@ -155,8 +155,13 @@ public class OverheadNumberPool : MonoBehaviour
         for (listCounter = 0; listCounter < listCount; listCounter++)
         {
             incomingNum = damageNumberList[listCounter];
-            // Grouped by parentTransform, which must be non-null; a null throws, and that entry
-            // and the rest of the frame's queue are not cleared.
+            // Grouped by parentTransform; an entry without one is shown on its own at its
+            // position, without merging.
+            if (incomingNum.parentTransform == null)
+            {
+                GetOverheadNumber().Activate(incomingNum.appendString + incomingNum.displayString, incomingNum.originVector, incomingNum.fillColor, incomingNum.borderColor, incomingNum.parentPosition, incomingNum.parentTransform, true, incomingNum.scaleValue, incomingNum.isCritical, incomingNum.icon, incomingNum.critType);
+                continue;
+            }
             incomingID = incomingNum.parentTransform.GetInstanceID();
             if (idDict.ContainsKey(incomingID))
             {
