@@ -158,8 +158,8 @@ public class ParticleEffect : MonoBehaviour
     {
         if (delayTime > 0f)
         {
-            // The loop argument is not forwarded, so delayed plays always loop.
-            StartCoroutine(PlayDelayed(delayTime, emissionRate, position, overrides, playTime, followTransform, localEulerAngles));
+            // The loop argument is forwarded along with the other settings.
+            StartCoroutine(PlayDelayed(delayTime, emissionRate, position, overrides, playTime, followTransform, localEulerAngles, loop));
             return;
         }
         Chaos.ParticleSystemExtensions.ParticleSystemExtension.LoadSnapshot(effectEmitter, initialSettings);
@@ -197,10 +197,10 @@ public class ParticleEffect : MonoBehaviour
         playing = true;
     }
 
-    public IEnumerator PlayDelayed(float delayTime, float? emissionRate = null, Vector3? position = null, ParticleSystemOverride overrides = null, float? playTime = null, Transform followTransform = null, Vector3? localEulerAngles = null)
+    public IEnumerator PlayDelayed(float delayTime, float? emissionRate = null, Vector3? position = null, ParticleSystemOverride overrides = null, float? playTime = null, Transform followTransform = null, Vector3? localEulerAngles = null, bool loop = true)
     {
         yield return new WaitForSeconds(delayTime);
-        Play(emissionRate, position, overrides, playTime, followTransform, localEulerAngles, 0f);
+        Play(emissionRate, position, overrides, playTime, followTransform, localEulerAngles, 0f, loop);
     }
 
     /// <summary>
