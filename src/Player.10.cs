@@ -584,9 +584,10 @@ public partial class Player : Entity
         {
             base.OnEnter();
 
-            // Cleared per use so hits from a previous stasis are not replayed.
-            enemies.Clear();
-            atkHistory.Clear();
+            // Fresh collections per use so hits from a previous stasis are not replayed, and a
+            // stasis still running keeps its own.
+            enemies = new List<Enemy>();
+            atkHistory = new Dictionary<Entity, List<AttackInfo>>();
             maxAtkCounter = 0;
         }
 
@@ -635,6 +636,8 @@ public partial class Player : Entity
 
         IEnumerator HandleStatis()
         {
+            List<Enemy> enemies = this.enemies;
+            Dictionary<Entity, List<AttackInfo>> atkHistory = this.atkHistory;
             var newAttack = Globals.ChaosInst<Attack>(Attack.CirclePrefab, position:parent.transform.position);
             newAttack.SetAttackInfo(parent.skillCategory, staticID, 1);
             ((CircleCollider2D)newAttack.collider).radius = stasisRadius;
@@ -682,12 +685,15 @@ public partial class Player : Entity
 
             // Round i replays each enemy's i-th stored hit, 0.05 s apart. If A took 3 hits and B
             // took 1, round 0 gives A1 and B1 and rounds 1–2 give A2 and A3: four hits over 0.2 s.
+            int maxAtkCounter = 0;
+            foreach (var storedHits in atkHistory.Values)
+                maxAtkCounter = Mathf.Max(maxAtkCounter, storedHits.Count);
             for (int i = 0; i < maxAtkCounter; i++)
             {
                 foreach(var atkEntry in atkHistory)
                 {
                     List<AttackInfo> atkList = atkEntry.Value;
-                    if (atkList == null || atkList.Count <= i)
+                    if (atkList == null || atkList.Count <= i || atkEntry.Key == null)
                         continue;
 
                     atkEntry.Key.health.TakeDamage(atkList[i]);
