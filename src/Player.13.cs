@@ -703,6 +703,7 @@ public partial class Player : Entity
 		int shieldOriginalValue;
 		int shieldCurrentValue;
 		int shieldIncrease = 25;
+		bool shieldActive = false;
 
 		NumVarStatMod shieldMod;
 		List<Entity> hitEntList = new List<Entity>();
@@ -735,6 +736,7 @@ public partial class Player : Entity
 			if(cooldownReady)
 			{
 				SetShieldStatus(true);
+				shieldActive = true;
 
 				hitEntList.Clear();
 
@@ -781,7 +783,11 @@ public partial class Player : Entity
 		{
 			base.OnExit();
 
-			SetShieldStatus(false);
+			if(shieldActive)
+			{
+				shieldActive = false;
+				SetShieldStatus(false);
+			}
 
             if(currentWB != null)
 			{
