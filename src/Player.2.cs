@@ -81,7 +81,7 @@ public partial class Player : Entity
         bool checkAlwaysOn = false;
 
         // An empty or unknown ID clears the slot. Handlers then receive a null skill.
-        if (skillID != string.Empty && skillsDict.ContainsKey(skillID))
+        if (!string.IsNullOrEmpty(skillID) && skillsDict.ContainsKey(skillID))
         {
             newSkill = skillsDict[skillID];
         }
