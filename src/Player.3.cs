@@ -144,6 +144,9 @@
       public void RegisterSkill() {
         // A second skill with the same ID replaces the earlier entry.
         parent.skillsDict[skillID] = this;
+        if (skillData == null) {
+          return;
+        }
         parent.cooldownManager.Add(skillID, skillData.GetValue<float>("cooldown", currentLevel), skillData, this);
         cooldownRef = parent.cooldownManager.cooldowns[skillID];
       }
