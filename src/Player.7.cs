@@ -716,6 +716,7 @@ public partial class Player : Entity
             {
                 stormInstance.DestroySelf();
                 instanceExists = false;
+                overdriveStatusCache = false;
             }
         }
     }
