@@ -37,6 +37,8 @@ public bool enterFromTop = false;
 
 public float timeToHide = 0f;	// if 0, there is no transition animation
 ChaosQuickStopwatch hideStopwatch;
+Coroutine toggleCoroutine = null;
+bool holdingLock = false;
 
 public bool hideHorizontal = true;
 #endregion
@@ -80,6 +82,20 @@ public virtual void Start()
 	Toggle(false, true);
 }
 
+void OnDisable()
+{
+	ReleaseHeldLock();
+}
+
+void ReleaseHeldLock()
+{
+	if( holdingLock == true )
+	{
+		holdingLock = false;
+		SetLock( transitionGroupID, false );
+	}
+}
+
 // show or hide the player ui
 public void Toggle(bool show = true, bool forceInstant = false)
 {
@@ -89,7 +105,12 @@ public void Toggle(bool show = true, bool forceInstant = false)
 		return;
 	}
 	// cancel any coroutines
-	StopCoroutine("ToggleOverTime");
+	if( toggleCoroutine != null )
+	{
+		StopCoroutine(toggleCoroutine);
+		toggleCoroutine = null;
+		ReleaseHeldLock();
+	}
 
 	// if the timeToHide is specified, call the timed toggle method
 	if( timeToHide > 0f && forceInstant == false )
@@ -97,7 +118,7 @@ public void Toggle(bool show = true, bool forceInstant = false)
 		// we may need to show the ui it if wasn't already, but we let the coroutine close the UI afterwards
 		gameObject.SetActive(true);
 		// The object is activated first because a coroutine cannot run on an inactive object.
-		StartCoroutine( ToggleOverTime(show) );
+		toggleCoroutine = StartCoroutine( ToggleOverTime(show) );
 	}
 	else
 	{
@@ -137,6 +158,7 @@ public IEnumerator ToggleOverTime(bool show = true)
 	}
 	// we place a lock on this transition until we're done with this
 	SetLock( transitionGroupID, true );
+	holdingLock = true;
 	PreToggleOverTime();
 	hideStopwatch = new ChaosQuickStopwatch();
 	hideStopwatch.SetDelay( timeToHide );
@@ -157,7 +179,7 @@ public IEnumerator ToggleOverTime(bool show = true)
 	}
 	PostToggleOverTime();
 	// Released before the end handlers run so a handler can start another slide in the same group.
-	SetLock(transitionGroupID, false);
+	ReleaseHeldLock();
 	if( toggleEndEventHandlers != null )
 	{
 		toggleEndEventHandlers();
