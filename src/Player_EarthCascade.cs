@@ -136,7 +136,7 @@ public partial class Player
                 // volley turns gradually instead of snapping.
                 targetVector = (targetVector + inputVector * 2.5f * Time.deltaTime).normalized;
                 parent.FaceTarget(targetVector + (Vector2)parent.transform.position);
-                perpendVec = Globals.GetPerpendicular(targetVector, true) * odPauseValue;
+                perpendVec = Globals.GetPerpendicular(targetVector, true) * ultSpreadRange;
                 spawnPosition = (Vector2)parent.attackOriginTrans.position + targetVector * ultSpawnRange;
             }
         }
