@@ -212,6 +212,7 @@ public partial class Player : Entity {
 
             // Add Delegates
             parent.health.guardEventHandlers += OnGuardEvent;
+            curShield.negateProjectiles.reflectEventHandlers += OnReflect;
         }
 
         public override void Update() {
@@ -263,7 +264,7 @@ public partial class Player : Entity {
             // target lying exactly at the world origin is treated the same way.
             if (targetPos != Vector3.zero) {
                 parent.FaceTarget(targetPos, 4, false);
-                targetVector = targetPos - parent.transform.position;
+                targetVector = (targetPos - parent.transform.position).normalized;
             }
             else {
                 targetVector = inputVector;
@@ -274,7 +275,7 @@ public partial class Player : Entity {
             parent.anim.PlayDirectional(parent.BackhandAnimStr, -1, animStartTime);
 
             curShield.transform.position = 
-                parent.attackOriginTrans.position + (targetPos == Vector3.zero ? targetVector : targetPos)*shieldOffset;
+                parent.attackOriginTrans.position + targetVector*shieldOffset;
             curShield.UpdateShieldSprite(targetVector);
         }
 
