@@ -158,8 +158,11 @@ public class Portal : MonoBehaviour
 
         foreach (Player player in GameController.activePlayers)
         {
-            // Shows every entry, including players skipped above because they were dead.
-            player.Show();
+            // Shows every non-null entry, including players skipped above because they were dead.
+            if (player != null)
+            {
+                player.Show();
+            }
         }
         GameController.PauseAllPlayers(false);
     }
