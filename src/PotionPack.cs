@@ -42,8 +42,11 @@ public class PotionPack : ResurrectItem
 
     public override void Deactivate()
     {
-        // curHeadgear is only set when Activate had a parent; this line does not check it.
-        curHeadgear.Hide(true);
+        // curHeadgear is only set when Activate had a parent; this line checks it.
+        if(curHeadgear != null)
+        {
+            curHeadgear.Hide(true);
+        }
         if(resurrectUsed)
         {
             // A used resurrection cuts the health drops from 5 to 3 and keeps that for this
