@@ -55,8 +55,8 @@ public class PreventEnemySkills : Item
 
         if (givenStatus)
         {
-            // inEffect is static and shared by every subclass, so once any subclass has added its
-            // mod, another held subclass skips adding its own types.
+            // inEffect belongs to each item, so every held subclass adds its own mod and types
+            // once, and repeat activation of the same item is skipped.
             if (!inEffect.CurrentValue)
             {
                 inEffect.AddMod(preventSkillMod);
@@ -79,5 +79,5 @@ public class PreventEnemySkills : Item
     }
     
     //fields
-    static BoolVarStat inEffect = new BoolVarStat (false); //prevent repeat activation
+    BoolVarStat inEffect = new BoolVarStat (false); //prevent repeat activation
 }
