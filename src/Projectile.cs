@@ -298,6 +298,9 @@ public class Projectile : MonoBehaviour
 		// Ricochet targets are always drawn from the enemy list, taken again on each enable.
 		targetGroup = GameController.enemies;
 		InitTimers();
+		collidedProjectiles.Clear();
+		targetsHitList.Clear();
+		ricochetCounter = 0;
 	}
 
 	void OnDisable()
@@ -649,6 +652,7 @@ public class Projectile : MonoBehaviour
 		}
 
 		projectileSprite.transform.rotation = Quaternion.identity;
+		UpdateCalculatedDamage(initDamageOverride: true);
 		boomerangReturning = false;
 		flagForReset = false;
 		forcedReturn = false;
