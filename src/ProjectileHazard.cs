@@ -183,6 +183,8 @@ public class ProjectileHazard : MonoBehaviour
 		{
 			if(targetTrans == null)
 			{
+				attackStopwatchID = ChaosStopwatch.Begin(attackCooldown, false);
+				attackReady = true;
 				yield break;
 			}
 			targetLine.enabled	= true;
@@ -190,6 +192,8 @@ public class ProjectileHazard : MonoBehaviour
 		}
 		if(targetTrans == null)
 		{
+			attackStopwatchID = ChaosStopwatch.Begin(attackCooldown, false);
+			attackReady = true;
 			yield break;
 		}
 		targetLine.enabled	= alwaysShowTargetLine;
@@ -202,6 +206,8 @@ public class ProjectileHazard : MonoBehaviour
         {
             if (targetTrans == null)
             {
+                attackStopwatchID = ChaosStopwatch.Begin(attackCooldown, false);
+                attackReady = true;
                 yield break;
             }
             switch (ChaosStopwatch.CheckInterval(shotDelayStopwatchID))
