@@ -52,6 +52,11 @@ public class RelicWell : MonoBehaviour
         for(var i=0; i < itemsInRange.Count; i++)
         {
             var itemInRange = itemsInRange[i];
+            if(null == itemInRange.item)
+            {
+                itemsToRemove.Add(itemInRange);
+                continue;
+            }
 
             // Each item waits attractDelay seconds after entering before it starts moving.
             if(relicRangeDuration[itemInRange] < attractDelay)
