@@ -485,13 +485,13 @@ public class Room : MonoBehaviour, ISerializationCallbackReceiver
 	// return the origin in world terms, interactable trans is a good node
 	public Vector2 GetWorldOrigin(TileGrid tileGrid)
 	{
-		// Only a difference of 0, 4 or 24 columns is handled. Any other value is logged and the
+		// Only a difference of 0, 4 or the level padding width is handled. Any other value is logged and the
 		// origin is not shifted.
 		float padding = tileGrid.ColCount - Width;
 		Vector2 vPadding = Vector2.zero;
 
 		if (padding == 4) { vPadding = new Vector2(2, -4); }
-		else if (padding == 24)	{ vPadding = new Vector2(levelPadding.y, -levelPadding.x); }
+		else if (padding == levelPadding.y + levelPadding.w)	{ vPadding = new Vector2(levelPadding.y, -levelPadding.x); }
 		else if (padding != 0) { Debug.Log(name + " has unknown width padding: " + padding / 2 + ". decorator can't figure out how to place prefabs"); }
 
 		return (Vector2) InteractablesTrans.position - vPadding;
