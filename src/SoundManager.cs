@@ -171,8 +171,8 @@ public class SoundManager : MonoBehaviour {
 			// Adjust relative sound volume everyframe, respective to distance from listener.
 			audioVar.audioSource.volume = 
 				((audioVar.overrideVolume >= 0f) ? audioVar.overrideVolume : soundClipDict[audioVar.audioID].volume) // Difference is here, apply prefab volume if no override volume.
-				* GetPercentageVolume(
-					(audioVar.sourceTrans == null) ? audioVar.location : (Vector2)audioVar.sourceTrans.position, standardMaxDistance);
+				* ((inBossScene) ? 1f : GetPercentageVolume(
+					(audioVar.sourceTrans == null) ? audioVar.location : (Vector2)audioVar.sourceTrans.position, standardMaxDistance));
 		}
 	}
 
@@ -1126,6 +1126,9 @@ public class SoundManager : MonoBehaviour {
 	}
 
 	void OnDestroy() {
+		if (instance != this) {
+			return;
+		}
 		// Unsubscribes so the scene-load event keeps no handlers from a destroyed manager.
 		UnityEngine.SceneManagement.SceneManager.sceneLoaded -= this.AutoPlayBGM;
 		UnityEngine.SceneManagement.SceneManager.sceneLoaded -= ResetAllAudioSources;
