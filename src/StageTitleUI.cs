@@ -144,7 +144,7 @@ public class StageTitleUI : MonoBehaviour {
         // Pins the animation at 55% each frame to hold the banner on screen until the duration
         // runs out. With duration 0 this loop usually ends at once and the clip plays through.
         while (announcementInProgress && !ChaosStopwatch.Check(durationStopwatchID)) {
-            anim.Play("Announce", -1, 0.55f);
+            anim.Play(numberMode ? "AnnounceNumber" : "Announce", -1, 0.55f);
             yield return null;
         }
 
