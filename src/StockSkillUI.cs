@@ -73,7 +73,7 @@ public class StockSkillUI : MonoBehaviour {
     }
 
     private void Update(){
-        if (player == null && refreshQueued == false)
+        if (player == null)
             return;
 
         if (this.player.stockSkill == null) {
