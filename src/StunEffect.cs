@@ -132,9 +132,6 @@ public class StunEffect : MonoBehaviour
             }
             else
             {
-                if (timeRemaining > 1.25f)
-                    return;
-
                 timePercentage = 1f - Mathf.Clamp(timeRemaining / 1.25f, 0f, 1f);
             }
         }
