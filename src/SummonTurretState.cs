@@ -19,9 +19,12 @@ public partial class Player : Entity
         public override void ExecuteSkill()
         {
             base.ExecuteSkill();
-            // The turret spawns at a nearby free location, with no zero-vector fallback to the
-            // player's position.
-            currentST = this.ChaosInst<Turret>(turretPrefab, GetAvailableNearbyLocation(parent.transform.position));
+            // The turret spawns at a nearby free location, falling back to the player's position
+            // when no location is found (zero vector).
+            Vector3 spawnPos = GetAvailableNearbyLocation(parent.transform.position);
+            if (spawnPos == Vector3.zero)
+                spawnPos = parent.transform.position;
+            currentST = this.ChaosInst<Turret>(turretPrefab, spawnPos);
             var currentST_GO = currentST.gameObject;
             // The skill category is appended to the object name, and the turret is registered in
             // the player's summons list.
