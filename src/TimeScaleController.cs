@@ -28,6 +28,7 @@ public class TimeScaleController : MonoBehaviour
   private static float originalFixedDeltaTime = .01f;
   private static float timeScaleAtPause = 1f;
   private static TimeScaleController instance;
+  private static Coroutine delayRoutine;
 
   /// <summary>
   /// Only the first instance survives and captures the starting time settings; later duplicates
@@ -127,6 +128,9 @@ public class TimeScaleController : MonoBehaviour
 
   public static void StopTimeScaleDelay()
   {
+    if ( delayRoutine != null && instance != null )
+      instance.StopCoroutine( delayRoutine );
+    delayRoutine = null;
     realTimeDelay = 0f;
     CurrentTimeScale = originalTimeScale;
     delayInProgress = false;
@@ -135,7 +139,10 @@ public class TimeScaleController : MonoBehaviour
   public static void SetTimeScaleDelayOverRealTime( float realTime, float timeScale = .01f, bool useEaseOut = true, bool ignoreAllPrevDelays = false )
   {
     easeOut = useEaseOut;
-    instance.StartCoroutine( TimeScaleDelayOverRealTime( realTime, timeScale, ignoreAllPrevDelays ) );
+    if ( !delayInProgress )
+      delayRoutine = instance.StartCoroutine( TimeScaleDelayOverRealTime( realTime, timeScale, ignoreAllPrevDelays ) );
+    else
+      instance.StartCoroutine( TimeScaleDelayOverRealTime( realTime, timeScale, ignoreAllPrevDelays ) );
   }
 
   public static void StandardFreezeIntoEaseOutTimeScale()
