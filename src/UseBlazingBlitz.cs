@@ -227,7 +227,7 @@ public partial class Player
 
                     case StopwatchState.Ready:
                         // A target under 25 health stops the chain instead of being hit again.
-                        if (targetEntity.health.CurrentHealthValue < minHealthForExplosion)
+                        if (targetEntity.health != null && targetEntity.health.CurrentHealthValue < minHealthForExplosion)
                         {
                             ChaosStopwatch.Stop(comboStopwatchID);
                             return;
