@@ -91,6 +91,7 @@ public partial class Player : Entity {
         for (int i = 0; i < ultSwirlCount; i++) {
           if (flameSwirlArray[i] != null) {
             flameSwirlArray[i].followTrans = null;
+            flameSwirlArray[i] = null;
           }
         }
       } else {
