@@ -125,6 +125,7 @@ public partial class Player : Entity {
                 for (int i = 0 ; i < ultCount ; i++) {
                     if (ultNovaArray[i] != null) {
                         ultNovaArray[i].Detonate();
+                        ultNovaArray[i] = null;
                     }
                 }
             }
@@ -135,6 +136,12 @@ public partial class Player : Entity {
             parent.ToggleEnemyFloorCollisions(true);
             parent.hud.castBar.StopCasting();
             // A nova left undetonated when the state ends is destroyed.
+            for (int i = 0 ; i < ultCount ; i++) {
+                if (ultNovaArray[i] != null && ultNovaArray[i] != currentSN) {
+                    Object.Destroy(ultNovaArray[i].gameObject);
+                }
+                ultNovaArray[i] = null;
+            }
             if (currentSN != null) {
                 Object.Destroy(currentSN.gameObject);
             }
