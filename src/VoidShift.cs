@@ -226,7 +226,7 @@ public class VoidShift : ThrownItem
     private void OnTargetHit(Entity givenEnt)
     {
         // only activate this event if exit dest exists
-        if (exitVS == null || givenEnt == null || givenEnt.health.ignoreGrab)
+        if (exitVS == null || givenEnt == null || givenEnt.health == null || givenEnt.health.ignoreGrab)
             return;
 
         exitPosition = exitVS.transform.position;
