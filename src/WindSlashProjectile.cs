@@ -38,6 +38,7 @@ public class WindSlashProjectile : Projectile {
         }
         else
         {
+            movementStopped = false;
             base.ResetProjectile();
         }
     }
