@@ -1159,7 +1159,7 @@ public class SpellBookUI : MonoBehaviour
 
         // Signature wording is used when the player opened the signature slot or came from the
         // overdrive page.
-        sbRef.infoPage.isSignatureType = (playerInfoSelectedType == SkillEquipType.Signature) || (previousFocus == SBFocus.Overdrive);
+        sbRef.infoPage.isSignatureType = (playerInfoSelected && playerInfoSelectedType == SkillEquipType.Signature) || (previousFocus == SBFocus.Overdrive);
 
         sbRef.infoPage.titleText.text = TextManager.GetSkillName(currentSkill.skillID);
         sbRef.infoPage.descText.text = TextManager.GetSkillDescription(currentSkill.skillID, sbRef.infoPage.isSignatureType, currentSkill.element == ElementType.Chaos);
