@@ -232,6 +232,15 @@ namespace Game.Tests
 			EngineLoop.Step(1);
 			Assert.Equal(target, (Vector2)cam.transform.position);
 
+			// Three moves at once: the first gives way, the newest runs, then the follow resumes.
+			cam.OverrideAndMoveCameraToLocation(null, new Vector3(target.x + 10f, target.y, 0f), 0.2f);
+			cam.OverrideAndMoveCameraToLocation(null, new Vector3(target.x - 10f, target.y, 0f), 0.2f);
+			cam.OverrideAndMoveCameraToLocation(null, new Vector3(target.x, target.y + 10f, 0f), 0.2f);
+			Assert.True(EngineLoop.RunUntil(() => !cam.overrideCameraUpdate, 120));
+			Assert.Equal(target.y + 10f, cam.transform.position.y, 3);
+			EngineLoop.Step(1);
+			Assert.Equal(target, (Vector2)cam.transform.position);
+
 			// Hit-stop: time nearly frozen for 0.35 s, then eased back to normal over 0.5 s.
 			TimeScaleController.StandardFreezeIntoEaseOutTimeScale();
 			Assert.Equal(0.01f, Time.timeScale, 4);
