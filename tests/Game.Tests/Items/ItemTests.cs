@@ -26,6 +26,17 @@ namespace Game.Tests
 			Assert.Equal(armor, player.health.armorStat.CurrentValue, 4);
 			Assert.Equal(crit, basic.GetValue<float>("criticalHitChance"), 4);
 
+			// A relic that wards off hurt while a spell is cast: taken away mid-cast, the ward goes
+			// with it.
+			Assert.True(player.inventory.AddItem(IgnoreHurtDuringCast.staticID));
+			player.AssignSkillSlot(2, global::Player.ShootFireball.staticID);
+			PlayerHost.AimAt(player.transform.position + Vector3.right * 4f);
+			PlayerHost.Press(KeyCode.Mouse1);
+			Assert.Equal(global::Player.ShootFireball.staticID, player.fsm.currentStateName);
+			Assert.True(player.health.IgnoreHurtState);
+			Assert.True(player.inventory.RemoveItem(IgnoreHurtDuringCast.staticID));
+			Assert.False(player.health.IgnoreHurtState);
+
 			// A behaviour relic: every fifth kill in a row drops 20 gold at the last enemy.
 			Assert.True(player.inventory.AddItem(GoldOnKillStreak.staticID));
 			Enemy enemy = ItemsHost.Enemy(new Vector3(20f, 0f, 0f));
