@@ -270,7 +270,9 @@ public class Inventory
 		// This replaces any existing familiar for the same item ID.
 		RemoveItemFamiliar(givenItem.ID);
 
-		ItemFamiliar newItemFam = Globals.ChaosInst<ItemFamiliar>(ItemFamiliar.Prefab, position: Entity.GetAvailableNearbyLocation(newParentTrans.position, false, true));
+		// A zero vector means no free spot was found, so the familiar starts on its parent.
+		Vector2 spawnPosition = Entity.GetAvailableNearbyLocation(newParentTrans.position, false, true);
+		ItemFamiliar newItemFam = Globals.ChaosInst<ItemFamiliar>(ItemFamiliar.Prefab, position: spawnPosition == Vector2.zero ? newParentTrans.position : (Vector3)spawnPosition);
 		newItemFam.itemID = givenItem.ID;
 		newItemFam.parentTransform = newParentTrans;
 		if (givenItem.itemFamiliarPrefab == null) {
