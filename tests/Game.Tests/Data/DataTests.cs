@@ -9,7 +9,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Issue 12: the tables in the core bundle (next to the built program) parse through the game's own
+	/// The tables in the core bundle (next to the built program) parse through the game's own
 	/// loaders, and every id the code looks up in them is found.
 	/// </summary>
 	public class DataTests
@@ -17,7 +17,7 @@ namespace Game.Tests
 		private const string NotFound = ": ID Not Found";
 
 		[Fact]
-		public void Issue12_TextTablesHoldEveryKeyItemSkillAndOutfitTheCodeNames()
+		public void TextTablesHoldEveryKeyItemSkillAndOutfitTheCodeNames()
 		{
 			DataHost.Begin();
 			var keys = DataHost.LiteralKeys("GetUIText", "AddUIRef", "Display");
@@ -44,7 +44,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Issue12_DialogsOpenedByTheCodeExistAndNameKnownSpeakers()
+		public void DialogsOpenedByTheCodeExistAndNameKnownSpeakers()
 		{
 			DataHost.Begin();
 			DialogManager box = DataHost.DialogBox();
@@ -68,7 +68,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Issue12_SkillTablesHoldEverySkillThePlayerRegisters()
+		public void SkillTablesHoldEverySkillThePlayerRegisters()
 		{
 			PlayerHost.Begin();
 			global::Player player = PlayerHost.Spawn();
@@ -83,7 +83,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Issue12_LootAndPriceTablesHoldEveryTableItemAndSkillTheCodeNames()
+		public void LootAndPriceTablesHoldEveryTableItemAndSkillTheCodeNames()
 		{
 			DataHost.Begin();
 			GameDataManager.gameData = new GameData();
@@ -104,7 +104,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Issue12_RoomDatabaseListsRoomsWhoseMapsLoad()
+		public void RoomDatabaseListsRoomsWhoseMapsLoad()
 		{
 			DataHost.Begin();
 			List<RoomStub> stubs = RoomStub.LoadAll();
