@@ -64,7 +64,7 @@ public class ChaosBasic : Projectile
 				attackBox.ChangeAttackInfoLevel(2);
 				attackCollider.enabled = true;
 				goThroughWalls = false;
-				// The bolt fires only when it overlaps the upper-wall layer. Anywhere else it
+				// The bolt fires only when it is clear of the upper-wall layer. Inside a wall it
 				// bursts and resets at once.
 				if(Globals.CheckCircle(transform.position, shrinkAttackRadius, ChaosCollisions.layerUpperWall))
 				{

@@ -61,8 +61,8 @@ public class Coffin : Enemy
 	//! Landing effects: camera shake, dust circle and floor crater, only when the pit check passes.
 	public void Land()
 	{
-		// Returns early unless the pit check at 0.25 units detects the pit layer, so landing
-		// effects only play where that check finds a hit.
+		// Returns early over a pit within 0.25 units, so landing effects only play on solid
+		// ground.
 		if(!Globals.CheckCircle(transform.position, 0.25f, ChaosCollisions.layerPit))
 		{
 			return;

@@ -75,7 +75,7 @@ public class CombustionWave : Wave
         }
         PoolManager.GetPoolItem<ParticleEffect>("SmokeEmitter").Emit(4, activationPosition + Vector2.up, SmokeEmitter.SmokeSmallOverride, null, 0.15f);
         PoolManager.GetPoolItem<FireBurst>().EmitSingle(10, activationPosition, null, Vector3.up);
-        // Burn marks are only placed where the circle overlaps the pit layer.
+        // Burn marks are only placed where the circle is clear of the pit layer.
         if (Globals.CheckCircle(activationPosition, 0.35f, ChaosCollisions.layerPit))
         {
             PoolManager.GetPoolItem<BurnMark>().Activate(activationPosition, BurnMark.BurnMarkType.Med, 1);

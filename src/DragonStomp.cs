@@ -91,7 +91,7 @@ public class DragonStomp : Wave
         if (stopSpawning) { return; }
 
         nextWavePosition = lastWavePosition + (moveVector * calculatedSpacing);
-        // If no stop-layer overlap is found within 0.125 of the next spot, movement is zeroed.
+        // If a stop-layer collider lies within 0.125 of the next spot, movement is zeroed.
         // This ends the advance and bursts the head.
         if (!Globals.CheckCircle(nextWavePosition, 0.125f, stopLayerMask))
         {

@@ -59,10 +59,10 @@ public class EarthAxe : ThrownItem
     {
         base.OnLanding();
 
-        // Exit if target point isn't on a chasm
+        // Exit if target point is on a chasm
         currentPosition = transform.position;
 
-        // A landing with no pit within 0.25 units does nothing more.
+        // A landing with a pit within 0.25 units does nothing more.
         if (!Globals.CheckCircle(currentPosition, 0.25f, ChaosCollisions.layerPit))
         {
             return;

@@ -121,7 +121,7 @@ public class EarthClap : MonoBehaviour
 	{
 		PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(20, base.transform.position, RockMedDebrisEmitter.CircleExplosionOverride);
 		Vector2 vector = impactTrans.position;
-		// Cracks are only drawn when the impact point overlaps a collider within a 0.25 radius.
+		// Cracks are only drawn when no collider lies within 0.25 of the impact point.
 		if (Globals.CheckCircle(vector, 0.25f, ChaosCollisions.layerAll))
 		{
 			PoolManager.GetPoolItem<FloorCrackEffect>().Crack(vector, 0f, 0.75f, 0.5f);

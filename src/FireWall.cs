@@ -90,7 +90,7 @@ public class FireWall : Wave {
 		effectVec = wavePoolTrans[waveCount].position;
         FireBurst newFireBurst = PoolManager.GetPoolItem<FireBurst>();
         newFireBurst.EmitDouble(3, effectVec, null, Globals.GetRotationVector(Vector2.up));
-		// A burn mark is left only where a circle of radius 0.5 overlaps the pit layer.
+		// A burn mark is left only where a circle of radius 0.5 is clear of the pit layer.
 		if (Globals.CheckCircle(effectVec, 0.5f, ChaosCollisions.layerPit)) {
 			PoolManager.GetPoolItem<BurnMark>("BurnMarkEffect").Activate(effectVec, BurnMark.BurnMarkType.Med, destroyDelay + 1.5f);
 		}

@@ -162,7 +162,7 @@ public class PickupItem : MonoBehaviour
 		if(!finishedMoving && movement != null &&
 			!ChaosStopwatch.Check(movingStopwatchID))
 		{
-			// A non-pit spot at the pickup ends the arc early; itemFloorCollider must exist here
+			// A pit at the pickup ends the arc early; itemFloorCollider must exist here
 			// or this line throws.
 			if(stopMovementOnFall && !Globals.CheckCircle(transform.position,
 				fallRadius,ChaosCollisions.layerPit))
