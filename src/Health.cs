@@ -201,8 +201,7 @@ public class Health : ComponentBase
 	{
 		entitySprites = new List<SpriteRenderer>();
 		spriteList = base.transform.GetComponentsInChildren<SpriteRenderer>();
-		SpriteRenderer[] array = spriteList;
-		foreach (SpriteRenderer spriteRenderer in array)
+		foreach (SpriteRenderer spriteRenderer in spriteList)
 		{
 			if (spriteRenderer.gameObject.name.Contains("Sprite"))
 			{
@@ -853,9 +852,9 @@ public class Health : ComponentBase
 	{
 		// A full restore fills to max health and is never doubled. Normal heals are scaled by the
 		// heal modifier and rounded up.
-		healRestoreAmount = Mathf.CeilToInt(fullyRestoreHealth ? (healthStat.ModifiedValue - (float)CurrentHealthValue) : ((float)healModifierStat.CurrentValue * (float)restoredHealth));
-		bool flag = !fullyRestoreHealth && UnityEngine.Random.value < criticalHealChance;
-		if (flag)
+		healRestoreAmount = Mathf.CeilToInt(fullyRestoreHealth ? (healthStat.ModifiedValue - CurrentHealthValue) : (healModifierStat.CurrentValue * restoredHealth));
+		bool criticalHeal = !fullyRestoreHealth && UnityEngine.Random.value < criticalHealChance;
+		if (criticalHeal)
 		{
 			healRestoreAmount *= 2;
 		}
@@ -867,11 +866,11 @@ public class Health : ComponentBase
 		}
 		// Overheal is the part above max health, never below 0, and it is passed to heal
 		// listeners.
-		int obj = Mathf.Max(0, Mathf.CeilToInt((float)CurrentHealthValue + (float)healRestoreAmount - healthStat.ModifiedValue));
+		int overheal = Mathf.Max(0, Mathf.CeilToInt((float)CurrentHealthValue + healRestoreAmount - healthStat.ModifiedValue));
 		CurrentHealthValue += healRestoreAmount;
 		if (healEventHandlers != null)
 		{
-			healEventHandlers(healRestoreAmount, obj);
+			healEventHandlers(healRestoreAmount, overheal);
 		}
 		// Zero or negative heals still reach the listeners but show no text and play no sound.
 		if (healRestoreAmount <= 0)
@@ -880,21 +879,12 @@ public class Health : ComponentBase
 		}
 		if (showDisplayText)
 		{
-			string text = healRestoreAmount.ToString();
-			Vector2 position = entityScript.hurtBoxTransform.position;
-			Color color = healColor;
-			Color defaultBorderColor = OverheadNumber.defaultBorderColor;
-			Vector3 position2 = entityScript.hurtBoxTransform.position;
 			Transform hurtBoxTransform = entityScript.hurtBoxTransform;
-			float textSizeScale = flag ? 2f : 1f;
-			CritType critType = (!flag) ? CritType.Default : CritType.Heal;
-			OverheadNumberPool.DisplayOverheadNumber(text, position, color, defaultBorderColor, position2, hurtBoxTransform, textSizeScale, flag, OverheadNumberIcon.None, critType);
+			OverheadNumberPool.DisplayOverheadNumber(healRestoreAmount.ToString(), hurtBoxTransform.position, healColor, OverheadNumber.defaultBorderColor, hurtBoxTransform.position, hurtBoxTransform, criticalHeal ? 2f : 1f, criticalHeal, OverheadNumberIcon.None, criticalHeal ? CritType.Heal : CritType.Default);
 		}
 		if (playSound && !LoadingScreen.loading)
 		{
-			string audioID = "Heal";
-			float pitch = ((!flag) ? 1f : 1.25f);
-			SoundManager.PlayAudio(audioID, 1f, false, -1f, pitch);
+			SoundManager.PlayAudio("Heal", 1f, false, -1f, criticalHeal ? 1.25f : 1f);
 		}
 	}
 	public void SetInvulnerabilityDuration(float duration, bool showMsg = true)

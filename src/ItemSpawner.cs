@@ -127,25 +127,25 @@ public class ItemSpawner : MonoBehaviour
 		case PoolType.SkillDrop:
 		{
 			SkillDrop skillDrop = (SkillDrop)pickupItem;
-			string text = otherValue;
+			string skillID = otherValue;
 			// The skill string is decoded as an optional "New" prefix plus an optional "Signature"
 			// or "Empowered" suffix. Each suffix is 9 characters long, hence the fixed 9.
 			if (otherValue.StartsWith("New"))
 			{
 				skillDrop.lockedSkillSelected = true;
-				text = text.Substring(3);
+				skillID = skillID.Substring(3);
 			}
 			if (otherValue.EndsWith("Signature"))
 			{
 				skillDrop.isSignature = true;
-				text = text.Substring(0, text.Length - 9);
+				skillID = skillID.Substring(0, skillID.Length - 9);
 			}
 			if (otherValue.EndsWith("Empowered"))
 			{
 				skillDrop.isEmpowered = true;
-				text = text.Substring(0, text.Length - 9);
+				skillID = skillID.Substring(0, skillID.Length - 9);
 			}
-			skillDrop.skillID = text;
+			skillDrop.skillID = skillID;
 			break;
 		}
 		case PoolType.SoulPowerup:
@@ -196,8 +196,8 @@ public class ItemSpawner : MonoBehaviour
 	{
 		// The int overload of Random.Range excludes maxCount. With the defaults 1 and 1, exactly
 		// one item spawns, and maxCount itself is never reached.
-		int num = Random.Range(minCount, maxCount);
-		for (int i = 0; i < num; i++)
+		int count = Random.Range(minCount, maxCount);
+		for (int i = 0; i < count; i++)
 		{
 			SpawnItem(poolType, spawnOrigin);
 		}
@@ -214,34 +214,33 @@ public class ItemSpawner : MonoBehaviour
 
 	public Vector2 GetRandomSpawnLocation(Vector2 spawnOrigin, float range = 1.5f, bool useMinDist = false)
 	{
-		float num;
-		float num2;
+		float offsetX;
+		float offsetY;
 		if (useMinDist)
 		{
 			// With useMinDist, each axis offset lies between 1 and range away from the origin, in
 			// a random direction, so items do not land on the origin.
-			num = ((Random.Range(0, 2) != 0) ? Random.Range(1f, range) : Random.Range(0f - range, -1f));
-			num2 = ((Random.Range(0, 2) != 0) ? Random.Range(1f, range) : Random.Range(0f - range, -1f));
+			offsetX = ((Random.Range(0, 2) != 0) ? Random.Range(1f, range) : Random.Range(0f - range, -1f));
+			offsetY = ((Random.Range(0, 2) != 0) ? Random.Range(1f, range) : Random.Range(0f - range, -1f));
 		}
 		else
 		{
-			num = Random.Range(0f - range, range);
-			num2 = Random.Range(0f - range, range);
+			offsetX = Random.Range(0f - range, range);
+			offsetY = Random.Range(0f - range, range);
 		}
-		Vector2 vector = new Vector2(spawnOrigin.x + num, spawnOrigin.y + num2);
+		Vector2 spawnLocation = new Vector2(spawnOrigin.x + offsetX, spawnOrigin.y + offsetY);
 		// The shared buffer is cleared so that stale colliders from an earlier check do not count
 		// as walls. The check only looks at up to 50 overlaps.
 		System.Array.Clear(spawnLocationCheck, 0, spawnLocationCheck.Length);
-		Physics2D.OverlapPointNonAlloc(vector, spawnLocationCheck);
-		Collider2D[] array = spawnLocationCheck;
-		foreach (Collider2D collider2D in array)
+		Physics2D.OverlapPointNonAlloc(spawnLocation, spawnLocationCheck);
+		foreach (Collider2D collider2D in spawnLocationCheck)
 		{
 			if ((bool)collider2D && collider2D.gameObject.layer == LayerMask.NameToLayer("Wall"))
 			{
 				return spawnOrigin;
 			}
 		}
-		return vector;
+		return spawnLocation;
 	}
 
 	public void SpawnGoldValue(int value, Vector2 spawnOrigin, bool randomizeSpawnLocation = true, float spawnRange = 1.5f)
