@@ -4,11 +4,8 @@ using Chaos.AnimatorExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 
-// Token: 0x020002A5 RID: 677
 public class GlobalDialog : MonoBehaviour
 {
-	// Token: 0x1700028F RID: 655
-	// (get) Token: 0x060013E2 RID: 5090 RVA: 0x0007C8AF File Offset: 0x0007ACAF
 	public static GlobalDialog Instance
 	{
 		get
@@ -17,7 +14,6 @@ public class GlobalDialog : MonoBehaviour
 		}
 	}
 
-	// Token: 0x060013E3 RID: 5091 RVA: 0x0007C8B8 File Offset: 0x0007ACB8
 	private void Awake()
 	{
 		// Only the first instance is kept, and it survives scene loads. Later copies destroy
@@ -35,7 +31,6 @@ public class GlobalDialog : MonoBehaviour
 		this.noticeTimer = new ChaosQuickStopwatch(1f);
 	}
 
-	// Token: 0x060013E4 RID: 5092 RVA: 0x0007C925 File Offset: 0x0007AD25
 	public void Update()
 	{
 		// During a loading screen, a showing notice with nothing queued behind it is dropped at
@@ -46,7 +41,6 @@ public class GlobalDialog : MonoBehaviour
 		}
 	}
 
-	// Token: 0x060013E5 RID: 5093 RVA: 0x0007C94B File Offset: 0x0007AD4B
 	private void Reset()
 	{
 		this.noticeActive = false;
@@ -56,7 +50,6 @@ public class GlobalDialog : MonoBehaviour
 		this.noticeTimer.IsRunning = false;
 	}
 
-	// Token: 0x060013E6 RID: 5094 RVA: 0x0007C98F File Offset: 0x0007AD8F
 	public void LateUpdate()
 	{
 		if (!this.noticeActive)
@@ -90,7 +83,6 @@ public class GlobalDialog : MonoBehaviour
 		}
 	}
 
-	// Token: 0x060013E7 RID: 5095 RVA: 0x0007CA5C File Offset: 0x0007AE5C
 	public void DisplayImmediate(string uiTextID, float duration = 1f, bool skipQueue = false, bool skipDuplicates = true)
 	{
 		// A notice stays up for its duration plus 0.5 s, so the default of 1 gives a 1.5 s timer.
@@ -102,7 +94,6 @@ public class GlobalDialog : MonoBehaviour
 		this.currentUITextID = uiTextID;
 	}
 
-	// Token: 0x060013E8 RID: 5096 RVA: 0x0007CABC File Offset: 0x0007AEBC
 	public static void Display(string uiTextID, float duration = 1f, bool skipDuplicates = true)
 	{
 		// Without an instance the notice is dropped silently.
@@ -140,44 +131,32 @@ public class GlobalDialog : MonoBehaviour
 		}
 	}
 
-	// Token: 0x040015CD RID: 5581
 	private static GlobalDialog instance = null;
 
-	// Token: 0x040015CE RID: 5582
 	private Animator anim;
 
-	// Token: 0x040015CF RID: 5583
 	private bool noticeActive;
 
-	// Token: 0x040015D0 RID: 5584
 	private bool hideAnimPlaying;
 
-	// Token: 0x040015D1 RID: 5585
 	private ChaosQuickStopwatch noticeTimer;
 
-	// Token: 0x040015D2 RID: 5586
 	public Text noticeText;
 
-	// Token: 0x040015D3 RID: 5587
 	private Queue<GlobalDialog.GlobalNotice> noticeQueue;
 
-	// Token: 0x040015D4 RID: 5588
 	private string currentUITextID;
 
-	// Token: 0x02000421 RID: 1057
 	private class GlobalNotice
 	{
-		// Token: 0x06001A47 RID: 6727 RVA: 0x000A8F03 File Offset: 0x000A7303
 		public GlobalNotice(string uiTextID, float duration)
 		{
 			this.uiTextID = uiTextID;
 			this.duration = duration;
 		}
 
-		// Token: 0x04001C1B RID: 7195
 		public string uiTextID;
 
-		// Token: 0x04001C1C RID: 7196
 		public float duration;
 	}
 }

@@ -3,16 +3,13 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-// Token: 0x02000335 RID: 821
 public class InitialLoad : MonoBehaviour
 {
-	// Token: 0x0600160A RID: 5642 RVA: 0x0008C312 File Offset: 0x0008A712
 	private void Awake()
 	{
 		this.anim = base.GetComponent<Animator>();
 	}
 
-	// Token: 0x0600160B RID: 5643 RVA: 0x0008C320 File Offset: 0x0008A720
 	private void Start()
 	{
 		// The bundle must be loaded before any ChaosBundle.Get. Audio stays muted until the title
@@ -29,7 +26,6 @@ public class InitialLoad : MonoBehaviour
 		base.StartCoroutine(this.LoadTitleScreenAsync());
 	}
 
-	// Token: 0x0600160C RID: 5644 RVA: 0x0008C369 File Offset: 0x0008A769
 	private IEnumerator LoadTitleScreenAsync()
 	{
 		// The loop waits one frame before the scene load starts.

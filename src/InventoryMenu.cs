@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-// Token: 0x02000348 RID: 840
 public class InventoryMenu : MonoBehaviour
 {
-	// Token: 0x060016D7 RID: 5847 RVA: 0x00090028 File Offset: 0x0008E428
 	public void Awake()
 	{
 		// This caches the parts the menu needs and hides the menu and its border until LoadMenu is
@@ -24,7 +22,6 @@ public class InventoryMenu : MonoBehaviour
 		base.gameObject.SetActive(false);
 	}
 
-	// Token: 0x060016D8 RID: 5848 RVA: 0x001320C0 File Offset: 0x001304C0
 	public void Update()
 	{
 		// Input is handled only with a player, focus and at least one item.
@@ -42,7 +39,6 @@ public class InventoryMenu : MonoBehaviour
 		}
 	}
 
-	// Token: 0x060016D9 RID: 5849 RVA: 0x001320C0 File Offset: 0x001304C0
 	private void HandleSelectionColor()
 	{
 		// The border alpha bounces between 0.6 and 1 at 1 per second, about 0.4 s each way.
@@ -54,7 +50,6 @@ public class InventoryMenu : MonoBehaviour
 		this.selectionBorder.color = this.selectionColor;
 	}
 
-	// Token: 0x060016DA RID: 5850 RVA: 0x00132170 File Offset: 0x00130570
 	private void HandleNavigation()
 	{
 		this.navigationVector = this.player.inputDevice.GetMoveVector();
@@ -130,7 +125,6 @@ public class InventoryMenu : MonoBehaviour
 		this.SelectItem(this.navigationIndex);
 	}
 
-	// Token: 0x060016DB RID: 5851 RVA: 0x00132384 File Offset: 0x00130784
 	private void HandleDropItem()
 	{
 		if (!this.player.inputDevice.GetButtonDown("Interact"))
@@ -157,7 +151,6 @@ public class InventoryMenu : MonoBehaviour
 		this.SelectItem(this.navigationIndex);
 	}
 
-	// Token: 0x060016DC RID: 5852 RVA: 0x001323EC File Offset: 0x001307EC
 	private void SelectItem(int navIndex)
 	{
 		// navIndex must be below itemCount, because pooled entries past that index are hidden.
@@ -177,7 +170,6 @@ public class InventoryMenu : MonoBehaviour
 		}
 	}
 
-	// Token: 0x060016DD RID: 5853 RVA: 0x001324E0 File Offset: 0x001308E0
 	public void LoadMenu(Player p)
 	{
 		this.player = p;
@@ -241,14 +233,12 @@ public class InventoryMenu : MonoBehaviour
 		this.SelectItem(this.navigationIndex);
 	}
 
-	// Token: 0x060016DE RID: 5854 RVA: 0x000900D1 File Offset: 0x0008E4D1
 	public void ExitMenu()
 	{
 		// ExitMenu only hides the menu. The pooled entries and focus state are kept.
 		base.gameObject.SetActive(false);
 	}
 
-	// Token: 0x060016DF RID: 5855 RVA: 0x000900DF File Offset: 0x0008E4DF
 	private void SwapFocus(bool takeFocus = false, bool giveNavIndex = false)
 	{
 		// Passing false gives focus to the equip menu.
@@ -256,7 +246,6 @@ public class InventoryMenu : MonoBehaviour
 		this.equipMenu.SetFocus(!takeFocus, giveNavIndex ? this.navigationIndex : -1);
 	}
 
-	// Token: 0x060016E0 RID: 5856 RVA: 0x00132864 File Offset: 0x00130C64
 	public void SetFocus(bool status, int incIndex = -1)
 	{
 		// The menu cannot take focus while empty, so focus is passed back to the equip menu.
@@ -294,7 +283,6 @@ public class InventoryMenu : MonoBehaviour
 		this.inputReceived = true;
 	}
 
-	// Token: 0x060016E1 RID: 5857 RVA: 0x001328F3 File Offset: 0x00130CF3
 	public void ItemSelected(int itemIndex)
 	{
 		// Out-of-range indices, including the -1 of unused entries, are ignored. Focus is taken
@@ -309,112 +297,77 @@ public class InventoryMenu : MonoBehaviour
 		this.navigationIndex = itemIndex;
 	}
 
-	// Token: 0x0400179C RID: 6044
 	public int columnCount = 6;
 
-	// Token: 0x0400179D RID: 6045
 	public int rowCount = 2;
 
-	// Token: 0x0400179E RID: 6046
 	public float entryWidth = 0.115f;
 
-	// Token: 0x0400179F RID: 6047
 	public float initWidthSpacing = 0.03f;
 
-	// Token: 0x040017A0 RID: 6048
 	public float widthSpacing = 0.05f;
 
-	// Token: 0x040017A1 RID: 6049
 	public float entryHeight = 0.32f;
 
-	// Token: 0x040017A2 RID: 6050
 	public float initHeightSpacing = 0.1f;
 
-	// Token: 0x040017A3 RID: 6051
 	public float heightSpacing = 0.12f;
 
-	// Token: 0x040017A4 RID: 6052
 	private GameObject itemEntryPrefab;
 
-	// Token: 0x040017A5 RID: 6053
 	private Transform itemArea;
 
-	// Token: 0x040017A6 RID: 6054
 	private List<InventoryMenu.InventoryItemEntry> itemEntries;
 
-	// Token: 0x040017A7 RID: 6055
 	private List<string> givenItemList;
 
-	// Token: 0x040017A8 RID: 6056
 	private GameObject itemObject;
 
-	// Token: 0x040017A9 RID: 6057
 	private InventoryMenu.InventoryItemEntry entry;
 
-	// Token: 0x040017AA RID: 6058
 	private int itemCount;
 
-	// Token: 0x040017AB RID: 6059
 	private int column;
 
-	// Token: 0x040017AC RID: 6060
 	private int row;
 
-	// Token: 0x040017AD RID: 6061
 	private float xMin;
 
-	// Token: 0x040017AE RID: 6062
 	private float yMax;
 
-	// Token: 0x040017AF RID: 6063
 	public Player player;
 
-	// Token: 0x040017B0 RID: 6064
 	[HideInInspector]
 	public EquipMenu equipMenu;
 
-	// Token: 0x040017B1 RID: 6065
 	[HideInInspector]
 	public GameObject infoWindow;
 
-	// Token: 0x040017B2 RID: 6066
 	[HideInInspector]
 	public Text infoText;
 
-	// Token: 0x040017B3 RID: 6067
 	private string infoString;
 
-	// Token: 0x040017B4 RID: 6068
 	private bool hasFocus;
 
-	// Token: 0x040017B5 RID: 6069
 	private int navigationIndex;
 
-	// Token: 0x040017B6 RID: 6070
 	private Vector2 navigationVector;
 
-	// Token: 0x040017B7 RID: 6071
 	private bool inputReceived;
 
-	// Token: 0x040017B8 RID: 6072
 	private RectTransform selectionTrans;
 
-	// Token: 0x040017B9 RID: 6073
 	private Image selectionBorder;
 
-	// Token: 0x040017BA RID: 6074
 	private Color selectionColor;
 
-	// Token: 0x040017BB RID: 6075
 	private bool fadeOut;
 
-	// Token: 0x040017BC RID: 6076
 	private Item selectedItem;
 
-	// Token: 0x02000447 RID: 1095
 	private class InventoryItemEntry
 	{
-		// Token: 0x06001A9C RID: 6812 RVA: 0x000AB68E File Offset: 0x000A9A8E
 		public InventoryItemEntry(string id, RectTransform rTrans, Image img, InventoryMenuItemEntry entry)
 		{
 			this.itemID = id;
@@ -423,16 +376,12 @@ public class InventoryMenu : MonoBehaviour
 			this.entryScript = entry;
 		}
 
-		// Token: 0x04001D61 RID: 7521
 		public string itemID;
 
-		// Token: 0x04001D62 RID: 7522
 		public RectTransform rectTrans;
 
-		// Token: 0x04001D63 RID: 7523
 		public Image image;
 
-		// Token: 0x04001D64 RID: 7524
 		public InventoryMenuItemEntry entryScript;
 	}
 }

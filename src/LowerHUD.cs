@@ -1,9 +1,7 @@
 using UnityEngine;
 
-// Token: 0x0200026E RID: 622
 public class LowerHUD
 {
-	// Token: 0x060012A9 RID: 4777 RVA: 0x00073D7C File Offset: 0x0007217C
 	public LowerHUD(Transform hudTrans)
 	{
 		// Each child is looked up by a fixed path. If a path is missing, Find returns null and the
@@ -35,7 +33,6 @@ public class LowerHUD
 		this.Release();
 	}
 
-	// Token: 0x060012AA RID: 4778 RVA: 0x00073ED9 File Offset: 0x000722D9
 	public void Update()
 	{
 		// Nothing runs until Claim has set a player.
@@ -46,7 +43,6 @@ public class LowerHUD
 		this.HandleEquipMenu();
 	}
 
-	// Token: 0x060012AB RID: 4779 RVA: 0x00073EF4 File Offset: 0x000722F4
 	private void HandleEquipMenu()
 	{
 		// While disabled, any open menus are closed once and the toggle input is ignored.
@@ -98,7 +94,6 @@ public class LowerHUD
 		}
 	}
 
-	// Token: 0x060012AC RID: 4780 RVA: 0x000740A0 File Offset: 0x000724A0
 	public void Claim(Player newPlayer)
 	{
 		this.player = newPlayer;
@@ -111,25 +106,21 @@ public class LowerHUD
 		this.hudObj.SetActive(true);
 	}
 
-	// Token: 0x060012AD RID: 4781 RVA: 0x0007410B File Offset: 0x0007250B
 	public void Toggle(bool show = true)
 	{
 		this.hudObj.SetActive(show);
 	}
 
-	// Token: 0x060012AE RID: 4782 RVA: 0x00074119 File Offset: 0x00072519
 	public void Show()
 	{
 		this.Toggle(true);
 	}
 
-	// Token: 0x060012AF RID: 4783 RVA: 0x00074122 File Offset: 0x00072522
 	public void Hide()
 	{
 		this.Toggle(false);
 	}
 
-	// Token: 0x060012B0 RID: 4784 RVA: 0x0007412B File Offset: 0x0007252B
 	public void Release()
 	{
 		// Unity's null check is also true for a destroyed object, so Release does nothing once the
@@ -145,33 +136,23 @@ public class LowerHUD
 		this.hudObj.SetActive(false);
 	}
 
-	// Token: 0x04001531 RID: 5425
 	private GameObject hudObj;
 
-	// Token: 0x04001532 RID: 5426
 	public CooldownUI cooldownUI;
 
-	// Token: 0x04001533 RID: 5427
 	private EquipMenu equipMenu;
 
-	// Token: 0x04001534 RID: 5428
 	public bool equipMenuActive;
 
-	// Token: 0x04001535 RID: 5429
 	public bool disableEquipMenu;
 
-	// Token: 0x04001536 RID: 5430
 	private InventoryMenu inventoryMenu;
 
-	// Token: 0x04001537 RID: 5431
 	private GameObject infoWindow;
 
-	// Token: 0x04001538 RID: 5432
 	private UnityEngine.UI.Text infoText;
 
-	// Token: 0x04001539 RID: 5433
 	private StockSkillUI stockSkill;
 
-	// Token: 0x0400153A RID: 5434
 	public Player player;
 }
