@@ -120,15 +120,15 @@ public class EarthClap : MonoBehaviour
 	public void OnImpact()
 	{
 		PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(20, base.transform.position, RockMedDebrisEmitter.CircleExplosionOverride);
-		Vector2 vector = impactTrans.position;
+		Vector2 impactPosition = impactTrans.position;
 		// Cracks are only drawn when no collider lies within 0.25 of the impact point.
-		if (Globals.CheckCircle(vector, 0.25f, ChaosCollisions.layerAll))
+		if (Globals.CheckCircle(impactPosition, 0.25f, ChaosCollisions.layerAll))
 		{
-			PoolManager.GetPoolItem<FloorCrackEffect>().Crack(vector, 0f, 0.75f, 0.5f);
+			PoolManager.GetPoolItem<FloorCrackEffect>().Crack(impactPosition, 0f, 0.75f, 0.5f);
 		}
 		PoolManager.GetPoolItem<DustEmitter>().EmitCircle(50, 0.25f, 10f, -1f, tipTrans.position);
-		PoolManager.GetPoolItem<ParticleEffect>("FloorCraterLarge").Emit(1, vector);
-		SoundManager.PlayAudioWithDistance("EarthExplosion", vector, null, 24f, -1f, UnityEngine.Random.Range(0.9f, 1.1f));
+		PoolManager.GetPoolItem<ParticleEffect>("FloorCraterLarge").Emit(1, impactPosition);
+		SoundManager.PlayAudioWithDistance("EarthExplosion", impactPosition, null, 24f, -1f, UnityEngine.Random.Range(0.9f, 1.1f));
 		explodeStopwatchID = ChaosStopwatch.Begin(explodeTime);
 		explodeQueued = true;
 		// The casting circle's duration equals explodeTime, so it finishes drawing as the pellets

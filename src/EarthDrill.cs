@@ -154,16 +154,16 @@ public class EarthDrill : MonoBehaviour
 	{
 		// Debris spawns one unit in the direction the sprite is facing, approximating where the
 		// drill tip is.
-		Vector3 vector = base.transform.position + spriteSorter.transform.TransformPoint(Vector3.up).normalized;
+		Vector3 debrisPosition = base.transform.position + spriteSorter.transform.TransformPoint(Vector3.up).normalized;
 		Deactivate();
-		PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(6, vector, RockDebrisEmitter.SmallCircleSlowExplosionOverride);
-		PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(4, vector, RockDebrisEmitter.SmallCircleExplosionOverride);
-		PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(1, vector, RockDebrisEmitter.SmallCircleExplosionOverride);
+		PoolManager.GetPoolItem<RockDebrisEmitter>().EmitSingle(6, debrisPosition, RockDebrisEmitter.SmallCircleSlowExplosionOverride);
+		PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(4, debrisPosition, RockDebrisEmitter.SmallCircleExplosionOverride);
+		PoolManager.GetPoolItem<RockMedDebrisEmitter>().EmitSingle(1, debrisPosition, RockDebrisEmitter.SmallCircleExplosionOverride);
 		if (drillAudio != null && drillAudio.isPlaying)
 		{
 			drillAudio.Stop();
 		}
-		SoundManager.PlayAudioWithDistance("EarthPebble", vector);
+		SoundManager.PlayAudioWithDistance("EarthPebble", debrisPosition);
 		// Null check covers Reset being called before Start has fetched the emitter.
 		if (rockDebrisEffect != null)
 		{

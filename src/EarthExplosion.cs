@@ -178,14 +178,14 @@ public class EarthExplosion : MonoBehaviour
 	{
 		// Samples a circle with three times spikeCount slots, taking every third one from a random
 		// start, so ring placement varies between casts.
-		int num = 3;
-		for (int i = UnityEngine.Random.Range(0, num); i < spikeCount * num; i += num)
+		int slotsPerSpike = 3;
+		for (int i = UnityEngine.Random.Range(0, slotsPerSpike); i < spikeCount * slotsPerSpike; i += slotsPerSpike)
 		{
 			// Each later wave sits one unit further out than the one before.
-			Vector3 vector = base.transform.position + (Vector3)Globals.GetCirclePositionVector(spikeCount * num, i) * (spawnRange + (float)currentWaveCount);
-			if (Globals.CheckCircle(vector, 0.25f, ChaosCollisions.layerAll))
+			Vector3 spikePosition = base.transform.position + (Vector3)Globals.GetCirclePositionVector(spikeCount * slotsPerSpike, i) * (spawnRange + (float)currentWaveCount);
+			if (Globals.CheckCircle(spikePosition, 0.25f, ChaosCollisions.layerAll))
 			{
-				CreateFloorCrack(vector);
+				CreateFloorCrack(spikePosition);
 			}
 		}
 		// Only the first wave cracks the floor at the centre, so the centre crack is not repeated

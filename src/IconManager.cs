@@ -60,8 +60,7 @@ public static class IconManager
 			givenDict = new Dictionary<string, Sprite>();
 		}
 		Sprite[] withSubAssets = ChaosBundle.GetWithSubAssets<Sprite>(resourcePath);
-		int num = withSubAssets.Length;
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < withSubAssets.Length; i++)
 		{
 			givenDict[withSubAssets[i].name] = withSubAssets[i];
 		}

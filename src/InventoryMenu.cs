@@ -135,19 +135,19 @@ public class InventoryMenu : MonoBehaviour
 		// the dropped slot. If the last item was dropped, the index steps back one. If nothing is
 		// left, focus returns to the equip menu.
 		this.player.inventory.DropItem(this.selectedItem.ID);
-		int num = this.navigationIndex;
+		int newIndex = this.navigationIndex;
 		this.LoadMenu(this.player);
-		if (num >= this.itemCount)
+		if (newIndex >= this.itemCount)
 		{
-			num--;
-			if (num < 0)
+			newIndex--;
+			if (newIndex < 0)
 			{
 				this.navigationIndex = 0;
 				this.SwapFocus(false, false);
 				return;
 			}
 		}
-		this.navigationIndex = num;
+		this.navigationIndex = newIndex;
 		this.SelectItem(this.navigationIndex);
 	}
 

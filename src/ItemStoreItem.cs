@@ -251,10 +251,10 @@ public class ItemStoreItem : StoreItem
 	{
 		// The fixed spawn point and the short-lived circle attack come with the mimic's arrival on
 		// the first platinum purchase.
-		Vector2 vector = new Vector2(-14f, 8f);
-		PoolManager.GetPoolItem<AnimEffect>("TeleportEffect").Play(vector);
-		Globals.ChaosInst<MimicNpc>(MimicNpc.Prefab, null, vector, null);
-		Attack attack = Globals.ChaosInst<Attack>(Attack.CirclePrefab, null, vector, null);
+		Vector2 mimicSpawnPoint = new Vector2(-14f, 8f);
+		PoolManager.GetPoolItem<AnimEffect>("TeleportEffect").Play(mimicSpawnPoint);
+		Globals.ChaosInst<MimicNpc>(MimicNpc.Prefab, null, mimicSpawnPoint, null);
+		Attack attack = Globals.ChaosInst<Attack>(Attack.CirclePrefab, null, mimicSpawnPoint, null);
 		attack.SetAttackInfo("Player", Player.ShootFireball.staticID, 1, newIsUltimate: false);
 		attack.transform.localScale = Vector3.one * 4f;
 		Object.Destroy(attack.gameObject, 0.25f);

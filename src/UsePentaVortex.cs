@@ -213,8 +213,8 @@ public partial class Player : Entity
 			this.targetVecList.Clear();
 			// Half the count, truncated. For example, 5 gives 2, and the loop yields offsets
 			// 2..-2, which is 5 projectiles. A count of 4 also gives 2, so it still yields 5.
-			int num = (int)((float)this.frostFanCount * 0.5f);
-			for (int i = num; i >= -num; i--)
+			int halfCount = (int)((float)this.frostFanCount * 0.5f);
+			for (int i = halfCount; i >= -halfCount; i--)
 			{
 				this.targetVecList.Add(Globals.GetRotatedCircleVector(this.totalPosCount, i, this.inputVector));
 			}
