@@ -226,6 +226,6 @@ public class AchievementManager
 	
 	static bool MaxedGems()
 	{
-		return (GameDataManager.gameData.GetPlatinumBalance() >= 999);
+		return (GameDataManager.gameData.GetPlatinumBalance() >= PlatWallet.maxPlatinum);
 	}
 }

@@ -347,7 +347,7 @@ public class DebugMenu : MonoBehaviour {
 	public void Money() {
 		GameUI.BroadcastNoticeMessage("Make it rain!", 3f);
 		if (Player.goldWallet != null) Player.goldWallet.Deposit(9999);
-		if (Player.platWallet != null) Player.platWallet.Deposit(999);
+		if (Player.platWallet != null) Player.platWallet.Deposit(PlatWallet.maxPlatinum);
 	}
 	
 	public void ForceCoop() {

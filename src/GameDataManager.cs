@@ -404,7 +404,7 @@ public class GameData
 
     public void ResetPlatinumBalance()
     {
-        platinumWallet = new Wallet(0, 999);
+        platinumWallet = new Wallet(0, PlatWallet.maxPlatinum);
         Player.platWallet = new PlatWallet(platinumWallet.balance);
     }
     #endregion
