@@ -141,8 +141,6 @@ public class ParticleEffectOverrides
 	private static ParticleSystemOverride _startLifeTime0p4;
 	public static ParticleSystemOverride StartLifeTime0p4
 	{
-		// This property's name says 0.4 and the value it stores is 0.4; code using it
-		// gets 0.4.
 		get => ParticleEffectOverrides._startLifeTime0p4 ??= new ParticleSystemOverride()
 		{
 		    startLifetime = new float?(0.4f)
