@@ -171,6 +171,7 @@ public class Attack : ComponentBase
 
         // Copied so per-hit changes never alter the shared atkInfo.
         onHitAtkInfo = new AttackInfo(atkInfo);
+        damageModifierApplied = false;
         onHitAtkInfo.time = Time.time;
         onHitAtkInfo.targetObjID = col.gameObject.GetInstanceID();
         onHitAtkInfo.attackVec = transform.position;
@@ -193,9 +194,8 @@ public class Attack : ComponentBase
                 return;
             }
 
-            // The modifier is applied only on this Attack's first damaging hit; later hits keep
-            // the unmodified damage. A result is never below 1, e.g. 3 * 0.2 floors to 0 and
-            // becomes 1.
+            // The modifier is applied once to each hit's copy of the info. A result is never below
+            // 1, e.g. 3 * 0.2 floors to 0 and becomes 1.
             if (!damageModifierApplied && onHitAtkInfo.damage > 0)
             {
                 damageModifierApplied = true;

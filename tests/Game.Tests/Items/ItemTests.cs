@@ -68,6 +68,14 @@ namespace Game.Tests
 			Assert.Equal("Hurt", enemy.fsm.currentStateName);
 			Assert.True(enemy.rigidbody2D.velocity.x > 0f);
 			Assert.Equal(overdrive + 3f, player.OverdriveProgress, 3);
+
+			// A hit scaled down (as a part-charged spell's is) is scaled for every target it
+			// reaches: 10 x 0.5, then x 1.2 on each of two fire enemies.
+			Enemy left = ItemsHost.Enemy(new Vector3(40f, 0f, 0f), ElementType.Fire);
+			Enemy right = ItemsHost.Enemy(new Vector3(41f, 0f, 0f), ElementType.Fire);
+			Hit(player, "WaterArcBasic", (left.hurtBoxTransform.position + right.hurtBoxTransform.position) * 0.5f, a => a.damageModifier = 0.5f);
+			Assert.Equal(94, left.health.CurrentHealthValue);
+			Assert.Equal(94, right.health.CurrentHealthValue);
 		}
 
 		[Fact]
