@@ -358,12 +358,12 @@ public class DialogManager : MonoBehaviour
         }
 
         string parsedSubStr;
-        // All indexes were taken before any replacement. Once a tag is replaced with longer color
-        // markup, later offsets can point into other text, and only substrings that happen to be
-        // speaker IDs get replaced.
+        // All indexes were taken before any replacement, so the tags are read from the text as it
+        // was then; replacing one tag with longer color markup does not move the next one.
+        string taggedStr = retVal;
         for (int i = 0; i < subStringIndexList.Count; i++)
         {
-            parsedSubStr = retVal.Substring(subStringIndexList[i].Key, subStringIndexList[i].Value);
+            parsedSubStr = taggedStr.Substring(subStringIndexList[i].Key, subStringIndexList[i].Value);
             if (speakerDict.ContainsKey(parsedSubStr))
             {
                 name = "<color=" + speakerDict[parsedSubStr].nameColorHex + ">" + speakerDict[parsedSubStr].displayName + endColorStr;
@@ -396,7 +396,7 @@ public class DialogManager : MonoBehaviour
         rightBackgroundImage.enabled = false;
 
         // Left front-facing
-        leftBackgroundImage.color = message.LeftSpeaker.messageBoxColor;
+        leftBackgroundImage.color = message.LeftSpeaker?.messageBoxColor ?? leftBackgroundImage.color;
 
         leftPortraitImage.color = solid;
         leftPortraitImage.transform.localScale = Vector3.one;
@@ -425,8 +425,8 @@ public class DialogManager : MonoBehaviour
         rightPortraitBorderImage.transform.localScale = Vector3.one * outOfFocusScale;
 
         // Changes that happen regardless of active states
-        nameText.text = message.LeftSpeaker.displayName ?? nameText.text; // Always use left speaker for the name
-        nameText.color = message.LeftSpeaker.nameColor;
+        nameText.text = message.LeftSpeaker?.displayName ?? nameText.text; // Always use left speaker for the name
+        nameText.color = message.LeftSpeaker?.nameColor ?? nameText.color;
 
         // Left side
         leftPortraitFillImage.enabled = message.leftActive;

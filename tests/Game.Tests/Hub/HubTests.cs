@@ -255,6 +255,19 @@ namespace Game.Tests
 			Assert.False(GameUI.dialogManager.IsActive);
 			Assert.Equal(0, DialogManager.dialogDict["FireBoss-Intro"].CurrentIndex);
 			Assert.Equal("Idle", player.fsm.currentStateName);
+
+			// A message naming two speakers by their tags shows both names; one whose speaker is
+			// not listed keeps the box's last name.
+			DialogEntry meeting = JsonUtility.FromJson<DialogEntries>("{\"entries\":[{\"ID\":\"Meeting\",\"messages\":["
+				+ "{\"leftSpeakerID\":\"Jeweler\",\"leftActive\":true,\"message\":\"[Mirror] meets [Tailor].\"},"
+				+ "{\"leftSpeakerID\":\"Stranger\",\"message\":\"Hello.\"}]}]}").entries[0];
+			meeting.Initialize();
+			DialogManager.dialogDict.Add(meeting.ID, meeting);
+			Assert.True(GameUI.dialogManager.DisplayDialog("Meeting", 0, skipGhostWriter: true));
+			Assert.Matches("^<color=[^>]*>Mirror</color> meets <color=[^>]*>Tailor</color>\\.$", HubHost.Message.text);
+			Assert.True(GameUI.dialogManager.DisplayDialog("Meeting", 1, skipGhostWriter: true));
+			Assert.Equal("Hello.", HubHost.Message.text);
+			Assert.Equal("Jeweler", GameUI.dialogManager.transform.Find("DialogArea/Name").GetComponent<Text>().text);
 		}
 
 		[Fact]
