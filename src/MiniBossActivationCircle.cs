@@ -142,16 +142,16 @@ public class MiniBossActivationCircle : MonoBehaviour
         if (MiniBossAltar.currentMiniBossAltar != null)
         {
             MiniBossAltar.currentMiniBossAltar.Break();
-            // Waits one frame so the break animation can start before its flag is checked.
+            // Waits one frame, then until the skulls have flashed and the break animation starts.
             yield return null;
-            while (MiniBossAltar.currentMiniBossAltar.breakAnimStarted)
+            while (!MiniBossAltar.currentMiniBossAltar.breakAnimStarted)
             {
                 yield return null;
             }
 
             // Then waits until the altar animation has played through or the altar object is
-            // reactivated, whichever comes first.
-            while (!MiniBossAltar.currentMiniBossAltar.anim.AnimPlayed(1f) && !MiniBossAltar.currentMiniBossAltar.gameObject.activeSelf)
+            // deactivated at its end, whichever comes first.
+            while (!MiniBossAltar.currentMiniBossAltar.anim.AnimPlayed(1f) && MiniBossAltar.currentMiniBossAltar.gameObject.activeSelf)
             {
                 yield return null;
             }

@@ -296,6 +296,13 @@ namespace Game.Tests
 							PlayerHost.Node(circle, "Skulls/Skull" + i, typeof(SpriteRenderer));
 						}
 						circle.AddComponent<MiniBossActivationCircle>();
+						GameObject altar = PlayerHost.Node(root, "Interactables/MiniBossAltar", typeof(Animator));
+						for (int i = 0; i < EnemyCounterBar.maxSkulls; i++)
+						{
+							PlayerHost.Node(altar, "Skulls/Skull" + i + "/Sprite", typeof(SpriteRenderer));
+							PlayerHost.Node(altar, "Skulls/Skull" + i + "/Light", typeof(Light));
+						}
+						altar.AddComponent<MiniBossAltar>().skullSprites = new[] { new Sprite { name = "SkullLit" }, new Sprite { name = "SkullDark" } };
 						break;
 					case RoomType.ItemStore:
 					case RoomType.SkillStore:

@@ -218,6 +218,15 @@ namespace Game.Tests
 			EngineLoop.Step(3);
 			HubHost.Press(KeyCode.F);
 
+			// The altar breaks first (its skulls flash, then its break plays through); the circle
+			// hides only after that.
+			MiniBossAltar altar = exitRoom.GetComponentInChildren<MiniBossAltar>();
+			Animator circleAnim = circle.GetComponent<Animator>();
+			Assert.True(EngineLoop.RunUntil(() => altar.breakAnimStarted, 300));
+			Assert.False(circleAnim.GetCurrentAnimatorStateInfo(0).IsName("Hide"));
+			Assert.True(EngineLoop.RunUntil(() => circleAnim.GetCurrentAnimatorStateInfo(0).IsName("Hide"), 300));
+			Assert.True(altar.anim.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f);
+
 			// The wave: a survival room in the exit room with a factory per enemy, led by a "Super"
 			// one; with no floor enemy defeated it is the hardest wave (six).
 			SurvivalRoom wave = exitRoom.GetComponentInChildren<SurvivalRoom>();
