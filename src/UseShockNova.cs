@@ -80,6 +80,7 @@ public partial class Player : Entity {
                 calcCastTime = (maxCharge - minCharge) * chargeTime;
                 parent.hud.castBar.StartCountUp(calcCastTime + 0.05f);
                 fullyCharged = false;
+                chargeStopwatchID = ChaosStopwatch.Begin(chargeTime, true, chargeTime, maxCharge - minCharge);
                 CreateShockNova(spawnPosition);
             }
         }

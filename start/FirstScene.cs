@@ -249,10 +249,7 @@ namespace Start
 			Node(number, "Canvas/CritSplash", typeof(Image));
 			Node(number, "Canvas/HealCritSplash", typeof(Image));
 			number.AddComponent<OverheadNumber>();
-			Prefab(Effects + "CastingCirclePool.prefab", typeof(CastingCirclePool));
-			GameObject circle = Prefab(Effects + "CastingCircle.prefab", typeof(Animator));
-			Node(circle, "CastingCircleCanvas/Circle", typeof(Image));
-			circle.AddComponent<CastingCircle>();
+			CastingCirclePoolPrefab();
 			Prefab(Effects + "WaterSplashPool.prefab", typeof(WaterSplashPool));
 			GameObject splash = Prefab(Effects + "WaterSplash.prefab", typeof(ParticleSystem));
 			Node(splash, "WaterRipple", typeof(ParticleSystem));
@@ -366,6 +363,15 @@ namespace Start
 		}
 
 		/// <summary>InventoryUIItemEntry.prefab: the relic entry InventoryMenu lays out in its item area.</summary>
+		/// <summary>CastingCirclePool.prefab, and the CastingCircle.prefab it fills itself with.</summary>
+		public static GameObject CastingCirclePoolPrefab()
+		{
+			GameObject circle = Prefab(Effects + "CastingCircle.prefab", typeof(Animator));
+			Node(circle, "CastingCircleCanvas/Circle", typeof(Image));
+			circle.AddComponent<CastingCircle>();
+			return Prefab(Effects + "CastingCirclePool.prefab", typeof(CastingCirclePool));
+		}
+
 		public static GameObject InventoryEntryPrefab()
 		{
 			return Prefab("Assets/Prefabs/UI/InventoryUIItemEntry.prefab", typeof(RectTransform), typeof(Image), typeof(InventoryMenuItemEntry));

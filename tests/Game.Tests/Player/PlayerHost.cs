@@ -46,6 +46,7 @@ namespace Game.Tests
 			(typeof(ParticleEffect), "Assets/Prefabs/Effects/Lightning/LightningHitEffect.prefab"),
 			(typeof(ParticleEffect), "Assets/Prefabs/Effects/Air/AirWaveShockwave.prefab"),
 			(typeof(ParticleEffect), "Assets/Prefabs/Effects/ChaosLightningBurst.prefab"),
+			(typeof(ParticleEffect), "Assets/Prefabs/Effects/Lightning/LightningField.prefab"),
 		};
 
 		/// <summary>
@@ -95,6 +96,7 @@ namespace Game.Tests
 			}
 			Make("DashAirBurstPool", "Assets/Prefabs/Effects/DashAirBurstPool.prefab");
 			Make("OverheadNumberPool", "Assets/Prefabs/Effects/OverheadNumberPool.prefab");
+			Make("CastingCirclePool", "Assets/Prefabs/Effects/CastingCirclePool.prefab");
 
 			// The scene's singletons: InputController.prefab (InControlManager + InputController), SoundManager,
 			// TimeScaleController, a main camera.
@@ -229,11 +231,16 @@ namespace Game.Tests
 			prefabs["Assets/Prefabs/UI/GameUI.prefab"] = GameUIPrefab();
 			// The relic entry the lower HUD's inventory lays out (the start's).
 			prefabs["Assets/Prefabs/UI/InventoryUIItemEntry.prefab"] = Start.FirstScene.InventoryEntryPrefab();
+			prefabs["Assets/Prefabs/Effects/CastingCirclePool.prefab"] = Start.FirstScene.CastingCirclePoolPrefab();
+			prefabs["Assets/Prefabs/Effects/CastingCircle.prefab"] = ChaosBundle.Get("Assets/Prefabs/Effects/CastingCircle.prefab");
 			prefabs[PlayerPrefabPath] = PlayerPrefab();
 			Prefab("Assets/Prefabs/Player/PlayerObjects.prefab");
 
 			GameObject hud = Prefab("Assets/Prefabs/UI/PlayerHUD.prefab", typeof(PlayerHUD));
 			Node(hud, "PlayerDeathMenu/Text", typeof(Text));
+			Node(hud, "CastBar/BarBG/BarFill", typeof(Image));
+			Node(hud, "CastBar/BarBG", typeof(Image));
+			Node(hud, "CastBar", typeof(CastBar));
 
 			GameObject marker = Prefab("Assets/Prefabs/Player/PlayerMarker.prefab");
 			PlayerMarker markerScript = marker.AddComponent<PlayerMarker>();
@@ -469,6 +476,14 @@ namespace Game.Tests
 			Node(spike, "OrbSprite/ProjectileSprite", typeof(SpriteRenderer));
 			Node(spike, "ShadowSprite", typeof(SpriteRenderer));
 			spike.AddComponent<IonSpike>();
+
+			// Lightning: UseShockNova's held nova.
+			GameObject nova = Prefab("Assets/Prefabs/AreaEffects/ShockNova.prefab", typeof(Animator));
+			AttackBox(nova, typeof(CircleCollider2D));
+			nova.AddComponent<ShockNova>();
+			GameObject strike = Prefab("Assets/Prefabs/AreaEffects/LightningStrike.prefab", typeof(Animator));
+			AttackBox(strike, typeof(CircleCollider2D));
+			strike.AddComponent<LightningStrike>();
 
 			// Water: UseIceChakram's chakram.
 			GameObject chakram = Prefab("Assets/Prefabs/Projectiles/IceChakram.prefab", typeof(Animator), typeof(Movement));

@@ -108,6 +108,18 @@ namespace Game.Tests
 				Assert.False(skill.cooldownRef.Ready, skillID);
 				Assert.True(EngineLoop.RunUntil(() => player.fsm.currentStateName == "Idle", 120), skillID);
 			}
+
+			// A held shock nova, empowered, charges from three to five, a charge every 0.2 s.
+			player.AssignSkillSlot(2, global::Player.UseShockNova.staticID);
+			player.assignedSkills[2].SetEmpowered(true, EmpowerStatMods.DebugEmpowerMod);
+			Input.SetKey(KeyCode.Mouse1, true);
+			Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<ShockNova>() != null, 60));
+			ShockNova nova = Object.FindObjectOfType<ShockNova>();
+			Assert.Equal(3, nova.currentCharge);
+			EngineLoop.RunFor(0.45f);
+			Assert.Equal(5, nova.currentCharge);
+			Input.SetKey(KeyCode.Mouse1, false);
+			Assert.True(EngineLoop.RunUntil(() => player.fsm.currentStateName == "Idle", 120));
 		}
 
 		[Fact]
