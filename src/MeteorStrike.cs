@@ -73,7 +73,7 @@ public class MeteorStrike : MonoBehaviour {
         if ((meteorAudioSource != null) && (meteorAudioSource.isPlaying))
             meteorAudioSource.Stop();
 
-        SoundManager.PlayAudioWithDistance("MeteorExplosion", transform.position, overridePitch: SoundManager.StandardPitchRange, loop: true);
+        SoundManager.PlayAudioWithDistance("MeteorExplosion", transform.position, overridePitch: SoundManager.StandardPitchRange);
 
         // make meteor over the top
         meteorSprite.sortingLayerName = "Actor";
