@@ -48,16 +48,15 @@ public class ArrowShower : MonoBehaviour
 
     private void Start()
     {
-        // Without the cast circle the fall stopwatch never starts, so the Fall animation is never
-        // triggered from Update.
-        if (!useCastCircle) { return; }
-
         // The circle radius matches the real hit area: the collider radius times the object's x
-        // scale.
-        castingCircle = CastingCirclePool.Spawn(
-            "Draw", transform.position, true, gameObject,
-            true, false, 0f, transform.localScale.x * attackCollider.radius, 0f,
-            CastingCircle.enemyColor, 0f);
+        // scale. Without the cast circle the fall still starts after fallTime.
+        if (useCastCircle)
+        {
+            castingCircle = CastingCirclePool.Spawn(
+                "Draw", transform.position, true, gameObject,
+                true, false, 0f, transform.localScale.x * attackCollider.radius, 0f,
+                CastingCircle.enemyColor, 0f);
+        }
 
         fallStopwatchID = ChaosStopwatch.Begin(fallTime, false, 0f, 0, 0);
     }
