@@ -48,9 +48,10 @@ public class IonSpike : MonoBehaviour {
 		orbSprite = transform.Find("OrbSprite/ProjectileSprite").GetComponent<SpriteRenderer>();
 		shadowSprite = transform.Find("ShadowSprite").GetComponent<SpriteRenderer>();
 
-		// A caller may assign delayStopwatch before Awake; otherwise a one-second charge is used.
+		// A caller may assign delayStopwatch before Awake; otherwise a one-second charge is started.
 		if (delayStopwatch == null) {
 			delayStopwatch = new ChaosQuickStopwatch(1);
+			delayStopwatch.IsRunning = true;
 		}
 
 		lightningEmitter = PoolManager.GetPoolItem<ParticleEffect>("LightningAuraEffect");
