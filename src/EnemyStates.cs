@@ -65,15 +65,14 @@ public partial class Enemy
 		}
 		public override void Update()
 		{
-			if (parent.alerted)
-			{
-				base.Update();
-			}
-			else if (ChaosStopwatch.Check(roamStopwatchID))
+			// Targets are looked for whether or not the enemy is alerted; an unalerted one roams
+			// once its delay is up.
+			if (!parent.alerted && ChaosStopwatch.Check(roamStopwatchID))
 			{
             	fsm.ChangeState("Roam");
             	return;
 			}
+			base.Update();
 		}
 	}
 
