@@ -362,7 +362,6 @@ namespace Start
 			return debug;
 		}
 
-		/// <summary>InventoryUIItemEntry.prefab: the relic entry InventoryMenu lays out in its item area.</summary>
 		/// <summary>CastingCirclePool.prefab, and the CastingCircle.prefab it fills itself with.</summary>
 		public static GameObject CastingCirclePoolPrefab()
 		{
@@ -372,6 +371,7 @@ namespace Start
 			return Prefab(Effects + "CastingCirclePool.prefab", typeof(CastingCirclePool));
 		}
 
+		/// <summary>InventoryUIItemEntry.prefab: the relic entry InventoryMenu lays out in its item area.</summary>
 		public static GameObject InventoryEntryPrefab()
 		{
 			return Prefab("Assets/Prefabs/UI/InventoryUIItemEntry.prefab", typeof(RectTransform), typeof(Image), typeof(InventoryMenuItemEntry));

@@ -231,6 +231,7 @@ namespace Game.Tests
 			prefabs["Assets/Prefabs/UI/GameUI.prefab"] = GameUIPrefab();
 			// The relic entry the lower HUD's inventory lays out (the start's).
 			prefabs["Assets/Prefabs/UI/InventoryUIItemEntry.prefab"] = Start.FirstScene.InventoryEntryPrefab();
+			// The casting-circle pool and its circle (the start's).
 			prefabs["Assets/Prefabs/Effects/CastingCirclePool.prefab"] = Start.FirstScene.CastingCirclePoolPrefab();
 			prefabs["Assets/Prefabs/Effects/CastingCircle.prefab"] = ChaosBundle.Get("Assets/Prefabs/Effects/CastingCircle.prefab");
 			prefabs[PlayerPrefabPath] = PlayerPrefab();
